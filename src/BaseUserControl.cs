@@ -1,0 +1,8 @@
+using System.Web.UI;
+
+namespace Gestor
+{
+    public class BaseUserControl : UserControl
+    {
+    }
+}

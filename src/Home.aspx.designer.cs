@@ -1,0 +1,7 @@
+namespace Gestor
+{
+    public partial class Home
+    {
+        protected global::System.Web.UI.WebControls.Label lblCustomHome;
+    }
+}

@@ -1,0 +1,128 @@
+using Classes;
+using System;
+using System.Configuration;
+using System.Data;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+
+namespace Gestor
+{
+    public partial class Relatorio : System.Web.UI.Page
+    {
+        private string connectionString = ConfigurationManager.ConnectionStrings["BDGESTOR"].ToString();
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            int cod = string.IsNullOrEmpty(Request["RPT"]) ? 0 : int.Parse(Request["RPT"]);
+
+            if (cod > 0)
+            {
+                Classes.RelatorioRPT rel = new Classes.RelatorioRPT().Get_RelatorioRPT(connectionString, string.Format("COD ={0}", cod)).FirstOrDefault();
+                Session["Relatorio"] = rel;
+                this.lbltitulo.Text += rel.DESCRICAO;
+
+                if (rel.PARAMETROS.Count > 0)
+                {
+                    Panel pnlPametros = new Base().MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
+                    this.pnlContent.ContentTemplateContainer.Controls.Add(pnlPametros);
+                    if (!this.Page.IsPostBack)
+                    {
+                        mpeParametros.Show();
+                    }
+
+                }
+                else
+                {
+
+                    if (rel != null && !this.Page.IsPostBack)
+                    {
+                        DataSet ds = rel.GetDados(connectionString, rel.VISAOBD);
+
+                        Microsoft.Reporting.WebForms.ReportDataSource reportDataSource = new
+                        Microsoft.Reporting.WebForms.ReportDataSource();
+                        reportDataSource.Name = "DataSet1";
+                        reportDataSource.Value = ds.Tables[0];
+
+                        string path = Server.MapPath(string.Format("~/Arquivos/{0}", rel.ARQUIVORPT));
+                        this.ReportViewer1.LocalReport.DataSources.Add(reportDataSource);
+                        this.ReportViewer1.LocalReport.ReportPath = path;
+                        this.ReportViewer1.Visible = true;
+                        this.ReportViewer1.LocalReport.Refresh();
+                        this.upReport.Update();
+
+
+                    }
+                }
+
+            }
+        }
+
+        protected void btnRel_click(object sernder, EventArgs e)
+        {
+            Classes.DataSetModel cls = new Classes.DataSetModel();
+            DataSet ds = cls.GetDados(connectionString, "");
+
+            Microsoft.Reporting.WebForms.ReportDataSource reportDataSource = new
+            Microsoft.Reporting.WebForms.ReportDataSource();
+            reportDataSource.Name = "DataSet1";
+            reportDataSource.Value = ds.Tables[0];
+
+            string path = Server.MapPath(string.Format("~/Arquivos/tabelas.rdlc"));
+            this.ReportViewer1.LocalReport.DataSources.Add(reportDataSource);
+            this.ReportViewer1.LocalReport.ReportPath = path;
+            this.ReportViewer1.Visible = true;
+            this.ReportViewer1.LocalReport.Refresh();
+
+        }
+
+
+        protected void btnConfirmar_Click(object sernder, EventArgs e)
+        {
+            Classes.RelatorioRPT rel = (Classes.RelatorioRPT)Session["Relatorio"];
+            try
+            {
+                WebUtil web = new WebUtil();
+
+                if (rel != null)
+                {
+                    //Pesquisa os campos do parametro na página e retorna o valor dos mesmos. 
+                    foreach (Classes.ParametroRPT item in rel.PARAMETROS)
+                    {
+                        string valor;
+                        string c = web.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
+
+                        object ctr = new Base().FindCtr(this.pnlContent.Controls, c, new object(), false);
+
+
+                        valor = ctr.GetType().GetProperty("Text").GetValue(ctr, null).ToString();
+
+                        rel.VISAOBD = rel.VISAOBD.Replace(item.PARAMETRO, valor.Replace("'", "''"));
+                    }
+
+                    DataSet ds = rel.GetDados(connectionString, rel.VISAOBD);
+
+                    Microsoft.Reporting.WebForms.ReportDataSource reportDataSource = new
+                    Microsoft.Reporting.WebForms.ReportDataSource();
+                    reportDataSource.Name = "DataSet1";
+                    reportDataSource.Value = ds.Tables[0];
+
+                    string path = Server.MapPath(string.Format("~/Arquivos/{0}", rel.ARQUIVORPT));
+                    this.ReportViewer1.LocalReport.DataSources.Add(reportDataSource);
+                    this.ReportViewer1.LocalReport.ReportPath = path;
+                    this.ReportViewer1.Visible = true;
+                    this.ReportViewer1.LocalReport.Refresh();
+                    this.upReport.Update();
+
+
+                }
+            }
+            catch (Exception ex)
+            {
+                new BaseMaster() {Page=this.Page }.HandlerMessage(ex.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Classes;
+
+namespace Gestor.Relatorios
+{
+    public partial class RelWord : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}
