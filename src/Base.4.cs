@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Classes;
+using Gestor.Classes;
 using AjaxControlToolkit;
 using AjaxControlToolkit.HTMLEditor;
 using System.Web.UI.WebControls;
@@ -741,7 +741,7 @@ namespace Gestor
         /// Objret is the default returned when no control named obj is found; callers pass a new
         /// instance so the cast and property sets never meet null.
         /// </summary>
-        public object FindCtr(ControlCollection controls, string obj, object Objret, bool achou)
+        public object FindCtr(ControlCollection controls, string obj, object Objret, bool achou = false)
         {
             try
             {

@@ -7,7 +7,7 @@ using ComumWeb;
 using System.Data;
 using System.Xml;
 using System.Net;
-using Classes;
+using Gestor.Classes;
 using AjaxControlToolkit;
 using System.CodeDom;
 

@@ -3,12 +3,12 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Gestor;
-using Classes;
+using Gestor.Classes;
 using System.Configuration;
 
 namespace Gestor
 {
-    public class Base : System.Web.UI.Page
+    public partial class Base : System.Web.UI.Page
     {
         #region propriedades
 
@@ -57,7 +57,6 @@ namespace Gestor
         private Tela Tela;
         private SiteMaster principal;
         private Usuario UsuarioInfo;
-        private string connectionString;
 
         #endregion
 

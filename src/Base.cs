@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using AjaxControlToolkit;
 using AjaxControlToolkit.HTMLEditor;
-using Classes;
+using Gestor.Classes;
 
 namespace Gestor
 {

@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Configuration;
 using BoletoNet;
-using Classes;
+using Gestor.Classes;
 using System.Reflection;
 using Gestor.Properties;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.UI.WebControls;
-using Classes;
+using Gestor.Classes;
 using System.Data.SqlClient;
 using System.Configuration;
 using System.Web.UI.WebControls.WebParts;

@@ -7,7 +7,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using Classes;
+using Gestor.Classes;
 using System.Collections.Generic;
 using System.Web.SessionState;
 using System.Web.Services;

@@ -5,7 +5,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using Classes;
+using Gestor.Classes;
 using System.Data;
 using System.Data.SqlClient;
 using System.Configuration;

@@ -12,7 +12,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.Configuration;
 
-using Classes;
+using Gestor.Classes;
 using AjaxControlToolkit;
 using Gestor.Properties;
 
@@ -146,7 +146,7 @@ public partial class Default : Gestor.Base
         Gestor.Compiler compiler = (Gestor.Compiler)domain.CreateInstanceFromAndUnwrap(
             "Compiler.dll","AppDomainCompiler.Compiler");
 
-        compiler.Compile(source: "public class Hello { public static string Say() { return \"hello\"; } }");
+        compiler.Compile(code: "public class Hello { public static string Say() { return \"hello\"; } }");
         var jjj = compiler.Run("Hello", "Say", new object[0]);
         string s = (string)jjj;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Classes;
+using Gestor.Classes;
 using System.Web.Security;
 using AjaxControlToolkit;
 using System.Net.Mail;

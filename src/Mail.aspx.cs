@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Configuration;
-using Classes;
+using Gestor.Classes;
 
 namespace Gestor
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Globalization;
-using Classes;
+using Gestor.Classes;
 using Gestor;
 using System.Web.UI;
 

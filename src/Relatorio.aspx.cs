@@ -1,4 +1,4 @@
-using Classes;
+using Gestor.Classes;
 using System;
 using System.Configuration;
 using System.Data;
@@ -62,7 +62,7 @@ namespace Gestor
 
         protected void btnRel_click(object sernder, EventArgs e)
         {
-            Classes.DataSetModel cls = new Classes.DataSetModel();
+            DataSetModel cls = new DataSetModel();
             DataSet ds = cls.GetDados(connectionString, "");
 
             Microsoft.Reporting.WebForms.ReportDataSource reportDataSource = new

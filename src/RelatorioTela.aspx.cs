@@ -1,4 +1,4 @@
-using Classes;
+using Gestor.Classes;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Configuration;
 using System.Net.Security;
-using Classes;
+using Gestor.Classes;
 using System.Data.SqlClient;
 using System.Data;
 

@@ -2,7 +2,7 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Classes;
+using Gestor.Classes;
 
 namespace Gestor.Relatorios
 {

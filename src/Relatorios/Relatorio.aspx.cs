@@ -14,7 +14,7 @@ using System.Security.Cryptography;
 using Gestor;
 using Gestor.User_Controls;
 using Microsoft.Reporting.WebForms;
-using Classes;
+using Gestor.Classes;
 
 namespace Gestor.Relatorios
 {

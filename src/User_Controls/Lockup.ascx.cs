@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Data;
 using ComumWeb;
-using Classes;
+using Gestor.Classes;
 using System.Web.UI.WebControls;
 using AjaxControlToolkit;
 using System.Web.UI;
@@ -150,7 +150,7 @@ namespace Gestor.User_Controls
         {
             try
             {
-                Classes.Base b = new Classes.Base();
+                Base b = new Base();
                 string sessao = string.Format("SelectLockup{0}", NOMETABELA);
                 string strSelect = string.Empty;
                 if (this.ViewState[sessao] == null)
@@ -276,7 +276,7 @@ namespace Gestor.User_Controls
         {
             try
             {
-                Classes.Base b = new Classes.Base();
+                Base b = new Base();
                 string valueKey = gvLockup.DataKeys[gvLockup.SelectedIndex][0].ToString();
                 if (b != null && !string.IsNullOrEmpty(valueKey))
                 {

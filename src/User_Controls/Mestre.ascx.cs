@@ -8,7 +8,7 @@ using System.Web.UI.WebControls;
 using System.Configuration;
 using ComumWeb;
 using AjaxControlToolkit;
-using Classes;
+using Gestor.Classes;
 
 namespace Gestor.User_Controls
 {

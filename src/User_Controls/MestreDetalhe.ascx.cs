@@ -1,5 +1,5 @@
 using System;
-using Classes;
+using Gestor.Classes;
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;

@@ -1,6 +1,6 @@
 using AjaxControlToolkit;
 using BoletoNet;
-using Classes;
+using Gestor.Classes;
 using System;
 using System.Web;
 using System.Web.UI;

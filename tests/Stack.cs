@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace Gestor.Tests
+{
+    /// <summary>Where the started stack of scripts/gestor.sh is.</summary>
+    public static class Stack
+    {
+        public static readonly string Url = Environment.GetEnvironmentVariable("GESTOR_URL") ?? "http://127.0.0.1:8080/";
+        public static readonly string MailDir = Environment.GetEnvironmentVariable("GESTOR_MAILDIR");
+        public const string ConnectionString = "Data Source=127.0.0.1,1433;Initial Catalog=GESTOR;User ID=sa;Password=gestor;Encrypt=false";
+    }
+
+    /// <summary>A browser's part in a WebForms round trip: cookies, the last page and its form.</summary>
+    public class Browser
+    {
+        readonly CookieContainer cookies = new CookieContainer();
+        readonly HttpClient http;
+
+        public string Html { get; private set; }
+        public Uri Address { get; private set; }
+
+        public Browser()
+        {
+            http = new HttpClient(new HttpClientHandler { CookieContainer = cookies, AllowAutoRedirect = true });
+            http.Timeout = TimeSpan.FromMinutes(5);
+        }
+
+        public string Get(string path)
+        {
+            return Keep(http.GetAsync(new Uri(new Uri(Stack.Url), path)).Result);
+        }
+
+        /// <summary>Posts the page's form back: its fields, then the changes, as the control named by target raises.</summary>
+        public string Post(IDictionary<string, string> changes, string target = "", string button = null)
+        {
+            var fields = Form();
+            fields["__EVENTTARGET"] = target;
+            fields["__EVENTARGUMENT"] = "";
+            foreach (var c in changes) fields[c.Key] = c.Value;
+            if (button != null) fields[button] = fields.ContainsKey(button) ? fields[button] : button;
+            var action = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"", RegexOptions.IgnoreCase).Groups[1].Value;
+            var uri = new Uri(Address, HttpUtility.HtmlDecode(action));
+            return Keep(http.PostAsync(uri, new FormUrlEncodedContent(fields)).Result);
+        }
+
+        /// <summary>The form's successful fields as the page holds them: inputs, checked boxes, selected options, text areas.</summary>
+        public Dictionary<string, string> Form()
+        {
+            var f = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Html, "<input[^>]*>", RegexOptions.IgnoreCase))
+            {
+                string name = Attr(m.Value, "name"), type = (Attr(m.Value, "type") ?? "text").ToLower();
+                if (name == null || type == "submit" || type == "button" || type == "image" || type == "file") continue;
+                if ((type == "checkbox" || type == "radio") && !Regex.IsMatch(m.Value, "\\bchecked\\b", RegexOptions.IgnoreCase)) continue;
+                f[name] = Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
+            }
+            foreach (Match m in Regex.Matches(Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                var sel = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>", RegexOptions.IgnoreCase);
+                var opt = sel.Success ? sel : Regex.Match(m.Groups[2].Value, "<option[^>]*>", RegexOptions.IgnoreCase);
+                if (opt.Success) f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = Attr(opt.Value, "value") ?? "";
+            }
+            foreach (Match m in Regex.Matches(Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = HttpUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
+            return f;
+        }
+
+        static string Attr(string tag, string name)
+        {
+            var m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"", RegexOptions.IgnoreCase);
+            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        string Keep(HttpResponseMessage r)
+        {
+            Address = r.RequestMessage.RequestUri;
+            Html = r.Content.ReadAsStringAsync().Result;
+            return Html;
+        }
+    }
+}
