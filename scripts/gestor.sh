@@ -17,7 +17,7 @@ install_packages() {
     command -v fastcgi-mono-server4 >/dev/null || need+=(mono-fastcgi-server4)
     command -v nginx >/dev/null || need+=(nginx-light)
     command -v mariadbd >/dev/null || need+=(mariadb-server)
-    python3 -c 'import aiosmtpd' 2>/dev/null || need+=(python3-aiosmtpd)
+    /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || need+=(python3-aiosmtpd)
     if [ ${#need[@]} -gt 0 ]; then
         log "installing ${need[*]}"
         apt-get update -q >/dev/null
@@ -73,7 +73,7 @@ start_stack() {
     fi
 
     log "starting SMTP on $SMTP_PORT"
-    python3 -m aiosmtpd -n -l 127.0.0.1:$SMTP_PORT -c aiosmtpd.handlers.Mailbox "$RUN/mail" >"$RUN/smtp.log" 2>&1 &
+    /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:$SMTP_PORT -c aiosmtpd.handlers.Mailbox "$RUN/mail" >"$RUN/smtp.log" 2>&1 &
     PIDS+=($!)
 
     log "starting the host on http://127.0.0.1:$WEB_PORT/"
