@@ -27,6 +27,11 @@ install_packages() {
 
 build() {
     log "building"
+    # jQuery, which the generated key handlers call, comes from the npm registry.
+    if [ ! -f "$ROOT/src/Scripts/jquery.min.js" ]; then
+        npm install --no-save --no-package-lock --silent --prefix "$ROOT/.cache/jquery" jquery@3 >/dev/null
+        cp "$ROOT/.cache/jquery/node_modules/jquery/dist/jquery.min.js" "$ROOT/src/Scripts/"
+    fi
     dotnet build "$ROOT/src/Gestor.csproj" -nologo -v q -clp:ErrorsOnly
     [ -d "$ROOT/stubs/SqlServer" ] && dotnet build "$ROOT/stubs/SqlServer" -nologo -v q -clp:ErrorsOnly
     if [ "${1:-}" = test ]; then dotnet build "$ROOT/tests" -nologo -v q -clp:ErrorsOnly; fi
@@ -49,7 +54,7 @@ stop_all() {
 }
 
 start_stack() {
-    rm -rf "$RUN"; mkdir -p "$RUN/mail" "$RUN/nginx"
+    rm -rf "$RUN"; mkdir -p "$RUN/mail/tmp" "$RUN/mail/new" "$RUN/mail/cur" "$RUN/nginx"
     # "E. South America Standard Time" is the Windows id login asks for: a zoneinfo folder holding that name.
     mkdir -p "$RUN/zoneinfo"
     cp -r /usr/share/zoneinfo/. "$RUN/zoneinfo/"
@@ -77,7 +82,7 @@ start_stack() {
     PIDS+=($!)
 
     log "starting the host on http://127.0.0.1:$WEB_PORT/"
-    MONO_IOMAP=all TZDIR="$RUN/zoneinfo" fastcgi-mono-server4 /applications=/:"$ROOT/src" \
+    TZDIR="$RUN/zoneinfo" fastcgi-mono-server4 /applications=/:"$ROOT/src",/ws:"$ROOT/stubs/WebService" \
         /socket=tcp:127.0.0.1:$FCGI_PORT /logfile="$RUN/fastcgi.log" >"$RUN/fastcgi.out" 2>&1 &
     PIDS+=($!)
     cat >"$RUN/nginx/nginx.conf" <<EOF
@@ -114,6 +119,7 @@ EOF
     wait_port $WEB_PORT nginx
     # The first request compiles the markup: make it before anything is timed.
     curl -s -o /dev/null --max-time 300 "http://127.0.0.1:$WEB_PORT/Erro.aspx?erro=inicio" || true
+    curl -s -o /dev/null --max-time 300 "http://127.0.0.1:$WEB_PORT/ws/Servico.asmx?wsdl" || true
 }
 
 run_tests() {

@@ -75,7 +75,7 @@ namespace Gestor
                                 // and cancels the keystroke, so the form is not submitted another
                                 // way. The selector depends on the rendered ID
                                 // MainContent_btnPesquisa.
-                                txtPesquisa.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                txtPesquisa.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                                 txtPesquisa.CssClass = "";
                                 txtPesquisa.Width = campo.TAMANHO_CAMPO;
                                 pnlCamposPesquisa.Controls.Add(txtPesquisa);
@@ -620,7 +620,7 @@ namespace Gestor
                                 // The "PI"/"PF" prefixes mark the start and end of the range, and
                                 // the search code reads the two bounds by these IDs.
                                 txtPesquisaData.ID = "txtPI" + tabela + campo.NOME_CAMPO;
-                                txtPesquisaData.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                txtPesquisaData.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                                 txtPesquisaData.CssClass = "";
                                 txtPesquisaData.Width = campo.TAMANHO_CAMPO;
                                 pnlCamposPesquisa.Controls.Add(txtPesquisaData);
@@ -654,7 +654,7 @@ namespace Gestor
 
                                 TextBox txtPesquisaDataFim = new TextBox();
                                 txtPesquisaDataFim.ID = "txtPF" + tabela + campo.NOME_CAMPO;
-                                txtPesquisaDataFim.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                txtPesquisaDataFim.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                                 txtPesquisaDataFim.CssClass = "";
                                 txtPesquisaDataFim.Width = campo.TAMANHO_CAMPO;
                                 pnlCamposPesquisa.Controls.Add(txtPesquisaDataFim);
@@ -705,7 +705,7 @@ namespace Gestor
                                 // Uses the same IDs, calendar and date mask as the DATA range, so
                                 // the search code reads both bounds the same way.
                                 txtPesquisaIntvalor1.ID = "txtPI" + tabela + campo.NOME_CAMPO;
-                                txtPesquisaIntvalor1.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                txtPesquisaIntvalor1.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                                 txtPesquisaIntvalor1.CssClass = "";
                                 txtPesquisaIntvalor1.Width = campo.TAMANHO_CAMPO;
                                 pnlCamposPesquisa.Controls.Add(txtPesquisaIntvalor1);
@@ -735,7 +735,7 @@ namespace Gestor
 
                                 TextBox txtPesquisaIntvalor2 = new TextBox();
                                 txtPesquisaIntvalor2.ID = "txtPF" + tabela + campo.NOME_CAMPO;
-                                txtPesquisaIntvalor2.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                txtPesquisaIntvalor2.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                                 txtPesquisaIntvalor2.CssClass = "";
                                 txtPesquisaIntvalor2.Width = campo.TAMANHO_CAMPO;
                                 pnlCamposPesquisa.Controls.Add(txtPesquisaIntvalor2);

@@ -63,7 +63,7 @@ namespace Gestor
                             // Enter clicks the page's search button by its client ID and returns
                             // false, so the browser does not submit the form on its own.
                             txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){" +
-                                 @"if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                 @"if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                             txt.CssClass = "";
                             txt.Width = item.TAMANHO;
                             
@@ -345,7 +345,7 @@ namespace Gestor
                             TextBox txtPeriodo = new TextBox();
                             txtPeriodo.ID = campoFiltro = TrocaCaracter(string.Format("{0}{1}", relatorio, item.NOMEPARAMETRO));
                             txtPeriodo.Attributes.Add("onkeypress", "if(event.which || event.keyCode){" +
-                                   @"if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                   @"if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                             txtPeriodo.CssClass = "";
                             txtPeriodo.Width = item.TAMANHO;
                            
@@ -390,7 +390,7 @@ namespace Gestor
                             TextBox txtPeriodoF = new TextBox();
                             txtPeriodoF.ID = string.Format("txtPF{0}{1}", relatorio, item.NOMEPARAMETRO);
                             txtPeriodoF.Attributes.Add("onkeypress", "if(event.which || event.keyCode){" +
-                                 @"if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                 @"if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                             txtPeriodoF.CssClass = "";
                             txtPeriodoF.Width = item.TAMANHO;
                             contentPainel.Controls.Add(txtPeriodoF);
@@ -423,7 +423,7 @@ namespace Gestor
                             TextBox txtData = new TextBox();
                             txtData.ID = campoFiltro = TrocaCaracter(string.Format("{0}{1}", relatorio, item.NOMEPARAMETRO));
                             txtData.Attributes.Add("onkeypress", "if(event.which || event.keyCode){" +
-                                   @"if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                   @"if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                             txtData.CssClass = "";
                             txtData.Width = item.TAMANHO;
                             contentPainel.Controls.Add(txtData);
@@ -458,7 +458,7 @@ namespace Gestor
                             TextBox txtDataF = new TextBox();
                             txtDataF.ID = string.Format("txtPF{0}{1}", relatorio, item.NOMEPARAMETRO);
                             txtDataF.Attributes.Add("onkeypress", "if(event.which || event.keyCode){" +
-                                 @"if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnPesquisa').click();return false;}} else {return true}; ");
+                                 @"if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                             txtDataF.CssClass = "";
                             txtDataF.Width = item.TAMANHO;
                             contentPainel.Controls.Add(txtDataF);

@@ -76,14 +76,14 @@ namespace Gestor
                                         // so the browser does not also submit the form. The target
                                         // is a hard-coded client ID, so it only works while the
                                         // button keeps that rendered ID.
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnSalvarMestre').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnSalvarMestre]').click();return false;}} else {return true}; ");
                                     }
                                     else
                                     {
                                         // In the detail group the button ID embeds tabela.
                                         // Example: with tabela "ITEM" the target is
                                         // MainContent_ucDetalheITEM_btnSalvarDetalhe.
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe]').click();return false;}} else {return true}; ");
                                     }
 
                                     foreach (var item in lstEventosJs)
@@ -900,10 +900,10 @@ namespace Gestor
 
                                     if (grupo.Equals("salvarMestre"))
                                     {
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnSalvarMestre').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnSalvarMestre]').click();return false;}} else {return true}; ");
                                     }
                                     else {
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe]').click();return false;}} else {return true}; ");
                                     }
 
                                     txt.CssClass = "valor";
@@ -964,11 +964,11 @@ namespace Gestor
                                     txt.ID = string.Format("txt{0}{1}", tabela, campo.NOME_CAMPO);
                                     if (grupo.Equals("salvarMestre"))
                                     {
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnSalvarMestre').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnSalvarMestre]').click();return false;}} else {return true}; ");
                                     }
                                     else
                                     {
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe]').click();return false;}} else {return true}; ");
                                     }
                                     txt.CssClass = "valor";
                                     txt.Width = campo.TAMANHO_CAMPO;
@@ -1004,11 +1004,11 @@ namespace Gestor
 
                                     if (grupo.Equals("salvarMestre"))
                                     {
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnSalvarMestre').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnSalvarMestre]').click();return false;}} else {return true}; ");
                                     }
                                     else
                                     {
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe]').click();return false;}} else {return true}; ");
                                     }
                                     txt.TextMode = TextBoxMode.Password;
                                     txt.CssClass = "valor";
@@ -1072,11 +1072,11 @@ namespace Gestor
 
                                     if (grupo.Equals("salvarMestre"))
                                     {
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_btnSalvarMestre').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnSalvarMestre]').click();return false;}} else {return true}; ");
                                     }
                                     else
                                     {
-                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('#MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe').click();return false;}} else {return true}; ");
+                                        txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_ucDetalhe" + tabela + "_btnSalvarDetalhe]').click();return false;}} else {return true}; ");
                                     }
 
                                     txt.CssClass = "valor";

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace Gestor.Classes
+{
+    /// <summary>
+    /// Relatório RDLC (ZRELATORIO_RPT) com seus parâmetros (ZRELATORIO_RPT_PARAMETRO).
+    /// </summary>
+    [Serializable]
+    public class RelatorioRPT
+    {
+        public int COD { get; set; }
+        public string DESCRICAO { get; set; } = "";
+        /// <summary>Arquivo .rdlc em ~/Arquivos/.</summary>
+        public string ARQUIVORPT { get; set; } = "";
+        /// <summary>SQL do relatório; contém os PARAMETRO dos parâmetros, trocados pela página.</summary>
+        public string VISAOBD { get; set; } = "";
+        public List<ParametroRPT> PARAMETROS { get; set; } = new List<ParametroRPT>();
+
+        /// <summary>Relatórios que atendem ao filtro (predicado SQL sem WHERE, ex.: "MENU=3").</summary>
+        public List<RelatorioRPT> Get_RelatorioRPT(string connectionString, string filtro)
+        {
+            List<RelatorioRPT> lista = new List<RelatorioRPT>();
+            DataTable dt = SqlParte3.Tabela(connectionString,
+                "SELECT COD, DESCRICAO, ARQUIVORPT, VISAOBD FROM ZRELATORIO_RPT WHERE 1=1" + SqlParte3.E(filtro) + " ORDER BY DESCRICAO");
+            foreach (DataRow r in dt.Rows)
+            {
+                RelatorioRPT rel = new RelatorioRPT
+                {
+                    COD = SqlParte3.Inteiro(r, "COD"),
+                    DESCRICAO = SqlParte3.Texto(r, "DESCRICAO"),
+                    ARQUIVORPT = SqlParte3.Texto(r, "ARQUIVORPT"),
+                    VISAOBD = SqlParte3.Texto(r, "VISAOBD")
+                };
+                foreach (DataRow p in SqlParte3.Tabela(connectionString,
+                    "SELECT * FROM ZRELATORIO_RPT_PARAMETRO WHERE RELATORIO = @rel ORDER BY COD", SqlParte3.Param("@rel", rel.COD)).Rows)
+                {
+                    rel.PARAMETROS.Add(new ParametroRPT
+                    {
+                        NOMEPARAMETRO = SqlParte3.Texto(p, "NOMEPARAMETRO"),
+                        PARAMETRO = SqlParte3.Texto(p, "PARAMETRO"),
+                        TIPOTELA = SqlParte3.Inteiro(p, "TIPOTELA"),
+                        MASCARA = SqlParte3.Inteiro(p, "MASCARA"),
+                        TAMANHO = SqlParte3.Inteiro(p, "TAMANHO"),
+                        TABELA_REL = SqlParte3.Inteiro(p, "TABELA_REL"),
+                        CAMPO_REL = SqlParte3.Inteiro(p, "CAMPO_REL"),
+                        FILTRO_RELACAO = SqlParte3.Texto(p, "FILTRO_RELACAO")
+                    });
+                }
+                lista.Add(rel);
+            }
+            return lista;
+        }
+
+        /// <summary>Roda o SQL do relatório (parâmetros já trocados pela página).</summary>
+        public DataSet GetDados(string connectionString, string sql)
+        {
+            return SqlParte3.Consulta(connectionString, sql);
+        }
+    }
+
+    /// <summary>Parâmetro de um relatório RDLC.</summary>
+    [Serializable]
+    public class ParametroRPT
+    {
+        public string NOMEPARAMETRO { get; set; } = "";
+        /// <summary>Marca trocada pelo valor digitado dentro de VISAOBD.</summary>
+        public string PARAMETRO { get; set; } = "";
+        /// <summary>Util_Relatorio.Tipo_Campo.</summary>
+        public int TIPOTELA { get; set; }
+        /// <summary>Util_Relatorio.Tipo_Mascara; 0 = sem máscara.</summary>
+        public int MASCARA { get; set; }
+        public int TAMANHO { get; set; }
+        public int TABELA_REL { get; set; }
+        public int CAMPO_REL { get; set; }
+        public string FILTRO_RELACAO { get; set; } = "";
+    }
+}

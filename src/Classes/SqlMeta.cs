@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Text.RegularExpressions;
+
+namespace Gestor.Classes
+{
+    /// <summary>
+    /// SqlClient helpers of the screen metadata types: values always go as @parameters, given as
+    /// name/value pairs ("@COD", 5, "@NOME", "X").
+    /// </summary>
+    internal static class SqlMeta
+    {
+        static SqlCommand Comando(SqlConnection con, string sql, object[] pars)
+        {
+            var cmd = new SqlCommand(sql, con);
+            for (int i = 0; i + 1 < pars.Length; i += 2)
+                cmd.Parameters.AddWithValue((string)pars[i], pars[i + 1] ?? DBNull.Value);
+            return cmd;
+        }
+
+        public static DataTable Tabela(string conn, string sql, params object[] pars)
+        {
+            using (var con = new SqlConnection(conn))
+            using (var da = new SqlDataAdapter(Comando(con, sql, pars)))
+            {
+                var dt = new DataTable();
+                da.Fill(dt);
+                return dt;
+            }
+        }
+
+        public static object Escalar(string conn, string sql, params object[] pars)
+        {
+            using (var con = new SqlConnection(conn))
+            {
+                con.Open();
+                return Comando(con, sql, pars).ExecuteScalar();
+            }
+        }
+
+        public static int Executa(string conn, string sql, params object[] pars)
+        {
+            using (var con = new SqlConnection(conn))
+            {
+                con.Open();
+                return Comando(con, sql, pars).ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>Columns of the first row of the first result set as name/text pairs; empty when no row comes back.</summary>
+        public static List<campos_dados> PrimeiraLinha(string conn, string sql)
+        {
+            var lista = new List<campos_dados>();
+            using (var con = new SqlConnection(conn))
+            {
+                con.Open();
+                using (var dr = Comando(con, sql, new object[0]).ExecuteReader())
+                {
+                    if (dr.FieldCount > 0 && dr.Read())
+                        for (int i = 0; i < dr.FieldCount; i++)
+                            lista.Add(new campos_dados { NOME_CAMPO = dr.GetName(i), VALOR = Texto(dr.GetValue(i), false) });
+                }
+            }
+            return lista;
+        }
+
+        /// <summary>A table or column name from the metadata, bracketed for the SQL text.</summary>
+        public static string Nome(string nome)
+        {
+            return "[" + nome.Trim().Trim('[', ']').Replace("]", "]]") + "]";
+        }
+
+        /// <summary>
+        /// A value as text: empty for NULL, bits "True"/"False", dates "yyyy-MM-dd HH:mm:ss",
+        /// binaries in base64, numbers in the current culture when cultura is set (so that the
+        /// screens, which parse what they show in the current culture, read them back), else with '.'.
+        /// </summary>
+        public static string Texto(object v, bool cultura)
+        {
+            if (v == null || v is DBNull) return "";
+            if (v is DateTime) return ((DateTime)v).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            if (v is byte[]) return Convert.ToBase64String((byte[])v);
+            if (v is bool) return v.ToString();
+            return Convert.ToString(v, cultura ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// True when a filter still holds an @parameter or $token that the screen has not replaced
+        /// yet (quoted literals aside): its rows cannot be known until then.
+        /// </summary>
+        public static bool TemParametro(string filtro)
+        {
+            return !string.IsNullOrEmpty(filtro) && Regex.IsMatch(Regex.Replace(filtro, "'[^']*'", ""), @"[@$]\w");
+        }
+
+        public static string S(DataRow r, string col)
+        {
+            return r.Table.Columns.Contains(col) && !(r[col] is DBNull) ? Convert.ToString(r[col], CultureInfo.InvariantCulture) : null;
+        }
+
+        public static int I(DataRow r, string col)
+        {
+            return r.Table.Columns.Contains(col) && !(r[col] is DBNull) ? Convert.ToInt32(r[col], CultureInfo.InvariantCulture) : 0;
+        }
+
+        public static bool B(DataRow r, string col)
+        {
+            return r.Table.Columns.Contains(col) && !(r[col] is DBNull) && Convert.ToBoolean(r[col], CultureInfo.InvariantCulture);
+        }
+    }
+}

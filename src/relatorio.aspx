@@ -1,0 +1,1 @@
+Relatorio.aspx

@@ -1,0 +1,760 @@
+// T-SQL -> MariaDB translation, token based. Only what Gestor's code and schema use.
+using System.Text;
+
+namespace SqlServer;
+
+// K: w word, q quoted identifier, s string literal (unescaped), n number, v @variable, o operator
+public record struct Tok(char K, string T)
+{
+    public bool Is(string w) => K == 'w' && string.Equals(T, w, StringComparison.OrdinalIgnoreCase);
+    public bool Op(string o) => K == 'o' && T == o;
+    public string Up => T.ToUpperInvariant();
+}
+
+// Verb is the T-SQL statement's first word; "OPTION" marks a SET option (Sql = "NOCOUNT ON").
+public record Stmt(string Sql, string Verb);
+
+public class Ctx
+{
+    public bool InProc;
+    public Func<string, List<(string name, string mode)>> Lookup; // procedure -> parameters in order (without p_)
+}
+
+public static class Translator
+{
+    const string Ident = "CAST(LAST_INSERT_ID() AS DECIMAL(38,0))";
+
+    class Node { public char Kind; public List<Tok> Toks; public List<Node> Kids = new(); public Node Then, Else; }
+
+    public static List<Stmt> Translate(string sql, Ctx c = null)
+    {
+        c ??= new Ctx();
+        var t = Tokenize(sql);
+        var res = new List<Stmt>();
+        int i = 0;
+        while (i < t.Count && t[i].Op(";")) i++;
+        bool proc = i + 1 < t.Count && (t[i].Is("CREATE") || t[i].Is("ALTER"))
+            && (t[i + 1].Is("PROC") || t[i + 1].Is("PROCEDURE") || (t[i + 1].Is("OR") && i + 3 < t.Count && t[i + 3].Up.StartsWith("PROC")));
+        if (proc) { res.Add(Proc(Clean(t.GetRange(i, t.Count - i)), c)); return res; }
+        while (i < t.Count) Flatten(Parse(t, ref i), c, res);
+        return res;
+    }
+
+    // ---------------------------------------------------------------- tokens
+    public static List<Tok> Tokenize(string s)
+    {
+        var l = new List<Tok>();
+        int i = 0, n = s.Length;
+        while (i < n)
+        {
+            char c = s[i];
+            if (char.IsWhiteSpace(c)) { i++; continue; }
+            if (c == '-' && i + 1 < n && s[i + 1] == '-') { while (i < n && s[i] != '\n') i++; continue; }
+            if (c == '/' && i + 1 < n && s[i + 1] == '*') { int e = s.IndexOf("*/", i + 2, StringComparison.Ordinal); i = e < 0 ? n : e + 2; continue; }
+            if (c == '\'' || ((c == 'N' || c == 'n') && i + 1 < n && s[i + 1] == '\''))
+            {
+                i += c == '\'' ? 1 : 2;
+                l.Add(new Tok('s', Quoted(s, ref i, '\'')));
+                continue;
+            }
+            if (c == '[' || c == '"' || c == '`') { i++; l.Add(new Tok('q', Quoted(s, ref i, c == '[' ? ']' : c))); continue; }
+            if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
+            {
+                int st = i;
+                if (c == '0' && i + 1 < n && (s[i + 1] == 'x' || s[i + 1] == 'X')) { i += 2; while (i < n && Uri.IsHexDigit(s[i])) i++; }
+                else
+                {
+                    while (i < n && (char.IsDigit(s[i]) || s[i] == '.')) i++;
+                    if (i + 1 < n && (s[i] == 'e' || s[i] == 'E') && (char.IsDigit(s[i + 1]) || (i + 2 < n && (s[i + 1] == '-' || s[i + 1] == '+') && char.IsDigit(s[i + 2]))))
+                    { i += 2; while (i < n && char.IsDigit(s[i])) i++; }
+                }
+                l.Add(new Tok('n', (c == '.' ? "0" : "") + s[st..i]));
+                continue;
+            }
+            if (c == '@' || c == '_' || c == '#' || char.IsLetter(c))
+            {
+                int st = i++;
+                while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '_' || s[i] == '@' || s[i] == '#' || s[i] == '$')) i++;
+                l.Add(new Tok(c == '@' ? 'v' : 'w', s[st..i]));
+                continue;
+            }
+            string two = i + 1 < n ? s.Substring(i, 2) : "";
+            if (two is "<=" or ">=" or "<>" or "!=" or "!<" or "!>") { l.Add(new Tok('o', two == "!<" ? ">=" : two == "!>" ? "<=" : two)); i += 2; continue; }
+            l.Add(new Tok('o', c.ToString()));
+            i++;
+        }
+        return l;
+    }
+
+    static string Quoted(string s, ref int i, char close)
+    {
+        var sb = new StringBuilder();
+        while (i < s.Length)
+        {
+            if (s[i] == close)
+            {
+                if (i + 1 < s.Length && s[i + 1] == close) { sb.Append(close); i += 2; continue; }
+                i++;
+                break;
+            }
+            sb.Append(s[i++]);
+        }
+        return sb.ToString();
+    }
+
+    static Tok W(string s) => new('w', s);
+    static Tok O(string s) => new('o', s);
+
+    static int Match(List<Tok> t, int i)
+    {
+        int d = 0;
+        for (int j = i; j < t.Count; j++)
+        {
+            if (t[j].Op("(")) d++;
+            else if (t[j].Op(")") && --d == 0) return j;
+        }
+        return t.Count - 1;
+    }
+
+    static int MatchEnd(List<Tok> t, int i)
+    {
+        int d = 0;
+        for (int j = i; j < t.Count; j++)
+        {
+            if (t[j].Is("CASE")) d++;
+            else if (t[j].Is("END") && --d == 0) return j;
+        }
+        return t.Count - 1;
+    }
+
+    // Ranges [s,e) of the comma separated items at depth 0 in [a,b).
+    static List<(int s, int e)> Split(List<Tok> t, int a, int b)
+    {
+        var r = new List<(int, int)>();
+        int d = 0, st = a;
+        for (int j = a; j < b; j++)
+        {
+            if (t[j].Op("(") || t[j].Is("CASE")) d++;
+            else if (t[j].Op(")") || t[j].Is("END")) d--;
+            else if (d == 0 && t[j].Op(",")) { r.Add((st, j)); st = j + 1; }
+        }
+        if (b > st) r.Add((st, b));
+        return r;
+    }
+
+    // ---------------------------------------------------------------- statements
+    static readonly HashSet<string> Starts = new(StringComparer.OrdinalIgnoreCase) {
+        "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "EXEC", "EXECUTE", "DECLARE", "CREATE", "DROP", "ALTER",
+        "TRUNCATE", "PRINT", "IF", "WHILE", "RETURN", "BEGIN", "COMMIT", "ROLLBACK", "USE", "ELSE", "END" };
+
+    // Does word t[i] start a new statement, the current one starting at s?
+    static bool IsStart(List<Tok> t, int i, int s, bool seenValues, bool seenSelect, bool seenSet)
+    {
+        if (t[i].K != 'w' || !Starts.Contains(t[i].T) || i == s) return false;
+        string w = t[i].Up, first = t[s].Up, prev = t[i - 1].K == 'o' ? t[i - 1].T : t[i - 1].Up;
+        switch (w)
+        {
+            case "SELECT":
+                if (prev is "UNION" or "ALL" or "EXCEPT" or "INTERSECT" or "AS" or "FOR" or "(") return false;
+                return !(first == "INSERT" && !seenValues && !seenSelect) && first != "WITH";
+            case "INSERT": case "UPDATE": case "DELETE":
+                return !(prev is "ON" or "FOR" or "AFTER" or "OF" or "," or "INSTEAD" or "GRANT");
+            case "SET":
+                return !((first == "UPDATE" && !seenSet) || prev is "DELETE" or "UPDATE" || first == "ALTER");
+            case "DROP": case "ALTER":
+                return first != "ALTER";
+            case "IF":
+                return !(prev is "TABLE" or "PROCEDURE" or "PROC" or "VIEW" or "INDEX" or "FUNCTION" or "TRIGGER" or "DATABASE");
+            default:
+                return true;
+        }
+    }
+
+    static Node Parse(List<Tok> t, ref int i)
+    {
+        while (i < t.Count && t[i].Op(";")) i++;
+        if (i >= t.Count) return null;
+        string nx = i + 1 < t.Count ? t[i + 1].Up : "";
+        if (t[i].Is("BEGIN") && nx == "CATCH") // the CATCH part is dropped
+        {
+            while (i + 1 < t.Count && !(t[i].Is("END") && t[i + 1].Is("CATCH"))) i++;
+            i += 2;
+            return null;
+        }
+        if (t[i].Is("BEGIN") && !nx.StartsWith("TRAN"))
+        {
+            var b = new Node { Kind = 'B' };
+            i += nx == "TRY" ? 2 : 1;
+            while (i < t.Count && !t[i].Is("END")) { var n = Parse(t, ref i); if (n != null) b.Kids.Add(n); }
+            i += nx == "TRY" ? 2 : 1;
+            return b;
+        }
+        if (t[i].Is("IF") || t[i].Is("WHILE"))
+        {
+            var n = new Node { Kind = t[i].Is("IF") ? 'I' : 'W' };
+            int s = ++i, d = 0;
+            for (; i < t.Count; i++)
+            {
+                if (t[i].Op("(")) d++;
+                else if (t[i].Op(")")) d--;
+                else if (d == 0 && IsStart(t, i, s - 1, false, false, false)) break;
+            }
+            n.Toks = t.GetRange(s, i - s);
+            n.Then = Parse(t, ref i);
+            while (i < t.Count && t[i].Op(";")) i++;
+            if (n.Kind == 'I' && i < t.Count && t[i].Is("ELSE")) { i++; n.Else = Parse(t, ref i); }
+            return n;
+        }
+        if (t[i].Is("END") || t[i].Is("ELSE")) { i++; return null; } // stray (END TRY etc.)
+        int st = i, depth = 0, cs = 0;
+        bool values = false, select = false, set = false;
+        for (; i < t.Count; i++)
+        {
+            var k = t[i];
+            if (k.Op("(")) depth++;
+            else if (k.Op(")")) depth--;
+            else if (depth > 0) continue;
+            else if (k.Op(";")) { i++; break; }
+            else if (k.Is("CASE")) cs++;
+            else if (k.Is("END") && cs > 0) cs--;
+            else if (cs == 0 && IsStart(t, i, st, values, select, set)) break;
+            else if (k.Is("VALUES")) values = true;
+            else if (k.Is("SELECT")) select = true;
+            else if (k.Is("SET")) set = true;
+        }
+        int e = i;
+        while (e > st && t[e - 1].Op(";")) e--;
+        return new Node { Kind = 'S', Toks = t.GetRange(st, e - st) };
+    }
+
+    static void Flatten(Node n, Ctx c, List<Stmt> res)
+    {
+        if (n == null) return;
+        if (n.Kind == 'S') res.AddRange(Simple(n.Toks, c));
+        else if (n.Kind == 'B') foreach (var k in n.Kids) Flatten(k, c, res);
+        else res.Add(new Stmt(EmitNode(n, c, null), "IF"));
+    }
+
+    static string Body(IEnumerable<Node> nodes, Ctx c, List<string> decls)
+    {
+        var parts = nodes.Where(x => x != null).Select(x => EmitNode(x, c, decls)).Where(x => x != "").ToList();
+        return parts.Count == 0 ? "DO 0" : string.Join("; ", parts);
+    }
+
+    static string EmitNode(Node n, Ctx c, List<string> decls)
+    {
+        switch (n.Kind)
+        {
+            case 'S':
+                var parts = new List<string>();
+                foreach (var s in Simple(n.Toks, c))
+                {
+                    if (s.Verb == "OPTION") continue;
+                    if (s.Verb == "DECLARE" && decls != null) decls.Add(s.Sql); else parts.Add(s.Sql);
+                }
+                return string.Join("; ", parts);
+            case 'B': return Body(n.Kids, c, decls);
+            case 'W': return "WHILE " + Expr(n.Toks, c) + " DO " + Body(new[] { n.Then }, c, decls) + "; END WHILE";
+            default:
+                return "IF " + Expr(n.Toks, c) + " THEN " + Body(new[] { n.Then }, c, decls) + "; "
+                    + (n.Else != null ? "ELSE " + Body(new[] { n.Else }, c, decls) + "; " : "") + "END IF";
+        }
+    }
+
+    static List<Stmt> Simple(List<Tok> s, Ctx c)
+    {
+        var r = new List<Stmt>();
+        s = Clean(s);
+        if (s.Count == 0) return r;
+        string v = s[0].K == 'w' ? s[0].Up : "";
+        switch (v)
+        {
+            case "SET":
+                if (s.Count >= 2 && s[1].K == 'w' && !s[1].Is("TRANSACTION"))
+                    return new() { new Stmt(s[1].Up + " " + (s.Count > 2 ? s[^1].Up : ""), "OPTION") };
+                break;
+            case "DECLARE": return Declare(s, c);
+            case "EXEC": case "EXECUTE": return Exec(s, c);
+            case "PRINT": return r;
+            case "RETURN": if (c.InProc) r.Add(new Stmt("LEAVE sp", "RETURN")); return r;
+            case "BEGIN": return new() { new Stmt("START TRANSACTION", "BEGIN") };
+            case "COMMIT": case "ROLLBACK": return new() { new Stmt(v, v) };
+            case "SELECT":
+                if (c.InProc && s.Count > 2 && s[1].K == 'v' && s[2].Op("=")) s = SelectInto(s);
+                break;
+            case "DELETE":
+                if (s.Count > 1 && !s.Exists(x => x.Is("FROM"))) s.Insert(1, W("FROM"));
+                break;
+            case "CREATE": case "ALTER":
+                if (v == "ALTER" && s.Count > 3 && (s[3].Is("CHECK") || s[3].Is("NOCHECK"))) return r;
+                if (s.Count > 1 && (s[1].Is("TABLE") || s[1].Is("INDEX") || s[1].Is("UNIQUE") || s[1].Is("CLUSTERED") || s[1].Is("NONCLUSTERED"))) s = Ddl(s);
+                break;
+        }
+        r.Add(new Stmt(Expr(s, c), v));
+        return r;
+    }
+
+    // DECLARE @a INT = 1, @b NVARCHAR(10): user variables in a batch, local variables in a procedure
+    static List<Stmt> Declare(List<Tok> s, Ctx c)
+    {
+        var sets = new List<string>();
+        var r = new List<Stmt>();
+        foreach (var (a, b) in Split(s, 1, s.Count))
+        {
+            if (s[a].K != 'v') continue;
+            int eq = a + 1;
+            while (eq < b && !s[eq].Op("=")) eq++;
+            string val = eq < b ? Expr(s.GetRange(eq + 1, b - eq - 1), c) : null;
+            int ts = a + 1 < b && s[a + 1].Is("AS") ? a + 2 : a + 1;
+            if (c.InProc)
+                r.Add(new Stmt("DECLARE p_" + s[a].T[1..] + " " + MapType(s.GetRange(ts, eq - ts)) + (val != null ? " DEFAULT " + val : ""), "DECLARE"));
+            else sets.Add(s[a].T + " = " + (val ?? "NULL"));
+        }
+        if (sets.Count > 0) r.Add(new Stmt("SET " + string.Join(", ", sets), "SET"));
+        return r;
+    }
+
+    // EXEC [@rc =] proc args  ->  CALL proc(args); constants given for OUTPUT parameters go through user variables
+    static List<Stmt> Exec(List<Tok> s, Ctx c)
+    {
+        int i = 1;
+        var r = new List<Stmt>();
+        if (i < s.Count && s[i].Op("(")) { r.Add(new Stmt("EXECUTE IMMEDIATE " + Expr(s.GetRange(1, s.Count - 1), c), "CALL")); return r; }
+        if (i + 1 < s.Count && s[i].K == 'v' && s[i + 1].Op("=")) i += 2;
+        int ns = i;
+        while (i < s.Count && (s[i].K is 'w' or 'q' || s[i].Op("."))) i++;
+        string name = Emit(s, ns, i, c);
+        var named = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        var pos = new List<string>();
+        foreach (var (a, b0) in Split(s, i, s.Count))
+        {
+            int b = b0;
+            if (b - 1 > a && (s[b - 1].Is("OUTPUT") || s[b - 1].Is("OUT"))) b--;
+            if (b - a > 2 && s[a].K == 'v' && s[a + 1].Op("=")) named[s[a].T[1..]] = Expr(s.GetRange(a + 2, b - a - 2), c);
+            else pos.Add(Expr(s.GetRange(a, b - a), c));
+        }
+        var order = c.Lookup?.Invoke(name.Replace("`", "")) ?? new();
+        if (order.Count == 0) pos.AddRange(named.Values);
+        for (int k = 0; k < order.Count; k++)
+        {
+            if (k >= pos.Count) pos.Add(named.TryGetValue(order[k].name, out var x) ? x : "NULL");
+            if (order[k].mode != "IN" && !pos[k].StartsWith('@') && !(c.InProc && pos[k].StartsWith("p_")))
+            {
+                r.Add(new Stmt($"SET @__{order[k].name} = {pos[k]}", "SET"));
+                pos[k] = "@__" + order[k].name;
+            }
+        }
+        r.Add(new Stmt("CALL " + name + "(" + string.Join(", ", pos) + ")", "CALL"));
+        return r;
+    }
+
+    // SELECT @a = x, @b = y FROM ...  ->  SELECT x, y INTO p_a, p_b FROM ...
+    static List<Tok> SelectInto(List<Tok> s)
+    {
+        int f = 1, d = 0;
+        for (; f < s.Count; f++)
+        {
+            if (s[f].Op("(")) d++; else if (s[f].Op(")")) d--;
+            else if (d == 0 && s[f].Is("FROM")) break;
+        }
+        var exprs = new List<Tok> { W("SELECT") };
+        var vars = new List<Tok> { W("INTO") };
+        foreach (var (a, b) in Split(s, 1, f))
+        {
+            if (exprs.Count > 1) { exprs.Add(O(",")); vars.Add(O(",")); }
+            vars.Add(s[a]);
+            exprs.AddRange(s.GetRange(a + 2, b - a - 2));
+        }
+        exprs.AddRange(vars);
+        exprs.AddRange(s.GetRange(f, s.Count - f));
+        return exprs;
+    }
+
+    // CREATE [OR ALTER] PROCEDURE name @p TYPE [= d] [OUTPUT], ... AS body
+    static Stmt Proc(List<Tok> t, Ctx c0)
+    {
+        var c = new Ctx { InProc = true, Lookup = c0.Lookup };
+        bool replace = t[0].Is("ALTER") || t[1].Is("OR");
+        int i = t[1].Is("OR") ? 4 : 2, ns = i;
+        while (i < t.Count && (t[i].K == 'q' || t[i].Op(".") || (t[i].K == 'w' && !t[i].Is("AS") && !t[i].Is("WITH")))) i++;
+        string name = Emit(t, ns, i, c);
+        int ps = i, pe;
+        if (i < t.Count && t[i].Op("(")) { pe = Match(t, i); ps = i + 1; i = pe + 1; }
+        else
+        {
+            int d = 0;
+            for (; i < t.Count; i++)
+            {
+                if (t[i].Op("(")) d++; else if (t[i].Op(")")) d--;
+                else if (d == 0 && (t[i].Is("AS") || t[i].Is("WITH"))) break;
+            }
+            pe = i;
+        }
+        var ps2 = new List<string>();
+        foreach (var (a, b) in Split(t, ps, pe))
+        {
+            if (t[a].K != 'v') continue;
+            int ts = a + 1 < b && t[a + 1].Is("AS") ? a + 2 : a + 1, te = ts;
+            bool output = false;
+            while (te < b && !t[te].Op("=") && !t[te].Is("OUT") && !t[te].Is("OUTPUT") && !t[te].Is("READONLY")) te++;
+            for (int k = te; k < b; k++) output |= t[k].Is("OUT") || t[k].Is("OUTPUT");
+            ps2.Add((output ? "INOUT" : "IN") + " p_" + t[a].T[1..] + " " + MapType(t.GetRange(ts, te - ts)));
+        }
+        while (i < t.Count && !t[i].Is("AS")) i++;
+        i++;
+        var nodes = new List<Node>();
+        while (i < t.Count) { var n = Parse(t, ref i); if (n != null) nodes.Add(n); }
+        var decls = new List<string>();
+        string body = Body(nodes, c, decls);
+        string all = string.Join("; ", decls.Append(body));
+        return new Stmt((replace ? "CREATE OR REPLACE" : "CREATE") + " PROCEDURE " + name + "(" + string.Join(", ", ps2) + ") sp: BEGIN " + all + "; END", "CREATE");
+    }
+
+    // ---------------------------------------------------------------- token passes
+    static readonly HashSet<string> Hints = new(StringComparer.OrdinalIgnoreCase) { "NOLOCK", "ROWLOCK", "UPDLOCK", "READPAST", "HOLDLOCK", "READUNCOMMITTED", "TABLOCK", "PAGLOCK", "XLOCK" };
+
+    // drops dbo. prefixes and table hints
+    static List<Tok> Clean(List<Tok> t)
+    {
+        var o = new List<Tok>();
+        for (int i = 0; i < t.Count; i++)
+        {
+            if (t[i].K is 'w' or 'q' && t[i].T.Equals("dbo", StringComparison.OrdinalIgnoreCase) && i + 1 < t.Count && t[i + 1].Op(".")) { i++; continue; }
+            if (t[i].Op(".") && i + 1 < t.Count && t[i + 1].Op(".")) continue; // db..table
+            int p = t[i].Is("WITH") && i + 1 < t.Count && t[i + 1].Op("(") ? i + 1 : t[i].Op("(") ? i : -1;
+            if (p >= 0 && p + 1 < t.Count && Hints.Contains(t[p + 1].T)) { i = Match(t, p); continue; }
+            o.Add(t[i]);
+        }
+        return o;
+    }
+
+    // SELECT [DISTINCT] TOP n ...  ->  SELECT [DISTINCT] ... LIMIT n (at the end of that select)
+    static List<Tok> Top(List<Tok> t)
+    {
+        t = new List<Tok>(t);
+        for (int i = 1; i < t.Count; i++)
+        {
+            if (!t[i].Is("TOP") || !(t[i - 1].Is("SELECT") || t[i - 1].Is("DISTINCT") || t[i - 1].Is("ALL") || t[i - 1].Is("DELETE") || t[i - 1].Is("UPDATE"))) continue;
+            List<Tok> n;
+            if (i + 1 < t.Count && t[i + 1].Op("(")) { int m = Match(t, i + 1); n = t.GetRange(i + 2, m - i - 2); t.RemoveRange(i, m - i + 1); }
+            else { n = t.GetRange(i + 1, 1); t.RemoveRange(i, 2); }
+            if (i < t.Count && t[i].Is("PERCENT")) t.RemoveAt(i);
+            if (i + 1 < t.Count && t[i].Is("WITH") && t[i + 1].Is("TIES")) t.RemoveRange(i, 2);
+            int d = 0, e = i;
+            for (; e < t.Count; e++)
+            {
+                if (t[e].Op("(")) d++;
+                else if (t[e].Op(")") && d-- == 0) break;
+            }
+            t.Insert(e, W("LIMIT"));
+            t.InsertRange(e + 1, n);
+        }
+        return t;
+    }
+
+    // Chains joined by + with a string literal among them -> CONCAT(...)
+    static List<Tok> Concat(List<Tok> t, int a, int b)
+    {
+        var o = new List<Tok>();
+        int i = a;
+        while (i < b)
+        {
+            int e = Primary(t, i, b);
+            if (e < 0) { o.Add(t[i++]); continue; }
+            var ops = new List<(int s, int e)> { (i, e) };
+            while (e + 1 < b && t[e].Op("+"))
+            {
+                int e2 = Primary(t, e + 1, b);
+                if (e2 < 0) break;
+                ops.Add((e + 1, e2));
+                e = e2;
+            }
+            bool str = ops.Count > 1 && ops.Exists(p => p.e == p.s + 1 && t[p.s].K == 's');
+            if (str) { o.Add(W("CONCAT")); o.Add(O("(")); }
+            for (int k = 0; k < ops.Count; k++)
+            {
+                if (k > 0) o.Add(O(str ? "," : "+"));
+                var (s, pe) = ops[k];
+                if (t[s].Is("CASE")) { o.Add(t[s]); o.AddRange(Concat(t, s + 1, pe - 1)); o.Add(t[pe - 1]); continue; }
+                int p = s;
+                while (p < pe && !t[p].Op("(")) o.Add(t[p++]);
+                if (p < pe) { o.Add(t[p]); o.AddRange(Concat(t, p + 1, pe - 1)); o.Add(t[pe - 1]); }
+            }
+            if (str) o.Add(O(")"));
+            i = e;
+        }
+        return o;
+    }
+
+    static int Primary(List<Tok> t, int i, int b)
+    {
+        var k = t[i];
+        if (k.Op("(")) return Math.Min(Match(t, i) + 1, b);
+        if (k.Is("CASE")) return Math.Min(MatchEnd(t, i) + 1, b);
+        if (k.K is 's' or 'n' or 'v') return i + 1;
+        if (k.K is not ('w' or 'q')) return -1;
+        int j = i + 1;
+        while (j + 1 < b && t[j].Op(".") && (t[j + 1].K is 'w' or 'q' || t[j + 1].Op("*"))) j += 2;
+        if (j < b && t[j].Op("(") && t[j - 1].K == 'w') j = Math.Min(Match(t, j) + 1, b);
+        return j;
+    }
+
+    static string Expr(List<Tok> t, Ctx c)
+    {
+        var y = Top(Clean(t));
+        var x = Concat(y, 0, y.Count);
+        return Emit(x, 0, x.Count, c);
+    }
+
+    // ---------------------------------------------------------------- DDL
+    static readonly HashSet<string> Types = new(StringComparer.OrdinalIgnoreCase) {
+        "NVARCHAR", "VARCHAR", "NCHAR", "NTEXT", "TEXT", "XML", "IMAGE", "VARBINARY", "BIT", "TINYINT", "MONEY", "SMALLMONEY",
+        "UNIQUEIDENTIFIER", "DATETIME", "DATETIME2", "DATETIMEOFFSET", "SMALLDATETIME", "FLOAT", "REAL", "NUMERIC", "DECIMAL", "SYSNAME" };
+
+    static string MapType(List<Tok> ty)
+    {
+        if (ty.Count == 0) return "TEXT";
+        string n = ty[0].Up;
+        bool hasArgs = ty.Count > 1 && ty[1].Op("(");
+        bool max = hasArgs && ty.Exists(x => x.Is("MAX"));
+        var nums = hasArgs ? ty.Where(x => x.K == 'n').Select(x => x.T).ToList() : new List<string>();
+        string args = nums.Count > 0 ? "(" + string.Join(",", nums) + ")" : "";
+        int len = nums.Count > 0 && int.TryParse(nums[0], out var l) ? l : 0;
+        return n switch
+        {
+            "NVARCHAR" or "VARCHAR" => max ? "LONGTEXT" : len > 1000 ? "TEXT" : "VARCHAR" + (args == "" ? "(255)" : args),
+            "NCHAR" => "CHAR" + args,
+            "NTEXT" or "TEXT" or "XML" => "LONGTEXT",
+            "IMAGE" => "LONGBLOB",
+            "VARBINARY" => max ? "LONGBLOB" : "VARBINARY" + (args == "" ? "(255)" : args),
+            "BIT" => "TINYINT(1)",
+            "TINYINT" => "TINYINT UNSIGNED",
+            "MONEY" => "DECIMAL(19,4)",
+            "SMALLMONEY" => "DECIMAL(10,4)",
+            "UNIQUEIDENTIFIER" => "CHAR(36)",
+            "DATETIME2" or "DATETIMEOFFSET" => "DATETIME(6)",
+            "SMALLDATETIME" => "DATETIME",
+            "DATETIME" => "DATETIME(3)",
+            "FLOAT" => len > 0 && len <= 24 ? "FLOAT" : "DOUBLE",
+            "REAL" => "FLOAT",
+            "NUMERIC" or "DECIMAL" => "DECIMAL" + (args == "" ? "(18,0)" : args),
+            "SYSNAME" => "VARCHAR(128)",
+            _ => string.Join(" ", ty.Select(x => x.T)).Replace(" ( ", "(").Replace(" )", ")").Replace(" , ", ","),
+        };
+    }
+
+    // CREATE TABLE / ALTER TABLE / CREATE INDEX: types, IDENTITY, SQL Server only options
+    static List<Tok> Ddl(List<Tok> t)
+    {
+        bool pk = false;
+        for (int i = 0; i + 1 < t.Count; i++) pk |= t[i].Is("PRIMARY") && t[i + 1].Is("KEY");
+        bool alterTable = t[0].Is("ALTER") && t.Count > 1 && t[1].Is("TABLE");
+        // ALTER TABLE t ADD [CONSTRAINT n] DEFAULT x FOR col -> ALTER TABLE t ALTER col SET DEFAULT x
+        int def = t.FindIndex(x => x.Is("DEFAULT")), fr = t.FindLastIndex(x => x.Is("FOR")), add = t.FindIndex(x => x.Is("ADD"));
+        if (alterTable && add > 0 && def > add && fr > def && fr + 1 < t.Count)
+        {
+            var r = t.GetRange(0, add);
+            r.Add(W("ALTER")); r.Add(t[fr + 1]); r.Add(W("SET")); r.Add(W("DEFAULT"));
+            r.AddRange(t.GetRange(def + 1, fr - def - 1));
+            return r;
+        }
+        var o = new List<Tok>();
+        for (int i = 0; i < t.Count; i++)
+        {
+            var k = t[i];
+            string nx = i + 1 < t.Count ? t[i + 1].Up : "";
+            if (k.Is("CLUSTERED") || k.Is("NONCLUSTERED") || k.Is("ROWGUIDCOL")) continue;
+            if (k.Is("NOT") && nx == "FOR") { i += 2; continue; }
+            if ((k.Is("ON") && nx == "PRIMARY" && !(i + 2 < t.Count && t[i + 2].Is("KEY"))) || k.Is("TEXTIMAGE_ON") || k.Is("COLLATE")) { i++; continue; }
+            if ((k.Is("WITH") || k.Is("INCLUDE")) && nx == "(") { i = Match(t, i + 1); continue; }
+            if (k.Is("WITH") && nx is "CHECK" or "NOCHECK") { i++; continue; }
+            if (alterTable && k.Is("ALTER") && nx == "COLUMN" && i > 0) { o.Add(W("MODIFY")); continue; }
+            if (k.Is("IDENTITY"))
+            {
+                if (nx == "(") i = Match(t, i + 1);
+                o.Add(W("AUTO_INCREMENT"));
+                if (!pk) { o.Add(W("PRIMARY")); o.Add(W("KEY")); pk = true; }
+                continue;
+            }
+            if (k.K is 'w' or 'q' && o.Count >= 2 && o[^1].K is 'w' or 'q'
+                && (o[^2].Op("(") || o[^2].Op(",") || o[^2].Is("ADD") || o[^2].Is("COLUMN")))
+            {
+                // a column type, maybe [bracketed]
+                if (!Types.Contains(k.T)) { o.Add(k.K == 'q' && !k.T.Contains(' ') ? W(k.T) : k); continue; }
+                int e = i + 1 < t.Count && t[i + 1].Op("(") ? Match(t, i + 1) : i;
+                var ty = t.GetRange(i, e - i + 1);
+                ty[0] = W(k.T);
+                o.Add(W(MapType(ty)));
+                i = e;
+                continue;
+            }
+            o.Add(k);
+        }
+        return o;
+    }
+
+    // ---------------------------------------------------------------- emission and functions
+    public static string Emit(List<Tok> t, int a, int b, Ctx c)
+    {
+        var sb = new StringBuilder();
+        for (int i = a; i < b; i++)
+        {
+            var k = t[i];
+            if (k.K == 'w' && i + 1 < b && t[i + 1].Op("("))
+            {
+                int j = Math.Min(Match(t, i + 1), b - 1);
+                var f = Func(k.Up, t, i + 2, j, c);
+                if (f != null) { Add(sb, f); i = j; continue; }
+            }
+            Add(sb, k.K switch
+            {
+                's' => "'" + k.T.Replace("\\", "\\\\").Replace("'", "''") + "'",
+                'q' => "`" + k.T.Replace("`", "``") + "`",
+                'w' when k.T.StartsWith('#') => "`" + k.T + "`",
+                'v' => Var(k.T, c),
+                _ => k.T,
+            });
+        }
+        return sb.ToString();
+    }
+
+    static void Add(StringBuilder sb, string p)
+    {
+        if (sb.Length > 0 && p.Length > 0)
+        {
+            char a = sb[^1], b = p[0];
+            bool glue = a == '(' || a == '.' || b == ')' || b == ',' || b == '.' || b == ';'
+                || (b == '(' && p.Length == 1 && (char.IsLetterOrDigit(a) || a == '_' || a == '`'));
+            if (!glue) sb.Append(' ');
+        }
+        sb.Append(p);
+    }
+
+    static string Var(string v, Ctx c)
+    {
+        switch (v.ToUpperInvariant())
+        {
+            case "@@IDENTITY": return Ident;
+            case "@@ROWCOUNT": return "ROW_COUNT()";
+            case "@@ERROR": case "@@TRANCOUNT": return "0";
+            case "@@VERSION": return "VERSION()";
+        }
+        return c.InProc && !v.StartsWith("@@") ? "p_" + v[1..] : v;
+    }
+
+    static string Unit(string u) => u.ToUpperInvariant() switch
+    {
+        "YEAR" or "YY" or "YYYY" => "YEAR",
+        "QUARTER" or "QQ" or "Q" => "QUARTER",
+        "MONTH" or "MM" or "M" => "MONTH",
+        "WEEK" or "WK" or "WW" => "WEEK",
+        "HOUR" or "HH" => "HOUR",
+        "MINUTE" or "MI" or "N" => "MINUTE",
+        "SECOND" or "SS" or "S" => "SECOND",
+        "MILLISECOND" or "MS" => "MILLISECOND",
+        _ => "DAY",
+    };
+
+    static string DateStyle(int style) => style switch
+    {
+        103 => "%d/%m/%Y", 3 => "%d/%m/%y", 101 => "%m/%d/%Y", 1 => "%m/%d/%y", 104 => "%d.%m.%Y", 105 => "%d-%m-%Y",
+        108 or 8 or 24 => "%H:%i:%s", 112 => "%Y%m%d", 120 or 20 => "%Y-%m-%d %H:%i:%s", 121 or 21 => "%Y-%m-%d %H:%i:%s.%f",
+        126 or 127 => "%Y-%m-%dT%H:%i:%s", 23 => "%Y-%m-%d", 102 => "%Y.%m.%d", 106 => "%d %b %Y", _ => null,
+    };
+
+    static string CastType(List<Tok> ty)
+    {
+        string n = ty.Count > 0 ? ty[0].Up : "CHAR";
+        var len = ty.Count > 2 && ty[1].Op("(") && ty[2].K == 'n' ? "(" + ty[2].T + ")" : "";
+        return n switch
+        {
+            "VARCHAR" or "NVARCHAR" or "CHAR" or "NCHAR" or "TEXT" or "NTEXT" or "SYSNAME" or "XML" => "CHAR" + len,
+            "INT" or "INTEGER" or "SMALLINT" or "TINYINT" or "BIGINT" or "BIT" => "SIGNED",
+            "DATETIME" or "DATETIME2" or "SMALLDATETIME" or "DATETIMEOFFSET" => "DATETIME",
+            "DATE" => "DATE",
+            "TIME" => "TIME",
+            "FLOAT" or "REAL" => "DOUBLE",
+            "MONEY" or "SMALLMONEY" => "DECIMAL(19,4)",
+            "DECIMAL" or "NUMERIC" => MapType(ty),
+            "VARBINARY" or "BINARY" or "IMAGE" => "BINARY",
+            "UNIQUEIDENTIFIER" => "CHAR(36)",
+            _ => MapType(ty),
+        };
+    }
+
+    // Rewrites function calls; a..b is the inside of the parentheses. null = leave as is.
+    static string Func(string name, List<Tok> t, int a, int b, Ctx c)
+    {
+        var args = Split(t, a, b);
+        string E(int k) => Emit(t, args[k].s, args[k].e, c);
+        string All() => string.Join(", ", args.Select((_, k) => E(k)));
+        List<Tok> R(int k) => t.GetRange(args[k].s, args[k].e - args[k].s);
+        switch (name)
+        {
+            case "GETDATE": return "NOW()";
+            case "GETUTCDATE": return "UTC_TIMESTAMP()";
+            case "SYSDATETIME": return "NOW(6)";
+            case "NEWID": return "UUID()";
+            case "SCOPE_IDENTITY": case "IDENT_CURRENT": return Ident;
+            case "ISNULL" when args.Count == 2: return "IFNULL(" + All() + ")";
+            case "LEN" when args.Count == 1: return "CHAR_LENGTH(RTRIM(" + E(0) + "))";
+            case "DATALENGTH": return "LENGTH(" + All() + ")";
+            case "CHARINDEX": return "LOCATE(" + All() + ")";
+            case "IIF": return "IF(" + All() + ")";
+            case "REPLICATE": return "REPEAT(" + All() + ")";
+            case "DATEADD" when args.Count == 3:
+                {
+                    string u = Unit(t[args[0].s].T), n = E(1);
+                    if (u == "MILLISECOND") { u = "MICROSECOND"; n = "(" + n + ") * 1000"; }
+                    return "DATE_ADD(" + E(2) + ", INTERVAL (" + n + ") " + u + ")";
+                }
+            case "DATEDIFF" when args.Count == 3:
+                {
+                    string u = Unit(t[args[0].s].T), x = E(1), y = E(2);
+                    return u switch
+                    {
+                        "DAY" => "DATEDIFF(" + y + ", " + x + ")",
+                        "YEAR" => "(YEAR(" + y + ") - YEAR(" + x + "))",
+                        "MONTH" => "PERIOD_DIFF(DATE_FORMAT(" + y + ", '%Y%m'), DATE_FORMAT(" + x + ", '%Y%m'))",
+                        "MILLISECOND" => "(TIMESTAMPDIFF(MICROSECOND, " + x + ", " + y + ") DIV 1000)",
+                        _ => "TIMESTAMPDIFF(" + u + ", " + x + ", " + y + ")",
+                    };
+                }
+            case "DATEPART" when args.Count == 2:
+                {
+                    string u = t[args[0].s].Up;
+                    if (u is "WEEKDAY" or "DW" or "W") return "DAYOFWEEK(" + E(1) + ")";
+                    if (u is "DAYOFYEAR" or "DY" or "Y") return "DAYOFYEAR(" + E(1) + ")";
+                    string m = Unit(u);
+                    return m == "MILLISECOND" ? "(MICROSECOND(" + E(1) + ") DIV 1000)" : "EXTRACT(" + m + " FROM " + E(1) + ")";
+                }
+            case "CONVERT" when args.Count >= 2 && t[args[0].s].K == 'w':
+                {
+                    string ct = CastType(R(0));
+                    string fmt = args.Count > 2 && int.TryParse(t[args[2].s].T, out var st) ? DateStyle(st) : null;
+                    if (fmt != null && ct.StartsWith("CHAR")) return "DATE_FORMAT(" + E(1) + ", '" + fmt + "')";
+                    if (fmt != null && ct.StartsWith("DATE")) return "STR_TO_DATE(" + E(1) + ", '" + fmt + "')";
+                    return "CAST(" + E(1) + " AS " + ct + ")";
+                }
+            case "CAST":
+                {
+                    int d = 0, asAt = -1;
+                    for (int j = a; j < b; j++)
+                    {
+                        if (t[j].Op("(")) d++; else if (t[j].Op(")")) d--;
+                        else if (d == 0 && t[j].Is("AS")) asAt = j;
+                    }
+                    if (asAt < 0) return null;
+                    return "CAST(" + Emit(t, a, asAt, c) + " AS " + CastType(t.GetRange(asAt + 1, b - asAt - 1)) + ")";
+                }
+            case "OBJECT_ID" when args.Count >= 1 && t[args[0].s].K == 's':
+                {
+                    string n = t[args[0].s].T.Replace("[", "").Replace("]", "");
+                    n = n[(n.LastIndexOf('.') + 1)..].Replace("'", "''");
+                    return "(SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = '" + n
+                        + "' UNION SELECT 1 FROM information_schema.ROUTINES WHERE ROUTINE_SCHEMA = DATABASE() AND ROUTINE_NAME = '" + n + "' LIMIT 1)";
+                }
+        }
+        return null;
+    }
+}
