@@ -35,6 +35,19 @@ namespace Gestor.Tests
             return Keep(http.GetAsync(new Uri(new Uri(Stack.Url), path)).Result);
         }
 
+        /// <summary>Signs in through login.aspx as a user does; the browser then holds the session.</summary>
+        public string Login(string user, string password)
+        {
+            // The first request of a session is sent to Home.aspx (Global.Session_Start).
+            if (!Get("login.aspx").Contains("LoginUser")) Get("login.aspx");
+            return Post(new Dictionary<string, string>
+            {
+                { "ctl00$MainContent$LoginUser$UserName", user },
+                { "ctl00$MainContent$LoginUser$Password", password },
+                { "ctl00$MainContent$LoginUser$LoginButton", "Entrar" }
+            });
+        }
+
         /// <summary>Posts the page's form back: its fields, then the changes, as the control named by target raises.</summary>
         public string Post(IDictionary<string, string> changes, string target = "", string button = null)
         {
