@@ -64,3 +64,13 @@ SET IDENTITY_INSERT ZCAMPOS OFF;
 GO
 
 GO
+
+-- Issue 10 seed: the top menus of the site frame, with fixed codes so the other issues can put
+-- their screens, reports and items in them (ZTELA.MENU, ZRELATORIO_*.MENU, ZMENU_ITEM.MENU_PAI).
+
+SET IDENTITY_INSERT ZMENU ON;
+INSERT INTO ZMENU (COD, NOME) VALUES (1, N'Cadastros');
+INSERT INTO ZMENU (COD, NOME) VALUES (2, N'Relatórios');
+INSERT INTO ZMENU (COD, NOME) VALUES (3, N'Condomínio');
+SET IDENTITY_INSERT ZMENU OFF;
+GO
