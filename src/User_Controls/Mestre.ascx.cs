@@ -73,6 +73,7 @@ namespace Gestor.User_Controls
                 TELA.FICHASTABELASDETALHE = new Classes.ficha_tab_tabelas().Get_allfichas(TELA.TABELA_DETALHE, connectionString);
                 this.ViewState[SessionTela] = TELA;
             }
+            if (TELA == null) return;
 
             AjaxControlToolkit.TabContainer tb = new AjaxControlToolkit.TabContainer();
             tb.ID = "tbGeralMestre";
