@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using System.Net;
 
@@ -78,9 +79,11 @@ namespace Gestor
                         ResultString = response;
                     }
                 }
-                catch (System.Web.Services.Protocols.SoapHeaderException shex)
+                catch (WebException wex) when (wex.Response != null && wex.Response.ContentType.StartsWith("text/xml"))
                 {
-                    throw new Exception(shex.Message);
+                    // A SOAP fault comes back as HTTP 500: its faultstring is the service's message.
+                    using (StreamReader reader = new StreamReader(wex.Response.GetResponseStream()))
+                        throw new Exception(XDocument.Parse(reader.ReadToEnd()).Descendants("faultstring").First().Value);
                 }
             }
             catch (Exception exc)
