@@ -786,7 +786,7 @@ namespace Gestor
                 {
                     XmlNodeList elemList = doc.GetElementsByTagName(ret.PARAM_RETORNO);
 
-                    var valor = elemList[0].InnerXml;
+                    var valor = elemList.Count > 0 ? elemList[0].InnerText : "";
 
                     // caso mostre retorno, atualisa msg
                     if (ret.EXIBIR_MSG_RET)
@@ -918,12 +918,12 @@ namespace Gestor
                         }
 
                     }
+                }
 
                     if (!String.IsNullOrEmpty(msg))
                     {
                         HandlerMessage(msg);
                     }
-                }               
 
             }
             catch (Exception)
