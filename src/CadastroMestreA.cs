@@ -216,6 +216,8 @@ namespace Gestor
                 }
             }
 
+            upcontet.ContentTemplateContainer.Controls.Add(tbGeralMestre);
+
             List<OpcoesTela> lsOpcoes = new OpcoesTela().Get_allOpcoesTela(CONNECTIONSTRING, TELA.COD.ToString());
             foreach (OpcoesTela opc in lsOpcoes)
             {
@@ -252,8 +254,6 @@ namespace Gestor
             {
                 pnlOpcoes.Visible = false;
             }
-
-            upcontet.ContentTemplateContainer.Controls.Add(tbGeralMestre);
 
 
             List<campo_tela> camposPesquisa = ViewState["camposPesquisa"] != null ? (List<campo_tela>)ViewState["camposPesquisa"] : new campo_tela().Get_allcamposFiltro(TELA.NOME_TB_MESTRE, "PESQUISA", CONNECTIONSTRING);

@@ -133,6 +133,7 @@ namespace Gestor.User_Controls
                     {
                         FiltraDados();
                     }
+                    else gvLockup.DataSourceID = "";
                     if (CAMPOS_LISTA != null)
                     {
                         CarregaLista();
