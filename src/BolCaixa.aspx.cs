@@ -81,7 +81,7 @@ namespace Gestor
                     string parametros = "";
                     parametros += string.IsNullOrEmpty(competencia) ? "" : string.Format(" AND COMPETENCIA = '{0}' ", ValorSeguro(competencia));
                     parametros += string.IsNullOrEmpty(Ap) ? "" : string.Format(" AND COD_AP = '{0}' ", ValorSeguro(Ap));
-                    parametros += string.IsNullOrEmpty(Venc) ? "" : string.Format(" AND VENCIMENTO = '{0}' ", ValorSeguro(Venc));
+                    parametros += string.IsNullOrEmpty(Venc) ? "" : string.Format(" AND VENCIMENTO = '{0}' ", ValorSeguro(DateTime.Parse(Venc).ToString("yyyyMMdd")));
                     parametros += string.IsNullOrEmpty(Acordo) ? "" : string.Format(" AND ACORDO = '{0}' ", ValorSeguro(Acordo));
 
 
@@ -174,13 +174,13 @@ namespace Gestor
                     if (Balancete)
                     {
                         Label ball = new Label();
-                        ball.ID = string.Format("lblBalanco{0}", bol.CNPJ_CEDENTE);
+                        ball.ID = string.Format("lblBalanco{0}", bol.COD);
 
                         ball.Text = balmodelo;
 
-                        //ajusta o nosso numero 24+Cod Reg
+                        //ajusta o nosso numero 24+Cod Reg (uma vez: os boletos da sessão voltam já ajustados)
                         string nn = bol.NUM_TITULO;
-                        string num_titulo = string.Concat("24", nn.PadLeft(15, '0'));
+                        string num_titulo = nn.Length == 17 ? nn : string.Concat("24", nn.PadLeft(15, '0'));
                         bol.NUM_TITULO = num_titulo;
 
                         //monta balancete teste
@@ -242,7 +242,7 @@ namespace Gestor
                     //
                     //Informações
                     BoletoBancario boletoBancario = new BoletoBancario();
-                    boletoBancario.ID = string.Format("boletoBancario{0}", bol.CNPJ_CEDENTE);
+                    boletoBancario.ID = string.Format("boletoBancario{0}", bol.COD);
                     boletoBancario.CodigoBanco = (short)bol.COD_BANCO;
 
                     //
