@@ -61,6 +61,16 @@ namespace Gestor.Tests
             return Keep(http.PostAsync(uri, new FormUrlEncodedContent(fields)).Result);
         }
 
+        /// <summary>Posts the page's form as multipart with a file in the named file field, as choosing a file in an AsyncFileUpload does.</summary>
+        public string Upload(string field, string fileName, byte[] content)
+        {
+            var body = new MultipartFormDataContent();
+            foreach (var f in Form()) body.Add(new StringContent(f.Value), f.Key);
+            body.Add(new ByteArrayContent(content), field, fileName);
+            var action = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"", RegexOptions.IgnoreCase).Groups[1].Value;
+            return Keep(http.PostAsync(new Uri(Address, HttpUtility.HtmlDecode(action)), body).Result);
+        }
+
         /// <summary>The form's successful fields as the page holds them: inputs, checked boxes, selected options, text areas.</summary>
         public Dictionary<string, string> Form()
         {
