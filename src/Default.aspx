@@ -2,4 +2,5 @@
 <asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
     <asp:Label ID="lblCustomDefault" runat="server" />
     <ajaxToolkit:Accordion ID="PainelAvisos" runat="server" />
+    <asp:PlaceHolder ID="phItem" runat="server" />
 </asp:Content>

@@ -30,6 +30,19 @@ public partial class Default : Gestor.Base
             USUARIOINFO = (Usuario)Session["UsuarioInfo"];
             PRINCIPAL.CONFSISTEMA = (Classes.Sistema)Session["CONFSISTEMA"];
 
+            // Menu item control (?item={CONTROLE}); its own string properties come from the query string of the same name
+            if (!string.IsNullOrEmpty(Request["item"]))
+            {
+                Control item = LoadControl(string.Format("~/User_Controls/{0}.ascx", Request["item"]));
+                item.ID = "ucItem";
+                foreach (string k in Request.QueryString.AllKeys)
+                {
+                    var p = k == null ? null : item.GetType().BaseType.GetProperty(k, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly);
+                    if (p != null && p.PropertyType == typeof(string)) p.SetValue(item, Request.QueryString[k], null);
+                }
+                phItem.Controls.Add(item);
+            }
+
             if (!string.IsNullOrEmpty(PRINCIPAL.CONFSISTEMA.TELA_PRINCIPAL))
             {
                 lblCustomDefault.Text = PRINCIPAL.CONFSISTEMA.TELA_PRINCIPAL;

@@ -4,5 +4,6 @@ namespace Gestor
     {
         protected global::System.Web.UI.WebControls.Label lblCustomDefault;
         protected global::AjaxControlToolkit.Accordion PainelAvisos;
+        protected global::System.Web.UI.WebControls.PlaceHolder phItem;
     }
 }
