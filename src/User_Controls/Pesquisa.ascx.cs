@@ -84,7 +84,7 @@ namespace Gestor.User_Controls {
                     }
                 }
                 
-                ucDetalhe = (Detalhes)Page.LoadControl("~/User_Controls/old/Detalhes.ascx");
+                ucDetalhe = (Detalhes)Page.LoadControl("~/User_Controls/Detalhes.ascx");
                 ucDetalhe.TITULO = "CADASTRO";
                 ucDetalhe.IDTABELA = _Tabela.COD;
                 ucDetalhe.NOMETABELA=_Tabela.NOME;
