@@ -52,6 +52,9 @@ namespace Gestor.User_Controls
                  // Session["pnlMestre"] is also the key MestreDetalhe uses. Two such controls in
                  // one session replace each other's panel.
                  pnlMestre = (Panel)Session["pnlMestre"];
+                 // Mono keeps the first request's page in these controls: they are set on this one.
+                 Action<Control> pagina = null; pagina = c => { c.Page = Page; foreach (Control f in c.Controls) pagina(f); };
+                 if (pnlMestre != null) pagina(pnlMestre);
              }
              else if (!string.IsNullOrEmpty(tabela))
              {
@@ -247,10 +250,8 @@ namespace Gestor.User_Controls
             string connectionString = ConfigurationManager.ConnectionStrings["BDGESTOR"].ToString();
             List<campos_dados> lcdados = CD.Get_Dados(tabela, COD, connectionString);
 
-            // Values are written into the panel stored as Session["pnlContent"], not into the form
-            // built in Page_Init. If that key was never set, the FindControl calls below get a
-            // null panel.
-            pnlContent = ((Panel)Session["pnlContent"]);
+            // Values are written into the form built in Page_Init and stored as Session["pnlMestre"].
+            pnlContent = ((Panel)Session["pnlMestre"]);
             foreach (campos_dados campo in lcdados)
             {
                 if (campo.TIPO_CAMPO.HasValue)
