@@ -58,6 +58,9 @@ namespace Gestor.User_Controls
             if (IsPostBack)
             {
                 pnlMestre = (Panel)Session["pnlMestre"];
+                // Mono keeps the first request's page in these controls: they are set on this one.
+                Action<Control> pagina = null; pagina = c => { c.Page = Page; foreach (Control f in c.Controls) pagina(f); };
+                if (pnlMestre != null) pagina(pnlMestre);
             }
             else if (!string.IsNullOrEmpty(tabelaMestre))
             {
