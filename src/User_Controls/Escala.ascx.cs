@@ -70,6 +70,8 @@ namespace Gestor.User_Controls
             {
                 this.dsResultadoEscala.ConnectionString = connectionString;
                 this.dsResultadoEscala.SelectCommand = "";
+                // Mono runs an empty SelectCommand (.NET selects nothing): the select is cancelled
+                this.dsResultadoEscala.Selecting += (s, a) => a.Cancel = true;
                 gvDadosEscala.DataBind();
             }
         }
