@@ -105,11 +105,14 @@ namespace Gestor
             Base pgBase = new Base();
             try
             {
-                this.HandlerMessage("teste");
+                if (pgBase.SalvaValoresV2(ref pnlContent, this.Tabela, 0, this.connectionString, false, false) > 0 && ExibirMsg)
+                {
+                    this.HandlerMessage("Informação salva com sucesso!");
+                }
             }
             catch (Exception ex)
             {
-                pgBase.HandlerMessage(ex.Message);
+                this.HandlerMessage(ex.Message);
             }
         }
 
