@@ -20,7 +20,7 @@ public partial class Mail : Gestor.Base
 
     protected void btnEnviar_Click(object sender, EventArgs e)
     {
-        BaseMaster _basemaster = new BaseMaster();
+        BaseMaster _basemaster = new BaseMaster() { Page = this.Page };
 
         try
         {
