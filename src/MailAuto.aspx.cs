@@ -18,6 +18,7 @@ public partial class MailAuto : Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        principal = new SiteMaster { Page = this };
         try
         {
             int cod = string.IsNullOrEmpty(Request["mail"]) ? 0 : int.Parse(Request["mail"]);
