@@ -62,9 +62,9 @@ public partial class Login : System.Web.UI.Page
                 imgLogo.Src = string.Format("Arquivos/{0}" , ConfSistema.LOGO);
             }
 
+            ucLembrarSenha.CODMAIL = ConfSistema.MAIL_LEMBRAR_SENHA;
             if (ConfSistema.TELA_NOVO_USUARIO > 0)
             {
-                ucLembrarSenha.CODMAIL = ConfSistema.MAIL_LEMBRAR_SENHA;
                 CadastroUser.CODTELA = ConfSistema.TELA_NOVO_USUARIO;
 
                 WebUtil _web = new WebUtil();
