@@ -3,7 +3,7 @@
     <asp:Label ID="lbl_Titulo" runat="server" Text="Lembrar senha" />
     <asp:ImageButton ID="imgFechar" runat="server" ImageUrl="~/imagens/botao_excluir.gif" CausesValidation="false" AlternateText="Fechar" />
     <div>
-        <asp:Label ID="Label2" runat="server" AssociatedControlID="txtEmail" Text="Informe seu e-mail ou login:" />
+        <asp:Label ID="Label2" runat="server" AssociatedControlID="txtEmail" Text="Informe seu e-mail:" />
         <asp:TextBox ID="txtEmail" runat="server" ValidationGroup="LembrarSenha" />
         <asp:RequiredFieldValidator ID="reqCpfCnpj" runat="server" ControlToValidate="txtEmail" ErrorMessage="Informe seus dados." Text="*" ValidationGroup="LembrarSenha" />
     </div>
