@@ -69,7 +69,7 @@ public partial class Login : System.Web.UI.Page
 
                 WebUtil _web = new WebUtil();
 
-                var btn = (Button)_web.FindCtr(LoginUser.NamingContainer.Controls, "btnCadastro", new Button(), false);
+                var btn = (Button)_web.FindCtr(LoginUser.Controls, "btnCadastro", new Button(), false);
 
                 if (btn.ID != null)
                 {
