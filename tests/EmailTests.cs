@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Gestor.Tests
+{
+    /// <summary>The e-mail jobs through the started program; each reads the delivered message back from the maildir.</summary>
+    public class EmailTests
+    {
+        static string Unico()
+        {
+            return "T14" + Guid.NewGuid().ToString("N").Substring(0, 8).ToLower();
+        }
+
+        static object Sql(string sql, params object[] p)
+        {
+            using (var con = new SqlConnection(Stack.ConnectionString))
+            using (var cmd = new SqlCommand(sql, con))
+            {
+                for (int i = 0; i < p.Length; i += 2) cmd.Parameters.AddWithValue((string)p[i], p[i + 1]);
+                con.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        static int Insere(string sql, params object[] p)
+        {
+            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", p));
+        }
+
+        /// <summary>The messages in MailDir/new addressed to destino, waiting up to 10 s for the first.</summary>
+        static List<string> Mensagens(string destino, int espera = 50)
+        {
+            for (int i = 0; ; i++)
+            {
+                var achados = new DirectoryInfo(Path.Combine(Stack.MailDir, "new")).GetFiles()
+                    .Select(f => File.ReadAllText(f.FullName)).Where(t => t.Contains(destino)).ToList();
+                if (achados.Count > 0 || i >= espera) return achados;
+                Thread.Sleep(200);
+            }
+        }
+
+        static string Mensagem(string destino)
+        {
+            var m = Mensagens(destino);
+            Assert.True(m.Count > 0, "No message for " + destino);
+            return m[0];
+        }
+
+        /// <summary>The decoded body of a single-part message (base64 or quoted-printable).</summary>
+        static string Corpo(string mensagem)
+        {
+            var partes = Regex.Split(mensagem, "\r?\n\r?\n");
+            string cabecalho = partes[0], corpo = string.Join("\n\n", partes.Skip(1));
+            if (Regex.IsMatch(cabecalho, @"Content-Transfer-Encoding:\s*base64", RegexOptions.IgnoreCase))
+                return Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(corpo, @"\s", "")));
+            if (Regex.IsMatch(cabecalho, @"Content-Transfer-Encoding:\s*quoted-printable", RegexOptions.IgnoreCase))
+            {
+                var bytes = new List<byte>();
+                string q = Regex.Replace(corpo, "=\r?\n", "");
+                for (int i = 0; i < q.Length; i++)
+                {
+                    if (q[i] == '=' && i + 2 < q.Length) { bytes.Add(Convert.ToByte(q.Substring(i + 1, 2), 16)); i += 2; }
+                    else bytes.AddRange(Encoding.UTF8.GetBytes(q[i].ToString()));
+                }
+                return Encoding.UTF8.GetString(bytes.ToArray());
+            }
+            return corpo;
+        }
+
+        [Fact]
+        public void MailPageSendsTheTypedMessage()
+        {
+            string n = Unico(), destino = n + "@gestor.local";
+            var b = new Browser();
+            b.Login("ADMIN", "admin");
+            b.Get("Mail.aspx");
+            b.Post(new Dictionary<string, string>
+            {
+                { "ctl00$MainContent$txtDestinatario", destino },
+                { "ctl00$MainContent$txtAssunto", "Assunto " + n },
+                { "ctl00$MainContent$txtMensagem", "Texto " + n }
+            }, button: "ctl00$MainContent$btnEnviar");
+            Assert.Contains("Email enviado com sucesso", b.Html);
+            string m = Mensagem(destino);
+            Assert.Contains("Subject: Assunto " + n, m);
+            Assert.Contains("gestor@gestor.local", m);
+            Assert.Contains("Texto " + n, Corpo(m));
+        }
+
+        [Fact]
+        public void MailPageRefusesAnEmptyAddress()
+        {
+            string n = Unico();
+            var b = new Browser();
+            b.Login("ADMIN", "admin");
+            b.Get("Mail.aspx");
+            b.Post(new Dictionary<string, string>
+            {
+                { "ctl00$MainContent$txtDestinatario", "" },
+                { "ctl00$MainContent$txtAssunto", "Assunto " + n },
+                { "ctl00$MainContent$txtMensagem", "Texto " + n }
+            }, button: "ctl00$MainContent$btnEnviar");
+            Assert.EndsWith("/Mail.aspx", b.Address.AbsolutePath);
+            Assert.DoesNotContain("Email enviado com sucesso", b.Html);
+            Assert.Empty(Mensagens(n, 5));
+        }
+
+        /// <summary>An automatic e-mail of the test's own sender account to the users of a view of its own (logins starting with n).</summary>
+        static int MailAuto(string n, int remetente, string procedure)
+        {
+            Sql("CREATE VIEW " + n + " AS SELECT COD, NOME, EMAIL, USUARIO FROM ZUSUARIO WHERE USUARIO LIKE '" + n + "%'");
+            int mail = Insere("INSERT INTO ZEMAIL_AUTO (REMETENTE, ASSUNTO, TEXTO, COPIA_DESTINO, HTML, EXEC_PROCEDURE, VISAO_DESTINATARIOS, CAMPO_CHAVE) " +
+                "VALUES (@r, 'Aviso', 'Seu login: #LOGIN#.', '', 0, @p, @v, 'COD')", "@r", remetente, "@p", procedure, "@v", n);
+            Sql("INSERT INTO ZEMAIL_AUTO_CAMPO (EMAIL_AUTO, CAMPOTAG, CAMPO) VALUES (@m, '#LOGIN#', 'USUARIO')", "@m", mail);
+            return mail;
+        }
+
+        static void Apaga(string n, int mail)
+        {
+            Sql("DELETE FROM ZEMAIL_AUTO_CAMPO WHERE EMAIL_AUTO = @m", "@m", mail);
+            Sql("DELETE FROM ZEMAIL_AUTO WHERE COD = @m", "@m", mail);
+            Sql("DROP VIEW " + n);
+            Sql("DELETE FROM ZUSUARIO WHERE USUARIO LIKE @u", "@u", n + "%");
+        }
+
+        static int Usuario(string login)
+        {
+            return Insere("INSERT INTO ZUSUARIO (USUARIO, SENHA, NOME, EMAIL, ATIVO) VALUES (@u, 'x', 'Fulano', @e, 1)", "@u", login, "@e", login + "@gestor.local");
+        }
+
+        static int Conta()
+        {
+            return Insere("INSERT INTO ZEMAIL (NOME, EMAIL, HOST, PORTA, USUARIO, SENHA, USA_SSL) VALUES ('T14', 'gestor@gestor.local', '127.0.0.1', 2525, '', '', 0)");
+        }
+
+        [Fact]
+        public void MailAutoSendsToEachRecipientWithItsFieldsThenRunsTheProcedure()
+        {
+            string n = Unico();
+            Usuario(n + "a");
+            Usuario(n + "b");
+            int conta = Conta();
+            Sql("CREATE PROCEDURE " + n + " AS UPDATE ZUSUARIO SET NOME = 'Avisado' WHERE USUARIO LIKE '" + n + "%'");
+            int mail = MailAuto(n, conta, n);
+            try
+            {
+                var b = new Browser();
+                b.Get("MailAuto.aspx?mail=" + mail);
+                Assert.Contains("Seu login: " + n + "a.", Corpo(Mensagem(n + "a@gestor.local")));
+                Assert.Contains("Seu login: " + n + "b.", Corpo(Mensagem(n + "b@gestor.local")));
+                Assert.Equal(2, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ZUSUARIO WHERE NOME = 'Avisado' AND USUARIO LIKE @u", "@u", n + "%")));
+            }
+            finally
+            {
+                Apaga(n, mail);
+                Sql("DROP PROCEDURE " + n);
+                Sql("DELETE FROM ZEMAIL WHERE COD = @c", "@c", conta);
+            }
+        }
+
+        [Fact]
+        public void MailAutoShowsTheErrorOfAMailWithoutSender()
+        {
+            string n = Unico();
+            Usuario(n + "a");
+            int mail = MailAuto(n, -1, "");
+            try
+            {
+                var b = new Browser();
+                b.Get("MailAuto.aspx?mail=" + mail);
+                Assert.EndsWith("/MailAuto.aspx", b.Address.AbsolutePath);
+                Assert.Contains("alert(", b.Html);
+                Assert.Empty(Mensagens(n, 5));
+            }
+            finally
+            {
+                Apaga(n, mail);
+            }
+        }
+
+        [Fact]
+        public void ForgotPasswordSendsTheUserHisPasswordAndRefusesAnUnknownOne()
+        {
+            string n = Unico();
+            Usuario(n);
+            try
+            {
+                var b = new Browser();
+                b.Get("login.aspx");
+                b.Get("login.aspx");
+                b.Post(new Dictionary<string, string>(), target: "ctl00$MainContent$LoginUser$lnkLembrarSenha");
+                b.Post(new Dictionary<string, string> { { "ctl00$MainContent$ucLembrarSenha$txtEmail", n + "@gestor.local" } },
+                    button: "ctl00$MainContent$ucLembrarSenha$btnEnviar");
+                Assert.Contains("Sua senha foi enviada por email com sucesso.", b.Html);
+                Assert.Contains("seu login é " + n + " e sua senha é x.", Corpo(Mensagem(n + "@gestor.local")));
+
+                b.Post(new Dictionary<string, string> { { "ctl00$MainContent$ucLembrarSenha$txtEmail", "nao" + n + "@gestor.local" } },
+                    button: "ctl00$MainContent$ucLembrarSenha$btnEnviar");
+                Assert.Contains("Usuário não encontrado", b.Html);
+            }
+            finally
+            {
+                Sql("DELETE FROM ZUSUARIO WHERE USUARIO = @u", "@u", n);
+            }
+        }
+
+        /// <summary>
+        /// A table n of the test's own (NOME, EMAIL) with a screen on it whose ENVIAR_EMAIL event mails the saved
+        /// record "Bem-vindo, #NOME#." through the e-mail it returns in mail.
+        /// </summary>
+        static int Tela(string n, int conta, out int mail)
+        {
+            Sql("CREATE TABLE " + n + " (COD INT IDENTITY(1,1) PRIMARY KEY, NOME NVARCHAR(100) NULL, EMAIL NVARCHAR(200) NULL)");
+            int tabela = Insere("INSERT INTO ZTABELAS (NOME) VALUES (@n)", "@n", n);
+            string campo = "INSERT INTO ZCAMPOS (COD_TABELA, NOME_CAMPO, NOME_CAPTION, TIPO_CAMPO, VISIVEL, EDITAVEL, ORDEM) VALUES (@t, @c, @c, 1, 1, @e, @o)";
+            Sql(campo, "@t", tabela, "@c", "COD", "@e", 0, "@o", 0);
+            Sql(campo, "@t", tabela, "@c", "NOME", "@e", 1, "@o", 1);
+            Sql(campo, "@t", tabela, "@c", "EMAIL", "@e", 1, "@o", 2);
+            int tela = Insere("INSERT INTO ZTELA (NOME, TIPO_TELA, TABELA_MESTRE, TITULO_MESTRE) VALUES (@n, 1, @t, @n)", "@n", n, "@t", tabela);
+            mail = Insere("INSERT INTO ZEMAIL_AUTO (REMETENTE, ASSUNTO, TEXTO, COPIA_DESTINO, HTML, VISAO_DESTINATARIOS, CAMPO_CHAVE) " +
+                "VALUES (@r, 'Cadastro', 'Bem-vindo, #NOME#.', '', 0, @v, 'COD')", "@r", conta, "@v", n);
+            Sql("INSERT INTO ZEMAIL_AUTO_CAMPO (EMAIL_AUTO, CAMPOTAG, CAMPO) VALUES (@m, '#NOME#', 'NOME')", "@m", mail);
+            Sql("INSERT INTO ZEVENTOS_TELA (COD_TELA, ACAO, NOME_EVENTO, PARAMETROS, USAREG) VALUES (@t, 1, '[SendMail]', @p, 1)", "@t", tela, "@p", "[" + mail + "]");
+            return tela;
+        }
+
+        static void ApagaTela(string n, int tela, int mail)
+        {
+            Sql("DELETE FROM ZEVENTOS_TELA WHERE COD_TELA = @t", "@t", tela);
+            Sql("DELETE FROM ZTELA WHERE COD = @t", "@t", tela);
+            Sql("DELETE FROM ZCAMPOS WHERE COD_TABELA IN (SELECT COD FROM ZTABELAS WHERE NOME = @n)", "@n", n);
+            Sql("DELETE FROM ZTABELAS WHERE NOME = @n", "@n", n);
+            Sql("DELETE FROM ZEMAIL_AUTO_CAMPO WHERE EMAIL_AUTO = @m", "@m", mail);
+            Sql("DELETE FROM ZEMAIL_AUTO WHERE COD = @m", "@m", mail);
+            Sql("DROP TABLE " + n);
+        }
+
+        /// <summary>Opens a screen of the test's own (abre), saves a new record there with the button prefixo + botao; its mail arrives.</summary>
+        static void NaTela(Func<string, int, Browser> abre, string prefixo, string botao)
+        {
+            string n = Unico();
+            int conta = Conta(), mail;
+            int tela = Tela(n, conta, out mail);
+            object novoUsuario = Sql("SELECT TELA_NOVO_USUARIO FROM ZSISTEMA");
+            try
+            {
+                var b = abre(n, tela);
+                b.Post(new Dictionary<string, string>
+                {
+                    { prefixo + "txt" + n + "NOME", "Fulano " + n },
+                    { prefixo + "txt" + n + "EMAIL", n + "@gestor.local" }
+                }, button: prefixo + botao);
+                Assert.Contains("Informação salva com sucesso!", b.Html);
+                Assert.Contains("Bem-vindo, Fulano " + n + ".", Corpo(Mensagem(n + "@gestor.local")));
+            }
+            finally
+            {
+                Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @a WHERE TELA_NOVO_USUARIO = @t", "@a", novoUsuario, "@t", tela);
+                ApagaTela(n, tela, mail);
+                Sql("DELETE FROM ZEMAIL WHERE COD = @c", "@c", conta);
+            }
+        }
+
+        static Browser Admin(string pagina)
+        {
+            var b = new Browser();
+            b.Login("ADMIN", "admin");
+            b.Get(pagina);
+            return b;
+        }
+
+        [Fact]
+        public void SavingOnCadastroMestreASendsTheEventsMail()
+        {
+            NaTela((n, tela) => Admin("CadastroMestreA.aspx?tela=" + tela), "ctl00$MainContent$", "btnSalvarMestre");
+        }
+
+        [Fact]
+        public void SavingOnCadastroMestreDetalheASendsTheEventsMail()
+        {
+            NaTela((n, tela) => Admin("CadastroMestreDetalheA.aspx?tela=" + tela), "ctl00$MainContent$", "btnSalvarMestre");
+        }
+
+        [Fact]
+        public void SigningUpOnLoginSendsTheEventsMail()
+        {
+            NaTela((n, tela) =>
+            {
+                Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @t", "@t", tela);
+                var b = new Browser();
+                b.Get("login.aspx");
+                b.Get("login.aspx");
+                b.Post(new Dictionary<string, string>(), button: "ctl00$MainContent$LoginUser$btnCadastro");
+                return b;
+            }, "ctl00$MainContent$CadastroUser$", "btnSalvar");
+        }
+    }
+}
