@@ -62,14 +62,14 @@ public partial class Login : System.Web.UI.Page
                 imgLogo.Src = string.Format("Arquivos/{0}" , ConfSistema.LOGO);
             }
 
+            ucLembrarSenha.CODMAIL = ConfSistema.MAIL_LEMBRAR_SENHA;
             if (ConfSistema.TELA_NOVO_USUARIO > 0)
             {
-                ucLembrarSenha.CODMAIL = ConfSistema.MAIL_LEMBRAR_SENHA;
                 CadastroUser.CODTELA = ConfSistema.TELA_NOVO_USUARIO;
 
                 WebUtil _web = new WebUtil();
 
-                var btn = (Button)_web.FindCtr(LoginUser.NamingContainer.Controls, "btnCadastro", new Button(), false);
+                var btn = (Button)_web.FindCtr(LoginUser.Controls, "btnCadastro", new Button(), false);
 
                 if (btn.ID != null)
                 {
