@@ -1,5 +1,5 @@
 <%@ Control Language="C#" AutoEventWireup="true" CodeBehind="Grid.ascx.cs" Inherits="Gestor.User_Controls.Grid" %>
-<asp:SqlDataSource ID="dsDetalhe" runat="server" ConnectionString="<%$ ConnectionStrings:BDGESTOR %>" DataSourceMode="DataSet" />
+<asp:SqlDataSource ID="dsDetalhe" runat="server" ConnectionString="<%$ ConnectionStrings:BDGESTOR %>" DataSourceMode="DataSet" OnSelecting="dsDetalhe_Selecting" />
 <asp:GridView ID="gvDetalhe" runat="server" DataSourceID="dsDetalhe" DataKeyNames="COD" AutoGenerateColumns="true"
     OnSelectedIndexChanged="gvDetalhe_SelectedIndexChanged">
     <Columns>

@@ -249,6 +249,12 @@ namespace Gestor.User_Controls
             }
         }
         
+        // Sem select (nenhum mestre escolhido) a grade fica vazia, como no .NET; o Mono executaria o comando vazio.
+        protected void dsDetalhe_Selecting(object sender, SqlDataSourceSelectingEventArgs e)
+        {
+            e.Cancel = string.IsNullOrEmpty(e.Command.CommandText);
+        }
+
         public void CarregaGrid(int cod)
         {
             try
