@@ -74,7 +74,7 @@ namespace Gestor.User_Controls
                     {
 
                         //PREENCHE CHAVE ESTRANGEIRA SE HOUVER
-                        Classes.relacionamento Rl = new Classes.relacionamento().Get_ChaveEstrangeira(detalhes.NOMETABELA, NOMETABELA, CONNECTIONSTRING);
+                        Classes.relacionamento Rl = new Classes.relacionamento().Get_ChaveEstrangeira(detalhes.NOMETABELA, telaPai.TELA.NOME_TB_MESTRE, CONNECTIONSTRING);
                         if (Rl != null)
                         {
                             DropDownList ddlPai = (DropDownList)telaPai.FindCtr(detalhes.Controls,
