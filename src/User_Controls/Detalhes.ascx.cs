@@ -110,7 +110,7 @@ namespace Gestor.User_Controls
                     if (telaPai != null)
                     {
                         cod = telaPai.SalvaValoresV2(ref pnlContentDetalhe, NOMETABELA, telaPai.USUARIOINFO.COD, connectionString);                      
-                        telaPai.SelectRegistro(0);
+                        telaPai.SelectRegistro(0, false);
                         if (cod == 0)
                         {
                             mpeDadosDetalhes.Show();
@@ -185,7 +185,7 @@ namespace Gestor.User_Controls
                     if (telaPai.ExcluirRegistroV2(ref pnlContentDetalhe, NOMETABELA, connectionString))
                     {
                         mpeDadosDetalhes.Hide();
-                        telaPai.SelectRegistro(0);
+                        telaPai.SelectRegistro(0, false);
                         //EXEC POS EXCLUIR REGISTRO WS
                         List<Classes.WsTela> lstWsTela = new Classes.WsTela().GetServicosTabela(connectionString, idTabela.ToString());
                         Base objBase = new Base();

@@ -227,7 +227,7 @@ namespace Gestor.User_Controls
                         else
                         {
                             objBase.HandlerMessage("Registros excluídos com sucesso!");
-                            telaPai.SelectRegistro(0);
+                            telaPai.SelectRegistro(0, false);
                         }
                         //EXEC POS EXCLUIR REGISTRO WS
                         Classes.tabela tabela = new Classes.tabela().Get_tabelaByName(NOMETABELA, CONNECTIONSTRING);
