@@ -82,7 +82,7 @@ namespace Gestor.User_Controls
                 CadastroMestreDetalheA telaPai = (CadastroMestreDetalheA)this.Page;
                 if (telaPai != null)
                 {
-                    TabContainer tab = (TabContainer)telaPai.FindCtr(pnlContentDetalhe.Controls, String.Format("tbDetalhes{0}", this.IDTABELA), new TabContainer());
+                    TabContainer tab = (TabContainer)telaPai.FindCtr(pnlContentDetalhe.Controls, String.Format("tbDetalhes{0}", this.NOMETABELA), new TabContainer());
                     if ((tab.ID != null))
                     {
                         tab.ActiveTabIndex = 0;
