@@ -32,7 +32,7 @@
                             </FilterParameters>
                         </asp:SqlDataSource>
                         <asp:GridView ID="gvDadosMestre" runat="server" DataSourceID="dsResultadoMestre" DataKeyNames="COD" AutoGenerateColumns="true"
-                            AllowSorting="true" AllowPaging="true" PageSize="20" OnSelectedIndexChanged="gvDadosMestre_SelectedIndexChanged">
+                            AllowSorting="true" AllowPaging="true" PageSize="20" ShowHeaderWhenEmpty="true" OnSelectedIndexChanged="gvDadosMestre_SelectedIndexChanged">
                             <Columns>
                                 <asp:CommandField ShowSelectButton="true" SelectText="Selecionar" ButtonType="Link" />
                             </Columns>

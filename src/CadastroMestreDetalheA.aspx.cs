@@ -816,7 +816,7 @@ namespace Gestor
         //Busca dados no grid
         public void Busca(string busca)
         {
-            this.txtPesquisa.Text = busca;
+            this.txtPesquisa.Text = busca.Replace("'", "''"); // filtro do DataView: aspas dobradas
             this.upResultadoMestre.Update();
             this.Pesquisar(false, true);
         }
