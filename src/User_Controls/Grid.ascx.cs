@@ -74,7 +74,7 @@ namespace Gestor.User_Controls
                     {
 
                         //PREENCHE CHAVE ESTRANGEIRA SE HOUVER
-                        Classes.relacionamento Rl = new Classes.relacionamento().Get_ChaveEstrangeira(detalhes.NOMETABELA, NOMETABELA, CONNECTIONSTRING);
+                        Classes.relacionamento Rl = new Classes.relacionamento().Get_ChaveEstrangeira(detalhes.NOMETABELA, telaPai.TELA.NOME_TB_MESTRE, CONNECTIONSTRING);
                         if (Rl != null)
                         {
                             DropDownList ddlPai = (DropDownList)telaPai.FindCtr(detalhes.Controls,
@@ -227,7 +227,7 @@ namespace Gestor.User_Controls
                         else
                         {
                             objBase.HandlerMessage("Registros excluídos com sucesso!");
-                            telaPai.SelectRegistro(0);
+                            telaPai.SelectRegistro(0, false);
                         }
                         //EXEC POS EXCLUIR REGISTRO WS
                         Classes.tabela tabela = new Classes.tabela().Get_tabelaByName(NOMETABELA, CONNECTIONSTRING);
@@ -249,6 +249,12 @@ namespace Gestor.User_Controls
             }
         }
         
+        // Sem select (nenhum mestre escolhido) a grade fica vazia, como no .NET; o Mono executaria o comando vazio.
+        protected void dsDetalhe_Selecting(object sender, SqlDataSourceSelectingEventArgs e)
+        {
+            e.Cancel = string.IsNullOrEmpty(e.Command.CommandText);
+        }
+
         public void CarregaGrid(int cod)
         {
             try
