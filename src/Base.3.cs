@@ -260,7 +260,7 @@ namespace Gestor
                         case (int)Classes.Util_Relatorio.Tipo_Campo._check:
 
                             CheckBoxList chkCB = new CheckBoxList();
-                            chkCB.ID = string.Format("chklP{0}{1}", item.TABELA_REL, item.NOMEPARAMETRO);
+                            chkCB.ID = TrocaCaracter(string.Format("{0}{1}", relatorio, item.NOMEPARAMETRO));
                             chkCB.CssClass = "";
                             chkCB.Width = item.TAMANHO;
 
@@ -289,7 +289,7 @@ namespace Gestor
 
                         case (int)Classes.Util_Relatorio.Tipo_Campo._radioSimNao:
                             RadioButtonList rdb = new RadioButtonList();
-                            rdb.ID = campoFiltro = TrocaCaracter(string.Format("{0}{1}", relatorio, item.TAMANHO));
+                            rdb.ID = campoFiltro = TrocaCaracter(string.Format("{0}{1}", relatorio, item.NOMEPARAMETRO));
                             rdb.CssClass = "";
                             rdb.Items.Add(new ListItem("Sim", ((int)Classes.Util_Relatorio.Tipo_Radio.Sim).ToString()));
                             rdb.Items.Add(new ListItem("Não", ((int)Classes.Util_Relatorio.Tipo_Radio.Não).ToString()));
@@ -429,7 +429,7 @@ namespace Gestor
                             contentPainel.Controls.Add(txtData);
 
                             CalendarExtender ceData = new CalendarExtender();
-                            ceData.ID = campoFiltro = TrocaCaracter(string.Format("ceP{0}{1}", relatorio, item.NOMEPARAMETRO));
+                            ceData.ID = TrocaCaracter(string.Format("ceP{0}{1}", relatorio, item.NOMEPARAMETRO));
 
                             ceData.PopupButtonID = txtData.ID;
                             ceData.TargetControlID = txtData.ID;
@@ -558,7 +558,8 @@ namespace Gestor
                     rfv.ValidationGroup = grupo;
                     rfv.CssClass = "obrigatorio";
 
-                    contentPainel.Controls.Add(rfv);
+                    if (campoFiltro != "")
+                        contentPainel.Controls.Add(rfv);
 
                     pnl.Controls.Add(contentPainel);
 
