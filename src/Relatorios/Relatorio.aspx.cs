@@ -90,7 +90,7 @@ namespace Gestor.Relatorios
             {
                 WebUtil u = new WebUtil();
 
-                if (rel != null)
+                if (rel != null && Page.IsValid)
                 {
                     foreach (var item in rel.PARAMETROS)
                     {
