@@ -806,7 +806,7 @@ namespace Gestor
             BoletoBancario boletoBancario = new BoletoBancario();
             try
             {
-                boletoBancario.ID = string.Format("boletoBancario{0}", Dados.CNPJ_CEDENTE);
+                boletoBancario.ID = string.Format("boletoBancario{0}", Dados.NOSSO_NUM);
                 boletoBancario.CodigoBanco = (short)Dados.COD_BANCO;
                 Cedente cedente = new Cedente(Dados.CNPJ_CEDENTE, Dados.NOME_CEDENTE, Dados.AGENCIA, Dados.CONTA, Dados.DV);
                 cedente.Codigo = Dados.CONTA;
