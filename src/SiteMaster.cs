@@ -444,9 +444,7 @@ namespace Gestor
                                 }
                             }
                         }
-                        // The count of HTML reports is not checked, so a menu holding only HTML
-                        // reports gets no pane.
-                        if (telasPai.Count > 0 || relatorios.Count > 0 || itensmenu.Count > 0)
+                        if (telasPai.Count > 0 || relatorios.Count > 0 || itensmenu.Count > 0 || relatoriosHtml.Count > 0)
                         {
                             t.ContentContainer.Controls.Add(menu);
                             AccordionMenu.Panes.Add(t);
