@@ -26,7 +26,7 @@ namespace Gestor
 
                 if (rel.PARAMETROS.Count > 0)
                 {
-                    Panel pnlPametros = new Base() { Page = this.Page }.MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
+                    Panel pnlPametros = new Base() { Page = this.Page, USUARIOINFO = (Usuario)Session["UsuarioInfo"] }.MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
                     this.pnlContent.ContentTemplateContainer.Controls.Add(pnlPametros);
                     if (!this.Page.IsPostBack)
                     {

@@ -40,7 +40,7 @@ namespace Gestor.Relatorios
 
                 if (rel.PARAMETROS.Count > 0)
                 {
-                    Panel pnl = new Base() { Page = this.Page }.MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
+                    Panel pnl = new Base() { Page = this.Page, USUARIOINFO = (Usuario)Session["UsuarioInfo"] }.MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
                     pnlContent.ContentTemplateContainer.Controls.Add(pnl);
 
                     if (!Page.IsPostBack)
