@@ -444,7 +444,8 @@ namespace Gestor
                                 }
                             }
                         }
-                        if (telasPai.Count > 0 || relatorios.Count > 0 || itensmenu.Count > 0 || relatoriosHtml.Count > 0)
+                        // Menus with nothing visible to this user get no pane.
+                        if (telasPai.Count > 0 || relatorios.Count > 0 || relatoriosHtml.Count > 0 || itensmenu.Count > 0)
                         {
                             t.ContentContainer.Controls.Add(menu);
                             AccordionMenu.Panes.Add(t);
