@@ -26,7 +26,7 @@ namespace Gestor
 
                 if (rel.PARAMETROS.Count > 0)
                 {
-                    Panel pnlPametros = new Base().MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
+                    Panel pnlPametros = new Base() { Page = this.Page, USUARIOINFO = (Usuario)Session["UsuarioInfo"] }.MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
                     this.pnlContent.ContentTemplateContainer.Controls.Add(pnlPametros);
                     if (!this.Page.IsPostBack)
                     {
@@ -86,7 +86,7 @@ namespace Gestor
             {
                 WebUtil web = new WebUtil();
 
-                if (rel != null)
+                if (rel != null && this.Page.IsValid)
                 {
                     //Pesquisa os campos do parametro na página e retorna o valor dos mesmos. 
                     foreach (Classes.ParametroRPT item in rel.PARAMETROS)

@@ -40,7 +40,7 @@ namespace Gestor.Relatorios
 
                 if (rel.PARAMETROS.Count > 0)
                 {
-                    Panel pnl = new Base().MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
+                    Panel pnl = new Base() { Page = this.Page, USUARIOINFO = (Usuario)Session["UsuarioInfo"] }.MontaPainelParametros(rel.PARAMETROS, rel.DESCRICAO, "Report", connectionString);
                     pnlContent.ContentTemplateContainer.Controls.Add(pnl);
 
                     if (!Page.IsPostBack)
@@ -90,7 +90,7 @@ namespace Gestor.Relatorios
             {
                 WebUtil u = new WebUtil();
 
-                if (rel != null)
+                if (rel != null && Page.IsValid)
                 {
                     foreach (var item in rel.PARAMETROS)
                     {
