@@ -1,47 +1,14 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 
 namespace Gestor.Classes
 {
     /// <summary>
-    /// Acesso ao banco dos tipos de usuário, sistema, menu, e-mail e feriados.
-    /// Parâmetros em pares nome, valor: ("@cod", 1, "@nome", "x").
+    /// Filtros e leitura de colunas dos tipos de usuário, sistema, menu, e-mail e feriados
+    /// (o acesso ao banco é o de SqlMeta).
     /// </summary>
     internal static class DadosL2
     {
-        public static DataTable Consulta(string connectionString, string sql, params object[] parametros)
-        {
-            using (SqlConnection con = new SqlConnection(connectionString))
-            using (SqlCommand cmd = Comando(con, sql, parametros))
-            using (SqlDataAdapter da = new SqlDataAdapter(cmd))
-            {
-                DataTable dt = new DataTable();
-                da.Fill(dt);
-                return dt;
-            }
-        }
-
-        public static void Executa(string connectionString, string sql, params object[] parametros)
-        {
-            using (SqlConnection con = new SqlConnection(connectionString))
-            using (SqlCommand cmd = Comando(con, sql, parametros))
-            {
-                con.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        static SqlCommand Comando(SqlConnection con, string sql, object[] parametros)
-        {
-            SqlCommand cmd = new SqlCommand(sql, con);
-            for (int i = 0; i + 1 < parametros.Length; i += 2)
-            {
-                cmd.Parameters.AddWithValue((string)parametros[i], parametros[i + 1] ?? DBNull.Value);
-            }
-            return cmd;
-        }
-
         /// <summary>Filtro do chamador (predicado SQL sem WHERE), usado como veio.</summary>
         public static string Where(string filtro)
         {

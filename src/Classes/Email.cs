@@ -33,7 +33,7 @@ namespace Gestor.Classes
         private static List<Email> Lista(string connectionString, string where, params object[] parametros)
         {
             List<Email> lista = new List<Email>();
-            foreach (DataRow r in DadosL2.Consulta(connectionString, "SELECT NOME, EMAIL, HOST, PORTA, USUARIO, SENHA, USA_SSL FROM ZEMAIL" + where + " ORDER BY COD", parametros).Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT NOME, EMAIL, HOST, PORTA, USUARIO, SENHA, USA_SSL FROM ZEMAIL" + where + " ORDER BY COD", parametros).Rows)
             {
                 lista.Add(new Email()
                 {

@@ -49,7 +49,7 @@ namespace Gestor.Classes
         public List<EmailAuto> Get_allMailAuto(string connectionString, string filtro, string valores)
         {
             List<EmailAuto> lista = new List<EmailAuto>();
-            foreach (DataRow r in DadosL2.Consulta(connectionString, "SELECT * FROM ZEMAIL_AUTO" + DadosL2.Where(filtro) + " ORDER BY COD").Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT * FROM ZEMAIL_AUTO" + DadosL2.Where(filtro) + " ORDER BY COD").Rows)
             {
                 EmailAuto mail = new EmailAuto();
                 mail.Carrega(r, connectionString, valores);
@@ -61,7 +61,7 @@ namespace Gestor.Classes
         /// <summary>Preenche este objeto com o primeiro e-mail do filtro; sem e-mail, fica sem destinatários.</summary>
         public void Get_MailAuto(string connectionString, string filtro, string valores)
         {
-            DataTable dt = DadosL2.Consulta(connectionString, "SELECT * FROM ZEMAIL_AUTO" + DadosL2.Where(filtro) + " ORDER BY COD");
+            DataTable dt = SqlMeta.Tabela(connectionString, "SELECT * FROM ZEMAIL_AUTO" + DadosL2.Where(filtro) + " ORDER BY COD");
             if (dt.Rows.Count > 0)
             {
                 Carrega(dt.Rows[0], connectionString, valores);
@@ -73,7 +73,7 @@ namespace Gestor.Classes
         {
             if (!string.IsNullOrWhiteSpace(EXEC_PROCEDURE))
             {
-                DadosL2.Executa(connectionString, ("EXEC " + EXEC_PROCEDURE + " " + valores).Trim());
+                SqlMeta.Executa(connectionString, ("EXEC " + EXEC_PROCEDURE + " " + valores).Trim());
             }
         }
 
@@ -93,14 +93,14 @@ namespace Gestor.Classes
             {
                 return;
             }
-            DataTable campos = DadosL2.Consulta(connectionString,
+            DataTable campos = SqlMeta.Tabela(connectionString,
                 "SELECT CAMPOTAG, CAMPO FROM ZEMAIL_AUTO_CAMPO WHERE EMAIL_AUTO = @cod ORDER BY COD", "@cod", DadosL2.Inteiro(r, "COD"));
             string sql = "SELECT * FROM " + visao;
             if (chave.Length > 0 && !string.IsNullOrWhiteSpace(valores))
             {
                 sql += " WHERE " + chave + " IN (" + valores + ")";
             }
-            foreach (DataRow linha in DadosL2.Consulta(connectionString, sql).Rows)
+            foreach (DataRow linha in SqlMeta.Tabela(connectionString, sql).Rows)
             {
                 Destinatario dest = new Destinatario() { NOME = DadosL2.Texto(linha, "NOME"), EMAIL = DadosL2.Texto(linha, "EMAIL").Trim() };
                 if (dest.EMAIL.Length == 0)

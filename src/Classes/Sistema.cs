@@ -21,7 +21,7 @@ namespace Gestor.Classes
         /// <summary>Preenche este objeto com a primeira linha de ZSISTEMA; sem linha, fica como está.</summary>
         public void GetConfiguracao(string connectionString)
         {
-            DataTable dt = DadosL2.Consulta(connectionString,
+            DataTable dt = SqlMeta.Tabela(connectionString,
                 "SELECT TOP 1 NOME, LOGO, SCRIPT_CSS, TELA_PRINCIPAL, TELA_HOME, EXIBE_LOGO_LOGIN, TELA_NOVO_USUARIO, " +
                 "MAIL_LEMBRAR_SENHA, DIA_VENCIMENTO, AZURE FROM ZSISTEMA ORDER BY COD");
             if (dt.Rows.Count == 0)

@@ -21,7 +21,7 @@ namespace Gestor.Classes
         /// </summary>
         public Usuario Get_Usuario(string login, string connectionString)
         {
-            DataTable dt = DadosL2.Consulta(connectionString,
+            DataTable dt = SqlMeta.Tabela(connectionString,
                 "SELECT COD, USUARIO, SENHA, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA FROM ZUSUARIO " +
                 "WHERE UPPER(USUARIO) = UPPER(@login) ORDER BY COD", "@login", login ?? "");
             if (dt.Rows.Count == 0)
@@ -44,7 +44,7 @@ namespace Gestor.Classes
         /// <summary>Grava a nova senha do usuário e desliga ALTERAR_SENHA_LOGIN.</summary>
         public void AlterarSenha(string senha, string connectionString)
         {
-            DadosL2.Executa(connectionString, "UPDATE ZUSUARIO SET SENHA = @senha, ALTERAR_SENHA_LOGIN = 0 WHERE COD = @cod",
+            SqlMeta.Executa(connectionString, "UPDATE ZUSUARIO SET SENHA = @senha, ALTERAR_SENHA_LOGIN = 0 WHERE COD = @cod",
                 "@senha", senha, "@cod", COD);
             SENHA = senha;
             ALTERAR_SENHA_LOGIN = false;

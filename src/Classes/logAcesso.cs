@@ -11,7 +11,7 @@ namespace Gestor.Classes
 
         public void SalvaLog(string connectionString)
         {
-            DadosL2.Executa(connectionString,
+            SqlMeta.Executa(connectionString,
                 "INSERT INTO ZLOG_ACESSO (USUARIO, DATA, HORA) VALUES (@usuario, @data, @hora)",
                 "@usuario", USUARIO, "@data", DATA, "@hora", HORA.ToString(@"hh\:mm\:ss"));
         }

@@ -14,7 +14,7 @@ namespace Gestor.Classes
         public List<menu> Get_allMenus(string connectionString, string filtro)
         {
             List<menu> lista = new List<menu>();
-            foreach (DataRow r in DadosL2.Consulta(connectionString, "SELECT COD, NOME FROM ZMENU" + DadosL2.Where(filtro) + " ORDER BY COD").Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT COD, NOME FROM ZMENU" + DadosL2.Where(filtro) + " ORDER BY COD").Rows)
             {
                 lista.Add(new menu() { COD = DadosL2.Inteiro(r, "COD"), NOME = DadosL2.Texto(r, "NOME") });
             }

@@ -25,7 +25,7 @@ namespace Gestor.Classes
                 " OR @usuario IN (SELECT COD FROM ZUSUARIO WHERE USUARIO = 'ADMIN'))" +
                 (string.IsNullOrWhiteSpace(filtro) ? "" : " AND (" + filtro + ")") + " ORDER BY COD";
             List<menuItem> lista = new List<menuItem>();
-            foreach (DataRow r in DadosL2.Consulta(connectionString, sql, "@usuario", codUsuario).Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString, sql, "@usuario", codUsuario).Rows)
             {
                 lista.Add(new menuItem()
                 {
