@@ -210,7 +210,7 @@ namespace Gestor.Classes
     }
 
     /// <summary>
-    /// Upload kinds. image is WEB (photo fields are given WEB, UcUpload tests image): one value, so
+    /// Upload kinds. image is WEB (photo fields are given WEB, and UcUpload tests WEB): one value, so
     /// both print the same name.
     /// </summary>
     public enum tipo_upload

@@ -41,7 +41,7 @@ namespace Gestor.User_Controls {
             Button _Btn = (Button)sender;
             Base _Principal = new Base();
             if (_Principal != null && _Up != null) {
-                if (TipoUpload.Equals(tipo_upload.image.ToString())) {
+                if (TipoUpload.Equals(tipo_upload.WEB.ToString())) {
                     byte[] _ImgStream = _Up.FileBytes;
                     Image _Img = (Image)_Principal.FindCtr(_Btn.Page.Controls, "imgup" + this.ID.Replace("fup", ""), new Image(), false);
                     _Img.ImageUrl = "data:image/jpeg;base64," + Convert.ToBase64String(_ImgStream); ;
@@ -49,6 +49,7 @@ namespace Gestor.User_Controls {
                 } else {
                     TextBox txt = (TextBox)_Principal.FindCtr(_Btn.Page.Controls, string.Format("txt{0}{1}", Tabela, Campo), new TextBox(), false);
                     txt.Text = _Up.FileName;
+                    System.IO.File.WriteAllBytes(Server.MapPath("~/Arquivos/" + _Up.FileName), _Up.FileBytes);
                 }                
             }
             mpeUpload.Hide();
