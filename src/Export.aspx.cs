@@ -55,6 +55,7 @@ namespace Gestor
                         Response.Write(sw.ToString());
 
                         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);
+                        Response.End();
 
                     }
                 }
@@ -104,6 +105,7 @@ namespace Gestor
                     Response.ContentType = "application/octet-stream";
                     Response.WriteFile(newFile);
                     this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);
+                    Response.End();
                 }
                 else if (tipo.Equals("BANCO"))
                 {
@@ -118,6 +120,7 @@ namespace Gestor
                         Response.ContentType = string.Format("image/{0}" ,Filename.ToString().Substring(len - 3, 3));
                         Response.BinaryWrite(array.ToArray());
                         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);
+                        Response.End();
                     }
 
                 }
