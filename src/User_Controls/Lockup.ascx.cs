@@ -126,6 +126,8 @@ namespace Gestor.User_Controls
                     CAMPOS_LISTA = (string)this.ViewState["CAMPOS_LISTA"];
 
                 }
+                if (IsPostBack && this.ViewState[string.Format("SelectLockup{0}", NOMETABELA)] != null)
+                    dsLockup.SelectCommand = this.ViewState[string.Format("SelectLockup{0}", NOMETABELA)].ToString() + this.ViewState["WHERE"];
                 if (!IsPostBack)
                 {
                     txtPesquisa.Text = "";
