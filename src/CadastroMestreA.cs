@@ -293,6 +293,7 @@ namespace Gestor
 
             dsResultado.ConnectionString = CONNECTIONSTRING;
             dsResultado.SelectCommand = selectMestre + wherePesquisa;
+            dsResultado.FilterExpression = Convert.ToString(this.ViewState["FILTRO"]);
             dsResultado.Filtering += new SqlDataSourceFilteringEventHandler(dsResultado_Filtering);
 
         }
@@ -509,6 +510,7 @@ namespace Gestor
                     ExpressaoFiltro = "CONVERT([COD],'System.String') LIKE '%{0}%'";
                     if (gvDados.HeaderRow == null)
                     {
+                        this.ViewState["WHERE"] = "";
                         this.CarregaResultado(tipo_cadastro.Mestre);
                     }
                     if (gvDados.HeaderRow != null)
@@ -565,6 +567,7 @@ namespace Gestor
                     dsResultado.SelectCommand = selectMestre + wherePesquisa;
                     dsResultado.ConnectionString = CONNECTIONSTRING;
                     dsResultado.FilterExpression = ExpressaoFiltro;
+                    this.ViewState["FILTRO"] = ExpressaoFiltro;
                     gvDados.DataBind();
                     upResultado.Update();
                 }
