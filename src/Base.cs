@@ -56,9 +56,7 @@ namespace Gestor
                         {
                             case 0:
                                 {
-                                    var lb = new Label() {ID = string.Format("lb{0}{1}", tabela, campo.NOME_CAMPO),Text = campo.NOME_CAPTION,CssClass = "descricao"};
 
-                                    pl.Controls.Add(lb);
                                 }
                                 break;
                             case 1: // TEXTO
