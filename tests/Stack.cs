@@ -23,6 +23,9 @@ namespace Gestor.Tests
 
         public string Html { get; private set; }
         public Uri Address { get; private set; }
+        /// <summary>The last response and its bytes (a download), as they came.</summary>
+        public HttpResponseMessage Response { get; private set; }
+        public byte[] Bytes { get; private set; }
 
         public Browser()
         {
@@ -102,6 +105,8 @@ namespace Gestor.Tests
         string Keep(HttpResponseMessage r)
         {
             Address = r.RequestMessage.RequestUri;
+            Response = r;
+            Bytes = r.Content.ReadAsByteArrayAsync().Result;
             Html = r.Content.ReadAsStringAsync().Result;
             return Html;
         }
