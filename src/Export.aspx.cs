@@ -28,6 +28,7 @@ namespace Gestor
 
                 if (idow == 1)
                 {
+                    gridExport.DataSourceID = "";
                     Download(tp, fn);
                 }
                 else
