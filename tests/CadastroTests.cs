@@ -493,6 +493,7 @@ namespace Gestor.Tests
             b.Login("ADMIN", "admin");
             b.Get("Export.aspx?dow=1&tp=LOCAL&fl=../Web.config");
             Assert.DoesNotContain("connectionStrings", b.Html);
+            Assert.Contains("alert('Arquivo não encontrado.')", b.Html);
         }
 
         [Fact]
