@@ -28,6 +28,7 @@ namespace Gestor
 
                 if (idow == 1)
                 {
+                    gridExport.DataSourceID = "";
                     Download(tp, fn);
                 }
                 else
@@ -55,6 +56,7 @@ namespace Gestor
                         Response.Write(sw.ToString());
 
                         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);
+                        Response.End();
 
                     }
                 }
@@ -104,6 +106,7 @@ namespace Gestor
                     Response.ContentType = "application/octet-stream";
                     Response.WriteFile(newFile);
                     this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);
+                    Response.End();
                 }
                 else if (tipo.Equals("BANCO"))
                 {
@@ -118,6 +121,7 @@ namespace Gestor
                         Response.ContentType = string.Format("image/{0}" ,Filename.ToString().Substring(len - 3, 3));
                         Response.BinaryWrite(array.ToArray());
                         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);
+                        Response.End();
                     }
 
                 }
