@@ -117,7 +117,7 @@ namespace Gestor.Tests
         {
             Sql("CREATE VIEW " + n + " AS SELECT COD, NOME, EMAIL, USUARIO FROM ZUSUARIO WHERE USUARIO LIKE '" + n + "%'");
             int mail = Insere("INSERT INTO ZEMAIL_AUTO (REMETENTE, ASSUNTO, TEXTO, COPIA_DESTINO, HTML, EXEC_PROCEDURE, VISAO_DESTINATARIOS, CAMPO_CHAVE) " +
-                "VALUES (@r, 'Aviso', 'Seu login: #LOGIN#.', '', 0, @p, @v, 'COD')", "@r", remetente, "@p", procedure, "@v", n);
+                "VALUES (@r, 'Aviso', 'Seu login: #LOGIN#.', '', 0, @p, @v, '')", "@r", remetente, "@p", procedure, "@v", n);
             Sql("INSERT INTO ZEMAIL_AUTO_CAMPO (EMAIL_AUTO, CAMPOTAG, CAMPO) VALUES (@m, '#LOGIN#', 'USUARIO')", "@m", mail);
             return mail;
         }

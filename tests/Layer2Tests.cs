@@ -236,5 +236,15 @@ namespace Gestor.Tests
             }
             return corpo;
         }
+
+        [Fact]
+        public void KeyedMailWithoutKeysHasNoRecipients()
+        {
+            // MailAuto.aspx without ?mail lists every automatic e-mail with no values: the seeded
+            // password reminder, keyed on the user's e-mail, must not go to every user.
+            int lembrete = Convert.ToInt32(Sql("SELECT MAIL_LEMBRAR_SENHA FROM ZSISTEMA"));
+            var mail = new EmailAuto().Get_allMailAuto(Cs, "COD=" + lembrete, "").Single();
+            Assert.Empty(mail.DESTINATARIOS);
+        }
     }
 }

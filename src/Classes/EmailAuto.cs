@@ -27,7 +27,7 @@ namespace Gestor.Classes
 
     /// <summary>
     /// E-mail automático (tabela ZEMAIL_AUTO). Os destinatários são as linhas de VISAO_DESTINATARIOS (tabela ou
-    /// view com as colunas NOME e EMAIL); com valores, só as linhas em que CAMPO_CHAVE IN (valores), sendo
+    /// view com as colunas NOME e EMAIL); com CAMPO_CHAVE, só as linhas em que CAMPO_CHAVE IN (valores), sendo
     /// valores a lista SQL que o chamador monta (ex.: 12 ou 'a@b.com'). Cada linha de ZEMAIL_AUTO_CAMPO dá um
     /// campo do destinatário: CAMPOTAG recebe o valor da coluna CAMPO da linha dele.
     /// </summary>
@@ -96,8 +96,14 @@ namespace Gestor.Classes
             DataTable campos = SqlMeta.Tabela(connectionString,
                 "SELECT CAMPOTAG, CAMPO FROM ZEMAIL_AUTO_CAMPO WHERE EMAIL_AUTO = @cod ORDER BY COD", "@cod", DadosL2.Inteiro(r, "COD"));
             string sql = "SELECT * FROM " + visao;
-            if (chave.Length > 0 && !string.IsNullOrWhiteSpace(valores))
+            if (chave.Length > 0)
             {
+                // Um e-mail com chave vai só às chaves dadas (o lembrete de senha, chamado sem valores
+                // por MailAuto, não vai a todos os usuários).
+                if (string.IsNullOrWhiteSpace(valores))
+                {
+                    return;
+                }
                 sql += " WHERE " + chave + " IN (" + valores + ")";
             }
             foreach (DataRow linha in SqlMeta.Tabela(connectionString, sql).Rows)
