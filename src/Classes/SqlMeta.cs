@@ -8,16 +8,17 @@ using System.Text.RegularExpressions;
 namespace Gestor.Classes
 {
     /// <summary>
-    /// SqlClient helpers of the screen metadata types: values always go as @parameters, given as
-    /// name/value pairs ("@COD", 5, "@NOME", "X").
+    /// SqlClient helpers of the data layer: values always go as @parameters, given as name/value
+    /// pairs ("@COD", 5, "@NOME", "X") or as SqlParameters.
     /// </summary>
     internal static class SqlMeta
     {
         static SqlCommand Comando(SqlConnection con, string sql, object[] pars)
         {
             var cmd = new SqlCommand(sql, con);
-            for (int i = 0; i + 1 < pars.Length; i += 2)
-                cmd.Parameters.AddWithValue((string)pars[i], pars[i + 1] ?? DBNull.Value);
+            for (int i = 0; i < pars.Length; i++)
+                if (pars[i] is SqlParameter) cmd.Parameters.Add((SqlParameter)pars[i]);
+                else cmd.Parameters.AddWithValue((string)pars[i], pars[++i] ?? DBNull.Value);
             return cmd;
         }
 

@@ -30,24 +30,12 @@ namespace Gestor.Classes
 
         public static object Escalar(string connectionString, string sql, params SqlParameter[] parametros)
         {
-            using (SqlConnection con = new SqlConnection(connectionString))
-            using (SqlCommand cmd = new SqlCommand(sql, con))
-            {
-                cmd.Parameters.AddRange(parametros);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
+            return SqlMeta.Escalar(connectionString, sql, parametros);
         }
 
         public static int Executa(string connectionString, string sql, params SqlParameter[] parametros)
         {
-            using (SqlConnection con = new SqlConnection(connectionString))
-            using (SqlCommand cmd = new SqlCommand(sql, con))
-            {
-                cmd.Parameters.AddRange(parametros);
-                con.Open();
-                return cmd.ExecuteNonQuery();
-            }
+            return SqlMeta.Executa(connectionString, sql, parametros);
         }
 
         public static SqlParameter Param(string nome, object valor)
