@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
@@ -16,32 +16,15 @@ namespace Gestor.Tests
         readonly string competencia = "07/" + new Random().Next(2100, 2999);
         readonly DateTime venc = DateTime.Today.AddDays(20);
 
-        static object Sql(string sql, params object[] nomesEValores)
-        {
-            using (var con = new SqlConnection(Stack.ConnectionString))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < nomesEValores.Length; i += 2)
-                    cmd.Parameters.AddWithValue((string)nomesEValores[i], nomesEValores[i + 1] ?? DBNull.Value);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Novo(string sql, params object[] nomesEValores)
-        {
-            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", nomesEValores));
-        }
-
         int Usuario(string sufixo)
         {
-            return Novo("INSERT INTO ZUSUARIO (USUARIO, SENHA, NOME, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA) VALUES (@u, 'x', @u, 1, 0, 0, 0)", "@u", marca + sufixo);
+            return Insere("INSERT INTO ZUSUARIO (USUARIO, SENHA, NOME, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA) VALUES (@u, 'x', @u, 1, 0, 0, 0)", "@u", marca + sufixo);
         }
 
         // A menu item whose URL_CUSTOM names the page, opened to the given users.
         void Menu(string url, string exclusivo, params int[] usuarios)
         {
-            int item = Novo("INSERT INTO ZMENU_ITEM (NOME, MENU_PAI, URL_CUSTOM, ACESSO_EXCLUSIVO) VALUES (@n, 0, @u, @e)", "@n", marca, "@u", url, "@e", exclusivo);
+            int item = Insere("INSERT INTO ZMENU_ITEM (NOME, MENU_PAI, URL_CUSTOM, ACESSO_EXCLUSIVO) VALUES (@n, 0, @u, @e)", "@n", marca, "@u", url, "@e", exclusivo);
             foreach (int u in usuarios)
                 Sql("INSERT INTO ZMENU_ITEM_ACESSO (COD_MENU_ITEM, COD_USUARIO) VALUES (@i, @u)", "@i", item, "@u", u);
         }
@@ -55,14 +38,14 @@ namespace Gestor.Tests
 
         int Apartamento(string sufixo, int? morador = null, int? dono = null)
         {
-            return Novo("INSERT INTO APARTAMENTOS (DESCRICAO, COD_USER, COD_USER_PROP, NOME_SACADO, CPF_SACADO, ENDERECO, CIDADE, UF) VALUES (@d, @m, @p, 'Ana Souza', '12345678909', 'Rua A, 10', 'Recife', 'PE')",
+            return Insere("INSERT INTO APARTAMENTOS (DESCRICAO, COD_USER, COD_USER_PROP, NOME_SACADO, CPF_SACADO, ENDERECO, CIDADE, UF) VALUES (@d, @m, @p, 'Ana Souza', '12345678909', 'Rua A, 10', 'Recife', 'PE')",
                 "@d", marca + sufixo, "@m", morador, "@p", dono);
         }
 
         // An open title of the test's month on a cedente of the test (Caixa, 104).
         void Titulo(int ap, DateTime vencimento, decimal valor, string nossoNumero, string mes = null)
         {
-            object cedente = Sql("SELECT COD FROM CEDENTES WHERE NOME_CEDENTE = @n", "@n", marca) ?? Novo("INSERT INTO CEDENTES (NOME_CEDENTE, CNPJ_CEDENTE, COD_BANCO, AGENCIA, CONTA, DV, CARTEIRA, ESPECIE) VALUES (@n, '11222333000181', 104, '1234', '123456', '7', 'SR', 'DM')", "@n", marca);
+            object cedente = Sql("SELECT COD FROM CEDENTES WHERE NOME_CEDENTE = @n", "@n", marca) ?? Insere("INSERT INTO CEDENTES (NOME_CEDENTE, CNPJ_CEDENTE, COD_BANCO, AGENCIA, CONTA, DV, CARTEIRA, ESPECIE) VALUES (@n, '11222333000181', 104, '1234', '123456', '7', 'SR', 'DM')", "@n", marca);
             Sql("INSERT INTO CONTAS_RECEBER (COD_AP, COD_CEDENTE, COMPETENCIA, VENCIMENTO, VALOR, NOSSO_NUMERO, PAGO) VALUES (@a, @c, @m, @v, @valor, @nn, 0)",
                 "@a", ap, "@c", cedente, "@m", mes ?? competencia, "@v", vencimento, "@valor", valor, "@nn", nossoNumero);
         }

@@ -1,83 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
-using System.IO;
-using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
     /// <summary>The e-mail jobs through the started program; each reads the delivered message back from the maildir.</summary>
     public class EmailTests
     {
-        static string Unico()
-        {
-            return "T14" + Guid.NewGuid().ToString("N").Substring(0, 8).ToLower();
-        }
-
-        static object Sql(string sql, params object[] p)
-        {
-            using (var con = new SqlConnection(Stack.ConnectionString))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < p.Length; i += 2) cmd.Parameters.AddWithValue((string)p[i], p[i + 1]);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Insere(string sql, params object[] p)
-        {
-            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", p));
-        }
-
-        /// <summary>The messages in MailDir/new addressed to destino, waiting up to 10 s for the first.</summary>
-        static List<string> Mensagens(string destino, int espera = 50)
-        {
-            for (int i = 0; ; i++)
-            {
-                var achados = new DirectoryInfo(Path.Combine(Stack.MailDir, "new")).GetFiles()
-                    .Select(f => File.ReadAllText(f.FullName)).Where(t => t.Contains(destino)).ToList();
-                if (achados.Count > 0 || i >= espera) return achados;
-                Thread.Sleep(200);
-            }
-        }
-
-        static string Mensagem(string destino)
-        {
-            var m = Mensagens(destino);
-            Assert.True(m.Count > 0, "No message for " + destino);
-            return m[0];
-        }
-
-        /// <summary>The decoded body of a single-part message (base64 or quoted-printable).</summary>
-        static string Corpo(string mensagem)
-        {
-            var partes = Regex.Split(mensagem, "\r?\n\r?\n");
-            string cabecalho = partes[0], corpo = string.Join("\n\n", partes.Skip(1));
-            if (Regex.IsMatch(cabecalho, @"Content-Transfer-Encoding:\s*base64", RegexOptions.IgnoreCase))
-                return Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(corpo, @"\s", "")));
-            if (Regex.IsMatch(cabecalho, @"Content-Transfer-Encoding:\s*quoted-printable", RegexOptions.IgnoreCase))
-            {
-                var bytes = new List<byte>();
-                string q = Regex.Replace(corpo, "=\r?\n", "");
-                for (int i = 0; i < q.Length; i++)
-                {
-                    if (q[i] == '=' && i + 2 < q.Length) { bytes.Add(Convert.ToByte(q.Substring(i + 1, 2), 16)); i += 2; }
-                    else bytes.AddRange(Encoding.UTF8.GetBytes(q[i].ToString()));
-                }
-                return Encoding.UTF8.GetString(bytes.ToArray());
-            }
-            return corpo;
-        }
-
         [Fact]
         public void MailPageSendsTheTypedMessage()
         {
-            string n = Unico(), destino = n + "@gestor.local";
+            string n = "T14" + Unico().ToLower(), destino = n + "@gestor.local";
             var b = new Browser();
             b.Login("ADMIN", "admin");
             b.Get("Mail.aspx");
@@ -97,7 +31,7 @@ namespace Gestor.Tests
         [Fact]
         public void MailPageRefusesAnEmptyAddress()
         {
-            string n = Unico();
+            string n = "T14" + Unico().ToLower();
             var b = new Browser();
             b.Login("ADMIN", "admin");
             b.Get("Mail.aspx");
@@ -143,7 +77,7 @@ namespace Gestor.Tests
         [Fact]
         public void MailAutoSendsToEachRecipientWithItsFieldsThenRunsTheProcedure()
         {
-            string n = Unico();
+            string n = "T14" + Unico().ToLower();
             Usuario(n + "a");
             Usuario(n + "b");
             int conta = Conta();
@@ -168,7 +102,7 @@ namespace Gestor.Tests
         [Fact]
         public void MailAutoShowsTheErrorOfAMailWithoutSender()
         {
-            string n = Unico();
+            string n = "T14" + Unico().ToLower();
             Usuario(n + "a");
             int mail = MailAuto(n, -1, "");
             try
@@ -188,7 +122,7 @@ namespace Gestor.Tests
         [Fact]
         public void ForgotPasswordSendsTheUserHisPasswordAndRefusesAnUnknownOne()
         {
-            string n = Unico();
+            string n = "T14" + Unico().ToLower();
             Usuario(n);
             try
             {
@@ -245,7 +179,7 @@ namespace Gestor.Tests
         /// <summary>Opens a screen of the test's own (abre), saves a new record there with the button prefixo + botao; its mail arrives.</summary>
         static void NaTela(Func<string, int, Browser> abre, string prefixo, string botao)
         {
-            string n = Unico();
+            string n = "T14" + Unico().ToLower();
             int conta = Conta(), mail;
             int tela = Tela(n, conta, out mail);
             object novoUsuario = Sql("SELECT TELA_NOVO_USUARIO FROM ZSISTEMA");

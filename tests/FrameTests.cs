@@ -1,34 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
     /// <summary>Issue 10: the site frame, Home, login, logout, the menu and Default's notices, through HTTP.</summary>
     public class FrameTests
     {
-        static string Unico()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
-        }
-
-        static object Sql(string sql, params object[] p)
-        {
-            using (var con = new SqlConnection(Stack.ConnectionString))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < p.Length; i += 2) cmd.Parameters.AddWithValue((string)p[i], p[i + 1]);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Insere(string sql, params object[] p)
-        {
-            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", p));
-        }
-
         static int Usuario(string login, string senha, bool ativo = true, bool log = false, bool alterar = false)
         {
             return Insere("INSERT INTO ZUSUARIO (USUARIO, SENHA, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA) VALUES (@u, @s, @a, @l, @t, 0)",

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using Gestor.Classes;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
@@ -11,27 +11,6 @@ namespace Gestor.Tests
     public class Layer1Tests
     {
         static readonly string Cs = Stack.ConnectionString;
-
-        static string Unico()
-        {
-            return "T1_" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
-        }
-
-        static object Sql(string sql, params object[] p)
-        {
-            using (var con = new SqlConnection(Cs))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < p.Length; i += 2) cmd.Parameters.AddWithValue((string)p[i], p[i + 1] ?? DBNull.Value);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Insere(string sql, params object[] p)
-        {
-            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", p));
-        }
 
         static int Tabela(string nome)
         {
@@ -68,7 +47,7 @@ namespace Gestor.Tests
         [Fact]
         public void RecordOfEveryFieldKindIsSavedReadBackAndDeleted()
         {
-            string nome = Unico();
+            string nome = "T1_" + Unico();
             Sql("CREATE TABLE [" + nome + "] " + Colunas);
             int tab = Tabela(nome);
             try
@@ -121,7 +100,7 @@ namespace Gestor.Tests
         [Fact]
         public void SavingWithCodUpdatesGivenValuesKeepsTheOthersAndStoresEmptyAsNull()
         {
-            string nome = Unico();
+            string nome = "T1_" + Unico();
             Sql("CREATE TABLE [" + nome + "] " + Colunas);
             try
             {
@@ -149,7 +128,7 @@ namespace Gestor.Tests
         [Fact]
         public void RelationValuesComeWithAndWithoutFilter()
         {
-            string nome = Unico();
+            string nome = "T1_" + Unico();
             Sql("CREATE TABLE [" + nome + "] (COD INT IDENTITY(1,1) PRIMARY KEY, DESCRICAO NVARCHAR(50) NULL, GRUPO INT NULL)");
             int tab = Tabela(nome);
             try
@@ -181,7 +160,7 @@ namespace Gestor.Tests
         [Fact]
         public void ScreenOfATableComesWithItsGroupsAndFields()
         {
-            string nome = Unico();
+            string nome = "T1_" + Unico();
             int tab = Tabela(nome);
             int tela = 0;
             try
@@ -229,7 +208,7 @@ namespace Gestor.Tests
         [Fact]
         public void ScreenForAUserCarriesItsGrantOrIsNull()
         {
-            string nome = Unico();
+            string nome = "T1_" + Unico();
             int tela = Insere("INSERT INTO ZTELA (NOME, TIPO_TELA) VALUES (@n, 2)", "@n", nome);
             try
             {

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
-using System.IO;
 using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
-using System.Threading;
 using Gestor.Classes;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
@@ -15,27 +11,6 @@ namespace Gestor.Tests
     public class Layer2Tests
     {
         static readonly string Cs = Stack.ConnectionString;
-
-        static string Unico()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
-        }
-
-        static object Sql(string sql, params object[] p)
-        {
-            using (var con = new SqlConnection(Cs))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < p.Length; i += 2) cmd.Parameters.AddWithValue((string)p[i], p[i + 1]);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Insere(string sql, params object[] p)
-        {
-            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", p));
-        }
 
         [Fact]
         public void UnknownLoginGivesNull()
@@ -188,7 +163,7 @@ namespace Gestor.Tests
                 }
                 eml.EnviarEmail(dest.EMAIL, dest.NOME, auto.ASSUNTO, texto, auto.COPIA_DESTINO, auto.HTML);
 
-                string recebido = Corpo(LeMail(destino));
+                string recebido = Corpo(Mensagem(destino));
                 Assert.Contains("Seu login: " + login + ".", recebido);
                 Assert.DoesNotContain("#LOGIN#", recebido);
             }
@@ -199,42 +174,6 @@ namespace Gestor.Tests
                 Sql("DELETE FROM ZUSUARIO WHERE COD = @c", "@c", usuario);
                 Sql("DELETE FROM ZEMAIL WHERE COD = @c", "@c", conta);
             }
-        }
-
-        /// <summary>The newest message in MailDir/new addressed to destino.</summary>
-        static string LeMail(string destino)
-        {
-            for (int i = 0; i < 50; i++)
-            {
-                var achado = new DirectoryInfo(Path.Combine(Stack.MailDir, "new")).GetFiles()
-                    .OrderByDescending(f => f.LastWriteTimeUtc)
-                    .Select(f => File.ReadAllText(f.FullName))
-                    .FirstOrDefault(t => t.Contains(destino));
-                if (achado != null) return achado;
-                Thread.Sleep(200);
-            }
-            throw new Exception("No message for " + destino + " in " + Stack.MailDir);
-        }
-
-        /// <summary>The decoded body of a single-part message (base64 or quoted-printable).</summary>
-        static string Corpo(string mensagem)
-        {
-            var partes = Regex.Split(mensagem, "\r?\n\r?\n");
-            string cabecalho = partes[0], corpo = string.Join("\n\n", partes.Skip(1));
-            if (Regex.IsMatch(cabecalho, @"Content-Transfer-Encoding:\s*base64", RegexOptions.IgnoreCase))
-                return Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(corpo, @"\s", "")));
-            if (Regex.IsMatch(cabecalho, @"Content-Transfer-Encoding:\s*quoted-printable", RegexOptions.IgnoreCase))
-            {
-                var bytes = new List<byte>();
-                string q = Regex.Replace(corpo, "=\r?\n", "");
-                for (int i = 0; i < q.Length; i++)
-                {
-                    if (q[i] == '=' && i + 2 < q.Length) { bytes.Add(Convert.ToByte(q.Substring(i + 1, 2), 16)); i += 2; }
-                    else bytes.AddRange(Encoding.UTF8.GetBytes(q[i].ToString()));
-                }
-                return Encoding.UTF8.GetString(bytes.ToArray());
-            }
-            return corpo;
         }
 
         [Fact]

@@ -1,8 +1,8 @@
 using System;
-using System.Data.SqlClient;
 using System.Linq;
 using Gestor.Classes;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
@@ -12,18 +12,6 @@ namespace Gestor.Tests
         static readonly string Cs = Stack.ConnectionString;
         readonly string marca = "L3" + Guid.NewGuid().ToString("N").Substring(0, 12);
         readonly string competencia = "12/" + new Random().Next(2100, 2999);
-
-        static object Sql(string sql, params object[] nomesEValores)
-        {
-            using (var con = new SqlConnection(Cs))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < nomesEValores.Length; i += 2)
-                    cmd.Parameters.AddWithValue((string)nomesEValores[i], nomesEValores[i + 1] ?? DBNull.Value);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
 
         static int Cod(string tabela, string coluna, string valor)
         {

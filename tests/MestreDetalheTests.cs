@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
@@ -64,27 +64,6 @@ namespace Gestor.Tests
             t = tela;
             uc = "ctl00$MainContent$ucDetalhe" + t.I + "$";
             grid = "ctl00$MainContent$gvDetalhe" + t.I + "$";
-        }
-
-        static object Sql(string sql, params object[] p)
-        {
-            using (var con = new SqlConnection(Stack.ConnectionString))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < p.Length; i += 2) cmd.Parameters.AddWithValue((string)p[i], p[i + 1] ?? DBNull.Value);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Insere(string sql, params object[] p)
-        {
-            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", p));
-        }
-
-        static string Unico(string prefixo)
-        {
-            return prefixo + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
         /// <summary>A master named nome with one item per description.</summary>

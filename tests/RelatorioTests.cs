@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
@@ -13,23 +13,6 @@ namespace Gestor.Tests
         // The startup script that opens the parameter popup (the cancel handler before it names it too).
         const string Popup = "});Act.show('ctl00_MainContent_mpeParametros')";
         readonly string m = "R12" + Guid.NewGuid().ToString("N").Substring(0, 10);
-
-        static object Sql(string sql, params object[] nomesEValores)
-        {
-            using (var con = new SqlConnection(Stack.ConnectionString))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < nomesEValores.Length; i += 2)
-                    cmd.Parameters.AddWithValue((string)nomesEValores[i], nomesEValores[i + 1] ?? DBNull.Value);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Insere(string sql, params object[] nomesEValores)
-        {
-            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", nomesEValores));
-        }
 
         // The rows of this test go: other screens list the apartments, the menu lists the reports.
         public void Dispose()

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
@@ -12,23 +12,6 @@ namespace Gestor.Tests
     {
         const string Uc = "ctl00$MainContent$ucItem$";
         readonly string marca = "R16" + Guid.NewGuid().ToString("N").Substring(0, 10);
-
-        static object Sql(string sql, params object[] nomesEValores)
-        {
-            using (var con = new SqlConnection(Stack.ConnectionString))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < nomesEValores.Length; i += 2)
-                    cmd.Parameters.AddWithValue((string)nomesEValores[i], nomesEValores[i + 1]);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Insere(string sql, params object[] nomesEValores)
-        {
-            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", nomesEValores));
-        }
 
         static Browser Admin(string pagina)
         {

@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Web;
+using Xunit;
 
 namespace Gestor.Tests
 {
@@ -13,6 +19,79 @@ namespace Gestor.Tests
         public static readonly string Url = Environment.GetEnvironmentVariable("GESTOR_URL") ?? "http://127.0.0.1:8080/";
         public static readonly string MailDir = Environment.GetEnvironmentVariable("GESTOR_MAILDIR");
         public const string ConnectionString = "Data Source=127.0.0.1,1433;Initial Catalog=GESTOR;User ID=sa;Password=gestor;Encrypt=false";
+
+        /// <summary>Runs sql on the stand-in with the parameters given as name, value pairs (null goes as DBNull); the first column of the first row.</summary>
+        public static object Sql(string sql, params object[] nomesEValores)
+        {
+            using (var con = new SqlConnection(ConnectionString))
+            using (var cmd = new SqlCommand(sql, con))
+            {
+                for (int i = 0; i < nomesEValores.Length; i += 2)
+                    cmd.Parameters.AddWithValue((string)nomesEValores[i], nomesEValores[i + 1] ?? DBNull.Value);
+                con.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        /// <summary>Runs an INSERT as Sql does; the identity it made.</summary>
+        public static int Insere(string sql, params object[] nomesEValores)
+        {
+            return Convert.ToInt32(Sql(sql + "; SELECT SCOPE_IDENTITY()", nomesEValores));
+        }
+
+        /// <summary>Eight hex digits in upper case, new each time.</summary>
+        public static string Unico()
+        {
+            return Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+        }
+
+        /// <summary>prefixo, a space and eight hex digits in lower case, new each time.</summary>
+        public static string Unico(string prefixo)
+        {
+            return prefixo + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>The messages in MailDir/new addressed to destino, newest first, waiting up to 10 s for the first.</summary>
+        public static List<string> Mensagens(string destino, int espera = 50)
+        {
+            for (int i = 0; ; i++)
+            {
+                var achados = new DirectoryInfo(Path.Combine(MailDir, "new")).GetFiles()
+                    .OrderByDescending(f => f.LastWriteTimeUtc)
+                    .Select(f => File.ReadAllText(f.FullName)).Where(t => t.Contains(destino)).ToList();
+                if (achados.Count > 0 || i >= espera) return achados;
+                Thread.Sleep(200);
+            }
+        }
+
+        /// <summary>The newest message in MailDir/new addressed to destino; fails when none comes.</summary>
+        public static string Mensagem(string destino)
+        {
+            var m = Mensagens(destino);
+            Assert.True(m.Count > 0, "No message for " + destino + " in " + MailDir);
+            return m[0];
+        }
+
+        /// <summary>The decoded body of a single-part message (base64 or quoted-printable).</summary>
+        public static string Corpo(string mensagem)
+        {
+            var partes = Regex.Split(mensagem, "\r?\n\r?\n");
+            string cabecalho = partes[0], corpo = string.Join("\n\n", partes.Skip(1));
+            if (Regex.IsMatch(cabecalho, @"Content-Transfer-Encoding:\s*base64", RegexOptions.IgnoreCase))
+                return Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(corpo, @"\s", "")));
+            if (Regex.IsMatch(cabecalho, @"Content-Transfer-Encoding:\s*quoted-printable", RegexOptions.IgnoreCase))
+            {
+                var bytes = new List<byte>();
+                string q = Regex.Replace(corpo, "=\r?\n", "");
+                for (int i = 0; i < q.Length; i++)
+                {
+                    if (q[i] == '=' && i + 2 < q.Length) { bytes.Add(Convert.ToByte(q.Substring(i + 1, 2), 16)); i += 2; }
+                    else bytes.AddRange(Encoding.UTF8.GetBytes(q[i].ToString()));
+                }
+                return Encoding.UTF8.GetString(bytes.ToArray());
+            }
+            return corpo;
+        }
     }
 
     /// <summary>A browser's part in a WebForms round trip: cookies, the last page and its form.</summary>

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Gestor.Classes;
 using Xunit;
+using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
@@ -117,23 +118,6 @@ namespace Gestor.Tests
     {
         readonly int cidades, clientes, sp, rj;
 
-        static object Executa(string sql, params object[] pares)
-        {
-            using (var con = new SqlConnection(Stack.ConnectionString))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < pares.Length; i += 2)
-                    cmd.Parameters.AddWithValue((string)pares[i], pares[i + 1]);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        static int Insere(string sql, params object[] pares)
-        {
-            return Convert.ToInt32(Executa(sql + "; SELECT SCOPE_IDENTITY()", pares));
-        }
-
         static int Campo(int tabela, string nome, int tipo, int ordem, bool visivel = true, int tabelaRel = 0, int campoRel = 0)
         {
             return Insere("INSERT INTO ZCAMPOS (COD_TABELA, NOME_CAMPO, NOME_CAPTION, TIPO_CAMPO, VISIVEL, TABELA_REL, CAMPO_REL, ORDEM) VALUES (@T, @N, @C, @K, @V, @TR, @CR, @O)",
@@ -143,8 +127,8 @@ namespace Gestor.Tests
         public WebUtilGradeTests()
         {
             Dispose();
-            Executa("CREATE TABLE WU_CIDADES (COD INT IDENTITY(1,1) PRIMARY KEY, DESCRICAO NVARCHAR(100) NULL)");
-            Executa("CREATE TABLE WU_CLIENTES (COD INT IDENTITY(1,1) PRIMARY KEY, NOME NVARCHAR(100) NULL, SENHA NVARCHAR(50) NULL, OCULTO NVARCHAR(50) NULL, CIDADE INT NULL)");
+            Sql("CREATE TABLE WU_CIDADES (COD INT IDENTITY(1,1) PRIMARY KEY, DESCRICAO NVARCHAR(100) NULL)");
+            Sql("CREATE TABLE WU_CLIENTES (COD INT IDENTITY(1,1) PRIMARY KEY, NOME NVARCHAR(100) NULL, SENHA NVARCHAR(50) NULL, OCULTO NVARCHAR(50) NULL, CIDADE INT NULL)");
             cidades = Insere("INSERT INTO ZTABELAS (NOME) VALUES ('WU_CIDADES')");
             clientes = Insere("INSERT INTO ZTABELAS (NOME) VALUES ('WU_CLIENTES')");
             Campo(cidades, "COD", 1, 1);
@@ -155,20 +139,20 @@ namespace Gestor.Tests
             Campo(clientes, "SENHA", 12, 4);
             Campo(clientes, "OCULTO", 1, 5, false);
             Campo(clientes, "CIDADE", 2, 6, true, cidades, descricao);
-            Executa("INSERT INTO ZRELACIONAMENTOS (TABELA_MESTRE, TABELA_DETALHE, COLUNA) VALUES (@M, @D, 'CIDADE')", "@M", cidades, "@D", clientes);
+            Sql("INSERT INTO ZRELACIONAMENTOS (TABELA_MESTRE, TABELA_DETALHE, COLUNA) VALUES (@M, @D, 'CIDADE')", "@M", cidades, "@D", clientes);
             sp = Insere("INSERT INTO WU_CIDADES (DESCRICAO) VALUES (N'São Paulo')");
             rj = Insere("INSERT INTO WU_CIDADES (DESCRICAO) VALUES (N'Niterói')");
-            Executa("INSERT INTO WU_CLIENTES (NOME, SENHA, CIDADE) VALUES ('Ana', 'x', @C)", "@C", sp);
-            Executa("INSERT INTO WU_CLIENTES (NOME, SENHA, CIDADE) VALUES ('Bia', 'y', @C)", "@C", rj);
+            Sql("INSERT INTO WU_CLIENTES (NOME, SENHA, CIDADE) VALUES ('Ana', 'x', @C)", "@C", sp);
+            Sql("INSERT INTO WU_CLIENTES (NOME, SENHA, CIDADE) VALUES ('Bia', 'y', @C)", "@C", rj);
         }
 
         public void Dispose()
         {
-            Executa("DELETE FROM ZRELACIONAMENTOS WHERE COLUNA = 'CIDADE' AND TABELA_DETALHE IN (SELECT COD FROM ZTABELAS WHERE NOME = 'WU_CLIENTES')");
-            Executa("DELETE FROM ZCAMPOS WHERE COD_TABELA IN (SELECT COD FROM ZTABELAS WHERE NOME IN ('WU_CIDADES', 'WU_CLIENTES'))");
-            Executa("DELETE FROM ZTABELAS WHERE NOME IN ('WU_CIDADES', 'WU_CLIENTES')");
-            Executa("DROP TABLE IF EXISTS WU_CLIENTES");
-            Executa("DROP TABLE IF EXISTS WU_CIDADES");
+            Sql("DELETE FROM ZRELACIONAMENTOS WHERE COLUNA = 'CIDADE' AND TABELA_DETALHE IN (SELECT COD FROM ZTABELAS WHERE NOME = 'WU_CLIENTES')");
+            Sql("DELETE FROM ZCAMPOS WHERE COD_TABELA IN (SELECT COD FROM ZTABELAS WHERE NOME IN ('WU_CIDADES', 'WU_CLIENTES'))");
+            Sql("DELETE FROM ZTABELAS WHERE NOME IN ('WU_CIDADES', 'WU_CLIENTES')");
+            Sql("DROP TABLE IF EXISTS WU_CLIENTES");
+            Sql("DROP TABLE IF EXISTS WU_CIDADES");
         }
 
         static DataTable Consulta(string sql)
