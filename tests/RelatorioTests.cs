@@ -271,5 +271,23 @@ namespace Gestor.Tests
                 Sql("DELETE FROM ZMENU WHERE COD = @m", "@m", menu);
             }
         }
+
+        [Fact]
+        public void RdlcLookupParameterPicksARowAndConfirmarShowsItsRows()
+        {
+            int[] ap = Apartamentos();
+            int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE COD = [K]", new object[] { "Lk", "[K]", 11 });
+            var b = Admin("relatorio.aspx?rpt=" + cod);
+
+            // The lookup's grid lists the apartments; its Selecionar link on B puts B into the combo.
+            string linha = Regex.Match(b.Html, "Select\\$(\\d+)[^<]*</a></td><td>" + ap[1] + "</td>").Groups[1].Value;
+
+            b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Select$" + linha } }, target: F + "lk" + m + "Lk$gvLockup");
+            Assert.Contains("<option selected=\"selected\" value=\"" + ap[1] + "\">", b.Html);
+
+            b.Post(new Dictionary<string, string>(), button: F + "btnConfirmar");
+            Assert.Contains("<td>" + ap[1] + "</td><td>" + m + "B</td>", Relatorio(b.Html));
+            Assert.DoesNotContain(m + "A", Relatorio(b.Html));
+        }
     }
 }
