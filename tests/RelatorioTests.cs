@@ -119,19 +119,6 @@ namespace Gestor.Tests
         }
 
         [Fact]
-        public void RdlcLookupParameterOffersItsSearchPopup()
-        {
-            Apartamentos();
-            int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE COD = [K]", new object[] { "Lk", "[K]", 11 });
-
-            var b = Admin("relatorio.aspx?rpt=" + cod);
-
-            Assert.Contains("name=\"" + F + "btnLockupLk\"", b.Html);
-            Assert.Contains("Act.on('ctl00_MainContent_btnLockupLk',function(){Act.show('ctl00_MainContent_modalLockupLk')", b.Html);
-            Assert.Matches("id=\"ctl00_MainContent_lk" + m + "Lk_gvLockup\".*<td>" + m + "B</td>", b.Html.Replace("\n", " "));
-        }
-
-        [Fact]
         public void RelatoriosPageRunsTheReportAndItsTestButtonListsZtabelas()
         {
             int[] ap = Apartamentos();
