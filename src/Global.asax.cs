@@ -49,7 +49,7 @@ public class Global : HttpApplication
 
         var error = Server.GetLastError().GetBaseException();
 
-        string redirect = string.Format("~/Erro.aspx?erro={0}", error.Message.Replace("\r"," ").Replace("\n"," "));
+        string redirect = string.Format("~/Erro.aspx?erro={0}", HttpUtility.UrlEncode(error.Message.Replace("\r"," ").Replace("\n"," ")));
 
 
         if (error != null)
