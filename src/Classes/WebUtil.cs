@@ -136,8 +136,9 @@ namespace Gestor.Classes
                     case (int)TpCampos.rico:
                     case 18:
                         TextBox txt = Texto(pnlContent, tabela, cp.NOME_CAMPO);
+                        // Mono writes a multi-line box's text after the markup's indentation tabs, which the browser posts back.
                         if (txt != null)
-                            cp.VALOR = txt.Text;
+                            cp.VALOR = txt.TextMode == TextBoxMode.MultiLine ? txt.Text.TrimStart('\t') : txt.Text;
                         break;
                     case (int)TpCampos.ddl:
                     case 19:
