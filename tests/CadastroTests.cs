@@ -198,7 +198,7 @@ namespace Gestor.Tests
                 "chkl" + T + "UFS_12", "rbl" + T + "PESSOA_1", "rbl" + T + "SEXO_1", "txt" + T + "NASCIMENTO", "html" + T + "TEXTO", "txt" + T + "OBS",
                 "imgup" + T + "FOTO", "fup" + T + "FOTObtn", "dow" + T + "FOTO", "txt" + T + "ARQUIVO", "fup" + T + "ARQUIVObtn", "fup" + T + "ARQUIVO_UpFile" })
                 Assert.Contains("id=\"ctl00_MainContent_" + id + "\"", b.Html);
-            Assert.Equal("___.___.___-__", Valor(b, "txt" + T + "CPF"));
+            Assert.Equal("", Valor(b, "txt" + T + "CPF"));
             Assert.Equal(new[] { "", "Olinda", "Recife" }, Opcoes(b, "ddl" + T + "CIDADE"));
             Assert.Equal(new[] { "" }, Opcoes(b, "ddl" + T + "CLIENTE"));
             Assert.Contains("Cliente 001", b.Html);

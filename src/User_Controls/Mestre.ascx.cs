@@ -137,7 +137,6 @@ namespace Gestor.User_Controls
 
                 }
             }
-            mpeCadastro.Show();
         }
 
         /// <summary>

@@ -34,12 +34,11 @@ for(k=0;k<m.length;k++){ch=m.charAt(k);if(ch=='\\')sl.push([0,m.charAt(++k)]);el
 function lt(c){return c.toLowerCase()!=c.toUpperCase();}
 function fits(y,c){var f=flt.indexOf(c)>=0,g=/\d/.test(c);return y=='9'?g:y=='L'?lt(c):y=='$'?lt(c)||c==' ':y=='C'?f:y=='A'?lt(c)||f:y=='N'?g||f:true;}
 function fmt(v){var r=[],o='',n=0,e=0,s,q;for(k=0;k<v.length;k++)if(v.charAt(k)!==p)r.push(v.charAt(k));
-for(s=0;s<sl.length;s++){q=sl[s];if(!q[0]){if(!p&&!r.length)break;o+=q[1];if(r[0]==q[1])r.shift();continue;}
-while(r.length&&!fits(q[1],r[0]))r.shift();if(r.length){o+=r.shift();n++;e=o.length;}else if(p)o+=p;else break;}
+for(s=0;s<sl.length;s++){q=sl[s];if(!q[0]){if(!r.length)break;o+=q[1];if(r[0]==q[1])r.shift();continue;}
+while(r.length&&!fits(q[1],r[0]))r.shift();if(r.length){o+=r.shift();n++;e=o.length;}else break;}
 t._n=n;return [o,e];}
 t.addEventListener('input',function(){var f=fmt(t.value);t.value=f[0];try{t.setSelectionRange(f[1],f[1]);}catch(x){}});
-t.addEventListener('focus',function(){if(!t.value&&p){t.value=fmt('')[0];try{t.setSelectionRange(0,0);}catch(x){}}});
-t.addEventListener('blur',function(){fmt(t.value);if(!t._n)t.value=clr?'':fmt('')[0];else if(clr&&p)t.value=t.value.split(p).join('');});};
+t.addEventListener('blur',function(){fmt(t.value);if(!t._n)t.value='';});};
 A.pwd=function(i,o){var t=$(i);if(!t||t._ap)return;t._ap=1;t.addEventListener('input',function(){var s=$(i+'_strength'),v=t.value,w=o.w,
 g=(v.match(/\d/g)||[]).length,sc=w[0]*Math.min(v.length/o.len,1)+w[1]*Math.min(g/Math.max(o.num,1),1)+w[2]*(/[a-z]/.test(v)&&/[A-Z]/.test(v)?1:0)+w[3]*(/[^A-Za-z0-9]/.test(v)?1:0),
 k=Math.min(o.d.length-1,Math.floor(sc*o.d.length/100));if(!s){s=d.createElement('div');s.id=i+'_strength';t.parentNode.insertBefore(s,t.nextSibling);}

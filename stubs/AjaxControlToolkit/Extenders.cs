@@ -109,9 +109,7 @@ namespace AjaxControlToolkit
 
     /// <summary>Input mask for None/Date/Time masks: typed characters are fitted into the mask
     /// (9 digit, L letter, $ letter or space, C Filtered, A letter or Filtered, N digit or Filtered,
-    /// ? any, \x literal) with PromptCharacter in the empty places. Number masks are left as typed.
-    /// With ClearMaskOnLostFocus false an empty box holds the prompt ("___.___.___-__"), so a
-    /// RequiredFieldValidator whose InitialValue is the prompt counts it as not filled.</summary>
+    /// ? any, \x literal) as they are typed; a box left empty stays empty. Number masks are left as typed.</summary>
     public class MaskedEditExtender : ExtenderControlBase
     {
         public MaskedEditExtender()
@@ -141,28 +139,12 @@ namespace AjaxControlToolkit
         public bool MessageValidatorTip { get; set; }
         public bool ErrorTooltipEnabled { get; set; }
 
-        /// <summary>The mask with PromptCharacter in every place to fill, "" when there is none.</summary>
-        internal string Prompt()
-        {
-            if (string.IsNullOrEmpty(PromptCharacter)) return "";
-            var b = new System.Text.StringBuilder();
-            for (int i = 0; i < Mask.Length; i++)
-            {
-                char ch = Mask[i];
-                if (ch == '\\' && i + 1 < Mask.Length) b.Append(Mask[++i]);
-                else b.Append("9LCAN?$".IndexOf(ch) >= 0 ? PromptCharacter : ch.ToString());
-            }
-            return b.ToString();
-        }
-
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
             if (MaskType == MaskedEditType.Number || string.IsNullOrEmpty(Mask)) return;
             var box = Act.Find(this, TargetControlID) as TextBox;
             if (box == null) return;
-            if (!ClearMaskOnLostFocus && box.Text.Length == 0 && box.Enabled && !box.ReadOnly)
-                box.Text = Prompt();
             Act.Startup(this, "mee:" + UniqueID, "Act.mask(" + Act.Str(box.ClientID) + "," + Act.Str(Mask) + "," +
                 Act.Str(PromptCharacter ?? "") + "," + (ClearMaskOnLostFocus ? "1" : "0") + "," + Act.Str(Filtered) + ");");
         }
