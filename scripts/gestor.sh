@@ -18,6 +18,8 @@ install_packages() {
     command -v nginx >/dev/null || need+=(nginx-light)
     command -v mariadbd >/dev/null || need+=(mariadb-server)
     /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || need+=(python3-aiosmtpd)
+    command -v chromium >/dev/null || need+=(chromium)
+    command -v chromedriver >/dev/null || need+=(chromium-driver)
     if [ ${#need[@]} -gt 0 ]; then
         log "installing ${need[*]}"
         apt-get update -q >/dev/null
