@@ -180,6 +180,7 @@ namespace Gestor
                             CssClass = "menu",
                             PathSeparator = '-',
                             EnableViewState = true,
+                            RenderingMode = MenuRenderingMode.Table,
                             IncludeStyleBlock = true,
                             Orientation = System.Web.UI.WebControls.Orientation.Horizontal
                         };
@@ -341,6 +342,7 @@ namespace Gestor
                             CssClass = "menu",
                             PathSeparator = '-',
                             EnableViewState = true,
+                            RenderingMode = MenuRenderingMode.Table,
                             IncludeStyleBlock = true,
                             Orientation = System.Web.UI.WebControls.Orientation.Vertical
                         };
