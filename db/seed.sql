@@ -74,6 +74,12 @@ INSERT INTO ZMENU (COD, NOME) VALUES (2, N'Relatórios');
 INSERT INTO ZMENU (COD, NOME) VALUES (3, N'Condomínio');
 SET IDENTITY_INSERT ZMENU OFF;
 
+-- The pages reached through menu items (ZMENU_ITEM.URL_CUSTOM): slips and bank return files in
+-- Condomínio, the manual e-mail in Cadastros. Only ADMIN may issue an extra fee (ACESSO_EXCLUSIVO).
+INSERT INTO ZMENU_ITEM (NOME, MENU_PAI, URL_CUSTOM, ACESSO_EXCLUSIVO) SELECT N'Emissão de boletos', 3, '~/GeraBoleto.aspx', COD FROM ZUSUARIO WHERE USUARIO = 'ADMIN';
+INSERT INTO ZMENU_ITEM (NOME, MENU_PAI, URL_CUSTOM) VALUES (N'Retorno bancário', 3, '~/Trans_Bancaria/RetornoRemessa.aspx');
+INSERT INTO ZMENU_ITEM (NOME, MENU_PAI, URL_CUSTOM) VALUES (N'Envio de e-mail', 1, '~/Mail.aspx');
+
 -- Issue 15: web service 1 is the SOAP stand-in served by the host (stubs/WebService, /ws); its
 -- method 1 is the one Teste_WS_2.aspx invokes (Testar, parameter CTESTE).
 

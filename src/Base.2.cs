@@ -219,7 +219,7 @@ namespace Gestor
                                         // here. The ModalPopupExtender below refers to these same
                                         // transformed IDs, so both sides must use the same
                                         // transformation.
-                                        btnLockup.ID = TrocaCaracter("btnLockup" + campo.NOME_CAMPO);
+                                        btnLockup.ID = TrocaCaracter("btnLockupP" + campo.NOME_CAMPO);
                                         btnLockup.ImageUrl = "~/imagens/lupa.png";
                                         btnLockup.Width = 15;
                                         btnLockup.Style.Add(HtmlTextWriterStyle.MarginLeft, "5px");
@@ -227,21 +227,21 @@ namespace Gestor
                                         pnlCamposPesquisa.Controls.Add(btnLockup);
 
                                         Panel pnlLockup = new Panel();
-                                        pnlLockup.ID = TrocaCaracter("pnlLockup" + campo.NOME_CAMPO);
+                                        pnlLockup.ID = TrocaCaracter("pnlLockupP" + campo.NOME_CAMPO);
                                         pnlLockup.CssClass = "content_detalhe";
 
                                         // The control must be created with LoadControl so its
                                         // .ascx markup is parsed. A plain constructor call would
                                         // not load the markup.
                                         Gestor.User_Controls.Lockup lkPesquisa = (Gestor.User_Controls.Lockup)this.LoadControl("~/User_Controls/Lockup.ascx");
-                                        lkPesquisa.ID = TrocaCaracter("lk" + tabela + campo.NOME_CAMPO);
+                                        lkPesquisa.ID = TrocaCaracter("lkP" + tabela + campo.NOME_CAMPO);
                                         lkPesquisa.CONNECTIONSTRING = connectionString;
                                         // Must match the drop-down ID built above ("ddlP" + tabela
                                         // + NOME_CAMPO), because the lookup writes its choice into
                                         // that control.
                                         lkPesquisa.CAMPOLOCKUP = "ddlP" + tabela + campo.NOME_CAMPO;
                                         lkPesquisa.PAINELCONTENT = "upPesquisa";
-                                        lkPesquisa.NOMECAMPO = campo.NOME_CAMPO;
+                                        lkPesquisa.NOMECAMPO = "P" + campo.NOME_CAMPO;
                                         lkPesquisa.TABELAREL = campo.TABELA_REL;
                                         lkPesquisa.CAMPOREL = campo.CAMPO_REL;
                                         lkPesquisa.NOMETABELA = campo.NOME_TABELA_REL;
@@ -250,11 +250,11 @@ namespace Gestor
                                         pnlLockup.Controls.Add(lkPesquisa);
 
                                         Panel btnFecha = new Panel();
-                                        btnFecha.ID = TrocaCaracter("pnlFechar" + campo.NOME_CAMPO);
+                                        btnFecha.ID = TrocaCaracter("pnlFecharP" + campo.NOME_CAMPO);
                                         btnFecha.Style.Add(HtmlTextWriterStyle.TextAlign, "Center");
 
                                         System.Web.UI.WebControls.Button btnCancelar = new System.Web.UI.WebControls.Button();
-                                        btnCancelar.ID = TrocaCaracter("btnFechar" + campo.NOME_CAMPO);
+                                        btnCancelar.ID = TrocaCaracter("btnFecharP" + campo.NOME_CAMPO);
                                         btnCancelar.Text = "Cancelar";
                                         btnCancelar.CssClass = "btn btn-primary";
 
@@ -268,7 +268,7 @@ namespace Gestor
                                         // sibling controls above, in the same naming container, or
                                         // the extender cannot find them.
                                         ModalPopupExtender mpLockup = new ModalPopupExtender();
-                                        mpLockup.ID = TrocaCaracter("modalLockup" + campo.NOME_CAMPO);
+                                        mpLockup.ID = TrocaCaracter("modalLockupP" + campo.NOME_CAMPO);
                                         mpLockup.TargetControlID = btnLockup.ID;
                                         mpLockup.CancelControlID = btnCancelar.ID;
                                         mpLockup.PopupControlID = pnlLockup.ID;

@@ -361,8 +361,8 @@ namespace Gestor
                                         {
                                             var imgLookup = new ImageButton();
                                             // These lookup IDs omit tabela and pass through
-                                            // TrocaCaracter. Two tables on one page with the same
-                                            // NOME_CAMPO would produce the same IDs.
+                                            // TrocaCaracter; the search panel's carry a P, as its
+                                            // drop-downs do, so a searchable field has both.
                                             imgLookup.ID = TrocaCaracter(string.Format("btnLockup{0}", campo.NOME_CAMPO));
                                             imgLookup.ImageUrl = "~/imagens/lupa.png";
                                             imgLookup.Width = 15;

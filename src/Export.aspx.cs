@@ -56,7 +56,11 @@ namespace Gestor
                         Response.Write(sw.ToString());
 
                         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);
-                        Response.End();
+                        // The table alone: sent now, the page's own rendering suppressed, and no
+                        // Response.End, whose abort the catch below would report as an error.
+                        Response.Flush();
+                        Response.SuppressContent = true;
+                        Context.ApplicationInstance.CompleteRequest();
 
                     }
                 }

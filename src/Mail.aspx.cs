@@ -26,7 +26,7 @@ public partial class Mail : Gestor.Base
         {
             Email mail = new Email().Get_allEmails(connectionString, "").First();
 
-            mail.EnviarEmail(txtDestinatario.Text, "", this.txtAssunto.Text, this.txtMensagem.Text, "");
+            mail.EnviarEmail(txtDestinatario.Text, "", this.txtAssunto.Text, this.txtMensagem.Text, this.txtCopia.Text);
 
             _basemaster.HandlerMessage("Email enviado com sucesso");
         }

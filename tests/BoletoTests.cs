@@ -21,12 +21,23 @@ namespace Gestor.Tests
             return Insere("INSERT INTO ZUSUARIO (USUARIO, SENHA, NOME, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA) VALUES (@u, 'x', @u, 1, 0, 0, 0)", "@u", marca + sufixo);
         }
 
-        // A menu item whose URL_CUSTOM names the page, opened to the given users.
+        // The seeded Condomínio item of the page, opened to the given users; exclusivo (the users who may issue a fee) holds until Dispose.
         void Menu(string url, string exclusivo, params int[] usuarios)
         {
-            int item = Insere("INSERT INTO ZMENU_ITEM (NOME, MENU_PAI, URL_CUSTOM, ACESSO_EXCLUSIVO) VALUES (@n, 0, @u, @e)", "@n", marca, "@u", url, "@e", exclusivo);
+            int item = Convert.ToInt32(Sql("SELECT COD FROM ZMENU_ITEM WHERE MENU_PAI = 3 AND URL_CUSTOM = @u", "@u", url));
+            if (exclusivo != null)
+                Sql("UPDATE ZMENU_ITEM SET ACESSO_EXCLUSIVO = @e WHERE COD = @i", "@e", exclusivo, "@i", item);
             foreach (int u in usuarios)
                 Sql("INSERT INTO ZMENU_ITEM_ACESSO (COD_MENU_ITEM, COD_USUARIO) VALUES (@i, @u)", "@i", item, "@u", u);
+        }
+
+        readonly object exclusivos = Sql("SELECT ACESSO_EXCLUSIVO FROM ZMENU_ITEM WHERE URL_CUSTOM = '~/GeraBoleto.aspx'");
+
+        // Opens GeraBoleto from the side menu of the home page.
+        static void Boletos(Browser b)
+        {
+            b.Get("Default.aspx");
+            b.Menu("Condominio", "Emissão de boletos");
         }
 
         Browser Entra(string sufixo)
@@ -54,11 +65,11 @@ namespace Gestor.Tests
         {
             Sql("DELETE FROM CONTAS_RECEBER WHERE COD_AP IN (SELECT COD FROM APARTAMENTOS WHERE DESCRICAO LIKE @m)", "@m", marca + "%");
             Sql("DELETE FROM APARTAMENTOS WHERE DESCRICAO LIKE @m", "@m", marca + "%");
-            Sql("DELETE FROM CEDENTES WHERE NOME_CEDENTE = @m", "@m", marca);
+            Sql("DELETE FROM CEDENTES WHERE NOME_CEDENTE LIKE @m", "@m", marca + "%");
             Sql("DELETE FROM BALANCETE_RECEITAS WHERE COMPETENCIA = @c", "@c", competencia);
             Sql("DELETE FROM BALANCETE_DESPESAS WHERE COMPETENCIA = @c", "@c", competencia);
-            Sql("DELETE FROM ZMENU_ITEM_ACESSO WHERE COD_MENU_ITEM IN (SELECT COD FROM ZMENU_ITEM WHERE NOME = @m)", "@m", marca);
-            Sql("DELETE FROM ZMENU_ITEM WHERE NOME = @m", "@m", marca);
+            Sql("DELETE FROM ZMENU_ITEM_ACESSO WHERE COD_USUARIO IN (SELECT COD FROM ZUSUARIO WHERE USUARIO LIKE @m)", "@m", marca + "%");
+            Sql("UPDATE ZMENU_ITEM SET ACESSO_EXCLUSIVO = @e WHERE URL_CUSTOM = '~/GeraBoleto.aspx'", "@e", exclusivos);
             Sql("DELETE FROM ZUSUARIO WHERE USUARIO LIKE @m", "@m", marca + "%");
         }
 
@@ -94,17 +105,16 @@ namespace Gestor.Tests
         public void ApartmentsListedAreThoseTheUserMayBill()
         {
             int morador = Usuario("M"), sindico = Usuario("S");
-            Menu("GeraBoleto.aspx", null, morador);
-            Menu("~/GeraBoleto.aspx", "0, " + sindico, sindico);
+            Menu("~/GeraBoleto.aspx", "0, " + sindico, morador, sindico);
             int meu = Apartamento("1", morador), dele = Apartamento("2", null, morador), outro = Apartamento("3");
 
             var b = Entra("M");
-            b.Get("GeraBoleto.aspx");
+            Boletos(b);
             Assert.Equal(new[] { meu.ToString(), dele.ToString() }, Apartamentos(b));
             Assert.DoesNotContain(P + "chkTaxa", b.Html);
 
             var s = Entra("S");
-            s.Get("GeraBoleto.aspx");
+            Boletos(s);
             Assert.Subset(new HashSet<string>(Apartamentos(s)), new HashSet<string> { "", meu.ToString(), dele.ToString(), outro.ToString() });
             s.Post(new Dictionary<string, string> { { P + "chkTaxa", "on" } }, target: P + "chkTaxa");
             Assert.Contains(P + "txtValor", s.Html);
@@ -114,7 +124,7 @@ namespace Gestor.Tests
         public void TypingTheMonthProposesTheDueDate()
         {
             var b = Entra(null);
-            b.Get("GeraBoleto.aspx");
+            Boletos(b);
             string mes = DateTime.Today.ToString("MM/yyyy");
             b.Post(new Dictionary<string, string> { { P + "txtCompetencia", mes } }, target: P + "txtCompetencia");
 
@@ -134,7 +144,7 @@ namespace Gestor.Tests
             Titulo(ap, venc, 999m, "123450009", "01/2099");
 
             var b = Entra(null);
-            b.Get("GeraBoleto.aspx");
+            Boletos(b);
             string popup = Gera(b, ap, competencia, venc.ToString("dd/MM/yyyy"));
 
             Assert.StartsWith("BolCaixa.aspx?comp=" + Uri.EscapeDataString(competencia) + "&ap=" + ap + "&", popup, StringComparison.OrdinalIgnoreCase);
@@ -149,7 +159,7 @@ namespace Gestor.Tests
             int ap = Apartamento("1");
             Titulo(ap, venc, 100m, "123450001");
             var b = Entra(null);
-            b.Get("GeraBoleto.aspx");
+            Boletos(b);
 
             Assert.Equal("", Gera(b, ap, "", venc.ToString("dd/MM/yyyy")));
             Assert.Contains("OBRIGAT", b.Html);
@@ -169,7 +179,7 @@ namespace Gestor.Tests
             Sql("INSERT INTO BALANCETE_DESPESAS (COMPETENCIA, DESCRICAO_DESPESA, COMP_DESPESA, VR_DESPESA) VALUES (@c, @d, '06/2099', 800.00)", "@c", competencia, "@d", marca + "D");
 
             var b = Entra(null);
-            b.Get("GeraBoleto.aspx");
+            Boletos(b);
             b.Get(Gera(b, ap, competencia, venc.ToString("dd/MM/yyyy"), "chkBalancete"));
 
             Assert.Contains("class=\"vencimento\">" + venc.ToString("dd/MM/yyyy") + "<", b.Html);
@@ -192,7 +202,7 @@ namespace Gestor.Tests
             Titulo(ap, venc, 100m, "123450001");
             Titulo(ap, venc, 150m, "123450002");
             var b = Entra(null);
-            b.Get("GeraBoleto.aspx");
+            Boletos(b);
             string popup = Gera(b, ap, competencia, venc.ToString("dd/MM/yyyy"), "chkBalancete");
 
             b.Get(popup);
@@ -220,11 +230,11 @@ namespace Gestor.Tests
         public void ExclusiveUserIssuesAFeeOrASecondCopy()
         {
             int sindico = Usuario("S");
-            Menu("GeraBoleto.aspx", sindico.ToString(), sindico);
+            Menu("~/GeraBoleto.aspx", sindico.ToString(), sindico);
             int ap = Apartamento("1");
             Titulo(ap, venc, 100m, "123450001");
             var b = Entra("S");
-            b.Get("GeraBoleto.aspx");
+            Boletos(b);
             b.Post(new Dictionary<string, string> { { P + "chkTaxa", "on" } }, target: P + "chkTaxa");
 
             Assert.Equal("", Gera(b, ap, competencia, venc.ToString("dd/MM/yyyy")));
@@ -236,13 +246,29 @@ namespace Gestor.Tests
             Assert.Single(Regex.Matches(b.Html, "class=\"boletoBancario\"").Cast<Match>());
             Assert.Equal(2, Convert.ToInt32(Sql("SELECT COUNT(*) FROM CONTAS_RECEBER WHERE COD_AP = @a", "@a", ap)));
 
-            b.Get("GeraBoleto.aspx");
+            Boletos(b);
             b.Post(new Dictionary<string, string> { { P + "chkTaxa", "on" } }, target: P + "chkTaxa");
             b.Post(new Dictionary<string, string> { { P + "txtValor", "50,00" }, { P + "txtObs", marca } });
             b.Get(Gera(b, ap, competencia, venc.ToString("dd/MM/yyyy"), "chkSegVia"));
             Assert.Equal(2, Regex.Matches(b.Html, "class=\"boletoBancario\"").Count);
             Assert.Contains("class=\"valorDocumento\">100,00<", b.Html);
             Assert.Equal(2, Convert.ToInt32(Sql("SELECT COUNT(*) FROM CONTAS_RECEBER WHERE COD_AP = @a", "@a", ap)));
+        }
+
+        [Fact]
+        public void FeeGoesOnTheCedenteOfTheApartmentsTitles()
+        {
+            Titulo(Apartamento("1"), venc, 100m, "123450001");
+            int cedente = Insere("INSERT INTO CEDENTES (NOME_CEDENTE, CNPJ_CEDENTE, COD_BANCO, AGENCIA, CONTA, DV, CARTEIRA, ESPECIE) VALUES (@n, '11444777000161', 104, '4321', '654321', '1', 'SR', 'DM')", "@n", marca + "2");
+            int ap = Apartamento("2");
+            Sql("INSERT INTO CONTAS_RECEBER (COD_AP, COD_CEDENTE, COMPETENCIA, VENCIMENTO, VALOR, NOSSO_NUMERO, PAGO) VALUES (@a, @c, @m, @v, 80, '123450002', 1)",
+                "@a", ap, "@c", cedente, "@m", competencia, "@v", venc);
+            var b = Entra(null);
+            Boletos(b);
+            b.Post(new Dictionary<string, string> { { P + "chkTaxa", "on" } }, target: P + "chkTaxa");
+            b.Post(new Dictionary<string, string> { { P + "txtValor", "30,00" }, { P + "txtObs", marca } });
+            Assert.StartsWith("BolCaixa.aspx", Gera(b, ap, competencia, venc.ToString("dd/MM/yyyy")));
+            Assert.Equal(cedente, Convert.ToInt32(Sql("SELECT COD_CEDENTE FROM CONTAS_RECEBER WHERE COD_AP = @a AND OBSERVACAO = @o", "@a", ap, "@o", marca)));
         }
 
         // One CNAB240 line: bank 104, record type and segment, then (1-based position, text) pairs.
@@ -277,7 +303,7 @@ namespace Gestor.Tests
             Titulo(Apartamento("1"), venc, 100m, conhecido);
 
             var b = Entra("R");
-            b.Get("Trans_Bancaria/RetornoRemessa.aspx");
+            b.Menu("Condominio", "Retorno bancário");
             b.Upload(P + "UpFile", "retorno.ret", Retorno(conhecido, desconhecido));
             b.Post(new Dictionary<string, string>(), button: P + "btnConcluido");
 
@@ -292,7 +318,7 @@ namespace Gestor.Tests
         public void FileThatIsNotCnab240GivesAMessage()
         {
             var b = Entra(null);
-            b.Get("Trans_Bancaria/RetornoRemessa.aspx");
+            b.Menu("Condominio", "Retorno bancário");
             b.Upload(P + "UpFile", "notas.txt", Encoding.ASCII.GetBytes("isto não é um retorno\r\n"));
             b.Post(new Dictionary<string, string>(), button: P + "btnConcluido");
 
@@ -304,8 +330,7 @@ namespace Gestor.Tests
         public void UserTheMenuItemDoesNotOpenToIsSentToDefault()
         {
             int usuario = Usuario("N");
-            Menu("~/Trans_Bancaria/RetornoRemessa.aspx", null);
-            Menu("GeraBoleto.aspx", usuario.ToString());
+            Menu("~/GeraBoleto.aspx", usuario.ToString());
             var b = Entra("N");
 
             b.Get("GeraBoleto.aspx");

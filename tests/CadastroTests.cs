@@ -57,7 +57,7 @@ namespace Gestor.Tests
                 Campo(Mestre, dados, "ROTULO", 0, 4);
                 int bairro = Campo(Mestre, dados, "BAIRRO", 2, 6, tabRel: bairros, campoRel: nomeBairro, filtro: "COD_CIDADE = @CID", parametro: "@CID=CIDADE");
                 Campo(Mestre, dados, "CIDADE", 2, 5, pesquisavel: true, tabRel: cidades, campoRel: nomeCidade, atualizar: bairro);
-                Campo(Mestre, dados, "CLIENTE", 2, 7, tabRel: lista, campoRel: nomeCliente);
+                Campo(Mestre, dados, "CLIENTE", 2, 7, pesquisavel: true, tabRel: lista, campoRel: nomeCliente);
                 Campo(Mestre, dados, "ATIVO", 3, 8, pesquisavel: true);
                 Campo(Mestre, outros, "UFS", 4, 9, idEnum: 5);
                 Campo(Mestre, outros, "PESSOA", 8, 10);
@@ -401,13 +401,17 @@ namespace Gestor.Tests
             b.Post(new Dictionary<string, string> { { M + "ddlP" + T + "CIDADE", tela.Recife.ToString() }, { M + "txtP" + T + "NOME", "Exporta" } }, button: M + "btnPesquisa");
             b.Post(new Dictionary<string, string>(), button: M + "UcBarraFerramenta$btnExportar");
             Assert.Equal("Export.aspx", Aberto(b));
-            b.Get("Export.aspx");
-            Assert.Equal("application/ms-excel", b.Response.Content.Headers.ContentType.MediaType);
-            Assert.Contains("filename=" + T + ".xls", string.Join(";", b.Response.Content.Headers.GetValues("Content-Disposition")));
-            Assert.Contains("<th scope=\"col\">Nome</th>", b.Html);
-            Assert.Contains("<td>Exporta Um</td><td>&nbsp;</td><td>&nbsp;</td><td>Recife</td>", b.Html);
-            Assert.DoesNotContain("Exporta Dois", b.Html);
-            Assert.DoesNotContain("<form", b.Html);
+            // Every export holds the grid's table alone.
+            for (int i = 0; i < 10; i++)
+            {
+                b.Get("Export.aspx");
+                Assert.Equal("application/ms-excel", b.Response.Content.Headers.ContentType.MediaType);
+                Assert.Contains("filename=" + T + ".xls", string.Join(";", b.Response.Content.Headers.GetValues("Content-Disposition")));
+                Assert.Contains("<th scope=\"col\">Nome</th>", b.Html);
+                Assert.Contains("<td>Exporta Um</td><td>&nbsp;</td><td>&nbsp;</td><td>Recife</td>", b.Html);
+                Assert.DoesNotContain("Exporta Dois", b.Html);
+                Assert.Matches("(?s)^\\s*<div>\\s*<table[^>]*>.*</table>\\s*</div>\\s*$", b.Html);
+            }
         }
 
         [Fact]
@@ -496,6 +500,12 @@ namespace Gestor.Tests
             Seleciona(b, 1, lk);
             Assert.Equal("Cliente 058", Regex.Match(b.Html, "<option selected=\"selected\" value=\"\\d+\">([^<]*)</option>\\s*</select><input[^>]*btnLockupCLIENTE").Groups[1].Value);
             Assert.Matches(";Act.hide\\('ctl00_MainContent_modalLockupCLIENTE'\\);", b.Html);
+
+            // The search panel's lookup fills the search panel's drop-down.
+            b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Select$2" } }, M + "lkP" + T + "CLIENTE$gvLockup");
+            Assert.Equal("Cliente 003", Regex.Match(b.Html, "<option selected=\"selected\" value=\"\\d+\">([^<]*)</option>\\s*</select><input[^>]*btnLockupPCLIENTE").Groups[1].Value);
+            Assert.Equal("Cliente 058", Opcoes(b, "ddl" + T + "CLIENTE")[1]);
+            Assert.Matches(";Act.hide\\('ctl00_MainContent_modalLockupPCLIENTE'\\);", b.Html);
         }
 
         [Fact]

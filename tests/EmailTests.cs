@@ -11,13 +11,14 @@ namespace Gestor.Tests
         [Fact]
         public void MailPageSendsTheTypedMessage()
         {
-            string n = "T14" + Unico().ToLower(), destino = n + "@gestor.local";
+            string n = "T14" + Unico().ToLower(), destino = n + "@gestor.local", copia = n + "c@gestor.local";
             var b = new Browser();
             b.Login("ADMIN", "admin");
-            b.Get("Mail.aspx");
+            b.Menu("Cadastros", "Envio de e-mail");
             b.Post(new Dictionary<string, string>
             {
                 { "ctl00$MainContent$txtDestinatario", destino },
+                { "ctl00$MainContent$txtCopia", copia },
                 { "ctl00$MainContent$txtAssunto", "Assunto " + n },
                 { "ctl00$MainContent$txtMensagem", "Texto " + n }
             }, button: "ctl00$MainContent$btnEnviar");
@@ -26,6 +27,7 @@ namespace Gestor.Tests
             Assert.Contains("Subject: Assunto " + n, m);
             Assert.Contains("gestor@gestor.local", m);
             Assert.Contains("Texto " + n, Corpo(m));
+            Assert.Matches("X-RcptTo: .*" + copia, m);
         }
 
         [Fact]
@@ -34,7 +36,7 @@ namespace Gestor.Tests
             string n = "T14" + Unico().ToLower();
             var b = new Browser();
             b.Login("ADMIN", "admin");
-            b.Get("Mail.aspx");
+            b.Menu("Cadastros", "Envio de e-mail");
             b.Post(new Dictionary<string, string>
             {
                 { "ctl00$MainContent$txtDestinatario", "" },

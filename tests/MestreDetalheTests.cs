@@ -160,6 +160,13 @@ namespace Gestor.Tests
             b.Post(new Dictionary<string, string> { { uc + "txt" + t.I + "DESCRICAO", "Arruela" } }, button: uc + "btnSalvarDetalhe");
             Assert.Equal("Arruela", Convert.ToString(Sql("SELECT DESCRICAO FROM [" + t.I + "] WHERE PEDIDO = @p", "@p", cod)));
             Assert.Contains("Arruela", Grade(b, t.I));
+
+            // The item opened right after is offered Excluir and deleted from its form.
+            b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Select$0" } }, grid + "gvDetalhe");
+            Assert.DoesNotContain("disabled", Regex.Match(b.Html, "<input[^>]*btnExcluirDetalhe\"[^>]*>").Value);
+            b.Post(new Dictionary<string, string>(), button: uc + "btnExcluirDetalhe");
+            b.Post(new Dictionary<string, string>(), button: uc + "btnSimDetalhe");
+            Assert.Null(Sql("SELECT COD FROM [" + t.I + "] WHERE PEDIDO = @p", "@p", cod));
         }
 
         [Fact]

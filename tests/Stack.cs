@@ -110,6 +110,7 @@ namespace Gestor.Tests
         {
             http = new HttpClient(new HttpClientHandler { CookieContainer = cookies, AllowAutoRedirect = true });
             http.Timeout = TimeSpan.FromMinutes(5);
+            http.DefaultRequestHeaders.Add("User-Agent", "Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0 Safari/537.36");
         }
 
         public string Get(string path)
@@ -128,6 +129,15 @@ namespace Gestor.Tests
                 { "ctl00$MainContent$LoginUser$Password", password },
                 { "ctl00$MainContent$LoginUser$LoginButton", "Entrar" }
             });
+        }
+
+        /// <summary>Follows the link named item in the side menu named menu (its pane or tab), as a click on it does.</summary>
+        public string Menu(string menu, string item)
+        {
+            string painel = Regex.Match(Html, "id=\"ctl00_m" + menu + "\".*?_SkipLink", RegexOptions.Singleline).Value;
+            var a = Regex.Match(painel, "<a[^>]*href=\"([^\"]*)\"[^>]*>" + Regex.Escape(item) + "</a>");
+            Assert.True(a.Success, "No item " + item + " in the menu " + menu);
+            return Get(new Uri(Address, HttpUtility.HtmlDecode(a.Groups[1].Value)).ToString());
         }
 
         /// <summary>Posts the page's form back: its fields, then the changes, as the control named by target raises.</summary>

@@ -114,7 +114,9 @@ namespace Gestor.Classes
             {
                 throw new Exception("Informe o apartamento para emitir a taxa.");
             }
-            object cedente = SqlParte3.Escalar(connectionString, "SELECT TOP 1 COD FROM CEDENTES ORDER BY COD");
+            // A fee goes on the cedente of the apartment's latest title; the first cedente when it has none.
+            object cedente = SqlParte3.Escalar(connectionString, "SELECT TOP 1 COD_CEDENTE FROM CONTAS_RECEBER WHERE COD_AP = @ap ORDER BY COD DESC",
+                SqlParte3.Param("@ap", Convert.ToInt32(apartamento))) ?? SqlParte3.Escalar(connectionString, "SELECT TOP 1 COD FROM CEDENTES ORDER BY COD");
             if (cedente == null || cedente is DBNull)
             {
                 throw new Exception("Nenhum cedente cadastrado.");

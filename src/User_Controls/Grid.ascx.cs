@@ -168,7 +168,9 @@ namespace Gestor.User_Controls
                                 }
                             }
                         }
-                        telaPai.SetaPermissoes(ref updt, Classes.tipo_cadastro.detalhe, Classes.tipo_acao.consulta, NOMETABELA);
+                        // The item forms (ucDetalhe<TABELA>) are looked for in the page's details panel.
+                        UpdatePanel upDetalhes = (UpdatePanel)telaPai.FindCtr(telaPai.Controls, "upDetalhes", new UpdatePanel());
+                        telaPai.SetaPermissoes(ref upDetalhes, Classes.tipo_cadastro.detalhe, Classes.tipo_acao.consulta, NOMETABELA);
                         telaPai.SetaValoresV2(ref updt, codDetalhe, detalhes.NOMETABELA, CONNECTIONSTRING);
                         detalhes.Show();
                     }
