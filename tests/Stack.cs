@@ -110,6 +110,7 @@ namespace Gestor.Tests
         {
             http = new HttpClient(new HttpClientHandler { CookieContainer = cookies, AllowAutoRedirect = true });
             http.Timeout = TimeSpan.FromMinutes(5);
+            // Named as Chromium names itself: the program renders and answers for the browser it is told of.
             http.DefaultRequestHeaders.Add("User-Agent", "Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0 Safari/537.36");
         }
 
