@@ -17,27 +17,27 @@ namespace Gestor.Classes
             LISTARECEITAS = new List<Receita>();
             LISTADESPESAS = new List<Despesa>();
 
-            foreach (DataRow r in SqlParte3.Tabela(connectionString,
+            foreach (DataRow r in SqlMeta.Tabela(connectionString,
                 "SELECT DESCRICAO_RECEITA, COMP_RECEITA, VR_RECEITA FROM BALANCETE_RECEITAS WHERE COMPETENCIA = @competencia"
-                + SqlParte3.E(filtro) + " ORDER BY COD", SqlParte3.Param("@competencia", (competencia ?? "").Trim())).Rows)
+                + SqlMeta.E(filtro) + " ORDER BY COD", "@competencia", (competencia ?? "").Trim()).Rows)
             {
                 LISTARECEITAS.Add(new Receita
                 {
-                    DESCRICAO_RECEITA = SqlParte3.Texto(r, "DESCRICAO_RECEITA"),
-                    COMP_RECEITA = SqlParte3.Texto(r, "COMP_RECEITA"),
-                    VR_RECEITA = SqlParte3.Decimal(r, "VR_RECEITA")
+                    DESCRICAO_RECEITA = SqlMeta.S(r, "DESCRICAO_RECEITA") ?? "",
+                    COMP_RECEITA = SqlMeta.S(r, "COMP_RECEITA") ?? "",
+                    VR_RECEITA = SqlMeta.D(r, "VR_RECEITA")
                 });
             }
 
-            foreach (DataRow r in SqlParte3.Tabela(connectionString,
+            foreach (DataRow r in SqlMeta.Tabela(connectionString,
                 "SELECT DESCRICAO_DESPESA, COMP_DESPESA, VR_DESPESA FROM BALANCETE_DESPESAS WHERE COMPETENCIA = @competencia"
-                + SqlParte3.E(filtro) + " ORDER BY COD", SqlParte3.Param("@competencia", (competencia ?? "").Trim())).Rows)
+                + SqlMeta.E(filtro) + " ORDER BY COD", "@competencia", (competencia ?? "").Trim()).Rows)
             {
                 LISTADESPESAS.Add(new Despesa
                 {
-                    DESCRICAO_DESPESA = SqlParte3.Texto(r, "DESCRICAO_DESPESA"),
-                    COMP_DESPESA = SqlParte3.Texto(r, "COMP_DESPESA"),
-                    VR_DESPESA = SqlParte3.Decimal(r, "VR_DESPESA")
+                    DESCRICAO_DESPESA = SqlMeta.S(r, "DESCRICAO_DESPESA") ?? "",
+                    COMP_DESPESA = SqlMeta.S(r, "COMP_DESPESA") ?? "",
+                    VR_DESPESA = SqlMeta.D(r, "VR_DESPESA")
                 });
             }
         }

@@ -54,7 +54,7 @@ namespace Gestor.Classes
             if (flag && !string.IsNullOrWhiteSpace(valor))
             {
                 int cod = EmiteTaxa(competencia, apartamento, connectionString, vencimento, valor, observacao);
-                return Carrega(connectionString, " AND COD = @cod", SqlParte3.Param("@cod", cod));
+                return Carrega(connectionString, " AND COD = @cod", "@cod", cod);
             }
 
             string sql = " AND ISNULL(PAGO, 0) = 0";
@@ -62,12 +62,12 @@ namespace Gestor.Classes
             if (!string.IsNullOrWhiteSpace(competencia))
             {
                 sql += " AND COMPETENCIA = @competencia";
-                ps.Add(SqlParte3.Param("@competencia", competencia.Trim()));
+                ps.Add(new SqlParameter("@competencia", competencia.Trim()));
             }
             if (!string.IsNullOrWhiteSpace(apartamento))
             {
                 sql += " AND COD_AP = @ap";
-                ps.Add(SqlParte3.Param("@ap", Convert.ToInt32(apartamento)));
+                ps.Add(new SqlParameter("@ap", Convert.ToInt32(apartamento)));
             }
             return Carrega(connectionString, sql + " " + (filtroExtra ?? "") + " ORDER BY VENCIMENTO, COD", ps.ToArray());
         }
@@ -75,7 +75,7 @@ namespace Gestor.Classes
         /// <summary>Boletos devolvidos pela visão/procedimento do relatório com os valores dos parâmetros.</summary>
         public List<DadosBoleto> Get_BoletosV2(string nomeView, string valores, string connectionString)
         {
-            return DaTabela(SqlParte3.Visao(connectionString, nomeView, valores), connectionString);
+            return DaTabela(SqlMeta.Visao(connectionString, nomeView, valores), connectionString);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Gestor.Classes
         /// </summary>
         public void Get_BoletoAtiazado(int cod, string vencimento, string connectionString)
         {
-            List<DadosBoleto> lista = Carrega(connectionString, " AND COD = @cod", SqlParte3.Param("@cod", cod));
+            List<DadosBoleto> lista = Carrega(connectionString, " AND COD = @cod", "@cod", cod);
             if (lista.Count == 0)
             {
                 throw new Exception(string.Format("Boleto {0} não encontrado.", cod));
@@ -105,7 +105,7 @@ namespace Gestor.Classes
             OBSERVACAO = b.OBSERVACAO;
             SACADO = b.SACADO;
             INSTRUCOES = b.INSTRUCOES;
-            VENCIMENTO = SqlParte3.LeData(vencimento).Date;
+            VENCIMENTO = LeData(vencimento).Date;
         }
 
         private static int EmiteTaxa(string competencia, string apartamento, string connectionString, string vencimento, string valor, string observacao)
@@ -114,32 +114,32 @@ namespace Gestor.Classes
             {
                 throw new Exception("Informe o apartamento para emitir a taxa.");
             }
-            object cedente = SqlParte3.Escalar(connectionString, "SELECT TOP 1 COD FROM CEDENTES ORDER BY COD");
+            object cedente = SqlMeta.Escalar(connectionString, "SELECT TOP 1 COD FROM CEDENTES ORDER BY COD");
             if (cedente == null || cedente is DBNull)
             {
                 throw new Exception("Nenhum cedente cadastrado.");
             }
-            DateTime venc = string.IsNullOrWhiteSpace(vencimento) ? DateTime.Today : SqlParte3.LeData(vencimento).Date;
+            DateTime venc = string.IsNullOrWhiteSpace(vencimento) ? DateTime.Today : LeData(vencimento).Date;
 
-            int cod = Convert.ToInt32(SqlParte3.Escalar(connectionString,
+            int cod = Convert.ToInt32(SqlMeta.Escalar(connectionString,
                 "INSERT INTO CONTAS_RECEBER (COD_AP, COD_CEDENTE, COMPETENCIA, VENCIMENTO, VALOR, OBSERVACAO, PAGO) "
                 + "VALUES (@ap, @cedente, @competencia, @vencimento, @valor, @observacao, 0); SELECT SCOPE_IDENTITY()",
-                SqlParte3.Param("@ap", Convert.ToInt32(apartamento)),
-                SqlParte3.Param("@cedente", Convert.ToInt32(cedente)),
-                SqlParte3.Param("@competencia", (competencia ?? "").Trim()),
-                SqlParte3.Param("@vencimento", venc),
-                SqlParte3.Param("@valor", decimal.Parse(valor.Trim(), CultureInfo.InvariantCulture)),
-                SqlParte3.Param("@observacao", observacao ?? "")));
+                "@ap", Convert.ToInt32(apartamento),
+                "@cedente", Convert.ToInt32(cedente),
+                "@competencia", (competencia ?? "").Trim(),
+                "@vencimento", venc,
+                "@valor", decimal.Parse(valor.Trim(), CultureInfo.InvariantCulture),
+                "@observacao", observacao ?? ""));
 
             // Nosso número = "24" + código do registro (regra de BolCaixa para o número do título).
-            SqlParte3.Executa(connectionString, "UPDATE CONTAS_RECEBER SET NOSSO_NUMERO = @nn WHERE COD = @cod",
-                SqlParte3.Param("@nn", "24" + cod.ToString().PadLeft(15, '0')), SqlParte3.Param("@cod", cod));
+            SqlMeta.Executa(connectionString, "UPDATE CONTAS_RECEBER SET NOSSO_NUMERO = @nn WHERE COD = @cod",
+                "@nn", "24" + cod.ToString().PadLeft(15, '0'), "@cod", cod);
             return cod;
         }
 
-        private static List<DadosBoleto> Carrega(string connectionString, string condicao, params SqlParameter[] ps)
+        private static List<DadosBoleto> Carrega(string connectionString, string condicao, params object[] ps)
         {
-            return DaTabela(SqlParte3.Tabela(connectionString, Selecao + condicao, ps), connectionString);
+            return DaTabela(SqlMeta.Tabela(connectionString, Selecao + condicao, ps), connectionString);
         }
 
         private static List<DadosBoleto> DaTabela(DataTable dt, string connectionString)
@@ -148,37 +148,37 @@ namespace Gestor.Classes
             Dictionary<int, List<InstrucaoBoleto>> instrucoes = new Dictionary<int, List<InstrucaoBoleto>>();
             foreach (DataRow r in dt.Rows)
             {
-                int cedente = SqlParte3.Inteiro(r, "COD_CEDENTE");
+                int cedente = SqlMeta.I(r, "COD_CEDENTE");
                 if (!instrucoes.ContainsKey(cedente))
                 {
                     instrucoes[cedente] = Instrucoes(cedente, connectionString);
                 }
                 lista.Add(new DadosBoleto
                 {
-                    COD = SqlParte3.Inteiro(r, "COD"),
-                    COD_BANCO = SqlParte3.Inteiro(r, "COD_BANCO"),
-                    CNPJ_CEDENTE = SqlParte3.Texto(r, "CNPJ_CEDENTE"),
-                    NOME_CEDENTE = SqlParte3.Texto(r, "NOME_CEDENTE"),
-                    AGENCIA = SqlParte3.Texto(r, "AGENCIA"),
-                    CONTA = SqlParte3.Texto(r, "CONTA"),
-                    DV = SqlParte3.Texto(r, "DV"),
-                    CARTEIRA = SqlParte3.Texto(r, "CARTEIRA"),
-                    VENCIMENTO = SqlParte3.Data(r, "VENCIMENTO"),
-                    VALOR = SqlParte3.Decimal(r, "VALOR"),
-                    NOSSO_NUM = SqlParte3.Texto(r, "NOSSO_NUMERO"),
-                    NUM_TITULO = SqlParte3.Texto(r, "NUM_TITULO"),
-                    ESPECIE = SqlParte3.Texto(r, "ESPECIE"),
-                    OBSERVACAO = SqlParte3.Texto(r, "OBSERVACAO"),
+                    COD = SqlMeta.I(r, "COD"),
+                    COD_BANCO = SqlMeta.I(r, "COD_BANCO"),
+                    CNPJ_CEDENTE = SqlMeta.S(r, "CNPJ_CEDENTE") ?? "",
+                    NOME_CEDENTE = SqlMeta.S(r, "NOME_CEDENTE") ?? "",
+                    AGENCIA = SqlMeta.S(r, "AGENCIA") ?? "",
+                    CONTA = SqlMeta.S(r, "CONTA") ?? "",
+                    DV = SqlMeta.S(r, "DV") ?? "",
+                    CARTEIRA = SqlMeta.S(r, "CARTEIRA") ?? "",
+                    VENCIMENTO = SqlMeta.Data(r, "VENCIMENTO"),
+                    VALOR = SqlMeta.D(r, "VALOR"),
+                    NOSSO_NUM = SqlMeta.S(r, "NOSSO_NUMERO") ?? "",
+                    NUM_TITULO = SqlMeta.S(r, "NUM_TITULO") ?? "",
+                    ESPECIE = SqlMeta.S(r, "ESPECIE") ?? "",
+                    OBSERVACAO = SqlMeta.S(r, "OBSERVACAO") ?? "",
                     SACADO = new SacadoBoleto
                     {
-                        NOME = SqlParte3.Texto(r, "NOME_SACADO"),
-                        CPF = SqlParte3.Texto(r, "CPF_SACADO"),
-                        ENDERECO = SqlParte3.Texto(r, "ENDERECO"),
-                        COMPLEMENTO = SqlParte3.Texto(r, "COMPLEMENTO"),
-                        BAIRRO = SqlParte3.Texto(r, "BAIRRO"),
-                        CIDADE = SqlParte3.Texto(r, "CIDADE"),
-                        CEP = SqlParte3.Texto(r, "CEP"),
-                        UF = SqlParte3.Texto(r, "UF")
+                        NOME = SqlMeta.S(r, "NOME_SACADO") ?? "",
+                        CPF = SqlMeta.S(r, "CPF_SACADO") ?? "",
+                        ENDERECO = SqlMeta.S(r, "ENDERECO") ?? "",
+                        COMPLEMENTO = SqlMeta.S(r, "COMPLEMENTO") ?? "",
+                        BAIRRO = SqlMeta.S(r, "BAIRRO") ?? "",
+                        CIDADE = SqlMeta.S(r, "CIDADE") ?? "",
+                        CEP = SqlMeta.S(r, "CEP") ?? "",
+                        UF = SqlMeta.S(r, "UF") ?? ""
                     },
                     INSTRUCOES = new List<InstrucaoBoleto>(instrucoes[cedente])
                 });
@@ -189,18 +189,30 @@ namespace Gestor.Classes
         private static List<InstrucaoBoleto> Instrucoes(int codCedente, string connectionString)
         {
             List<InstrucaoBoleto> lista = new List<InstrucaoBoleto>();
-            foreach (DataRow r in SqlParte3.Tabela(connectionString,
+            foreach (DataRow r in SqlMeta.Tabela(connectionString,
                 "SELECT INSTRUCAO, VALOR, VALOR_DIA FROM INSTRUCOES_BOLETO WHERE COD_CEDENTE = @cedente ORDER BY COD",
-                SqlParte3.Param("@cedente", codCedente)).Rows)
+                "@cedente", codCedente).Rows)
             {
                 lista.Add(new InstrucaoBoleto
                 {
-                    INSTRUCAO = SqlParte3.Texto(r, "INSTRUCAO"),
-                    VALOR = SqlParte3.Decimal(r, "VALOR"),
-                    VALOR_DIA = SqlParte3.Booleano(r, "VALOR_DIA")
+                    INSTRUCAO = SqlMeta.S(r, "INSTRUCAO") ?? "",
+                    VALOR = SqlMeta.D(r, "VALOR"),
+                    VALOR_DIA = SqlMeta.B(r, "VALOR_DIA")
                 });
             }
             return lista;
+        }
+
+        /// <summary>Data digitada na tela (dd/MM/yyyy); aceita também o formato invariante.</summary>
+        private static DateTime LeData(string texto)
+        {
+            DateTime d;
+            if (DateTime.TryParse(texto, new CultureInfo("pt-BR"), DateTimeStyles.None, out d)
+                || DateTime.TryParse(texto, CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
+            {
+                return d;
+            }
+            throw new FormatException(string.Format("Data inválida: '{0}'.", texto));
         }
     }
 

@@ -27,7 +27,7 @@ namespace Gestor.Classes
 
         public List<Email> Get_allEmails(string connectionString, string filtro)
         {
-            return Lista(connectionString, DadosL2.Where(filtro));
+            return Lista(connectionString, " WHERE 1=1" + SqlMeta.E(filtro));
         }
 
         private static List<Email> Lista(string connectionString, string where, params object[] parametros)
@@ -37,13 +37,13 @@ namespace Gestor.Classes
             {
                 lista.Add(new Email()
                 {
-                    nome = DadosL2.Texto(r, "NOME"),
-                    email = DadosL2.Texto(r, "EMAIL").Trim(),
-                    host = DadosL2.Texto(r, "HOST").Trim(),
-                    porta = DadosL2.Inteiro(r, "PORTA"),
-                    usuario = DadosL2.Texto(r, "USUARIO"),
-                    senha = DadosL2.Texto(r, "SENHA"),
-                    ssl = DadosL2.Logico(r, "USA_SSL")
+                    nome = SqlMeta.S(r, "NOME") ?? "",
+                    email = (SqlMeta.S(r, "EMAIL") ?? "").Trim(),
+                    host = (SqlMeta.S(r, "HOST") ?? "").Trim(),
+                    porta = SqlMeta.I(r, "PORTA"),
+                    usuario = SqlMeta.S(r, "USUARIO") ?? "",
+                    senha = SqlMeta.S(r, "SENHA") ?? "",
+                    ssl = SqlMeta.B(r, "USA_SSL")
                 });
             }
             return lista;

@@ -49,7 +49,7 @@ namespace Gestor.Classes
         public List<EmailAuto> Get_allMailAuto(string connectionString, string filtro, string valores)
         {
             List<EmailAuto> lista = new List<EmailAuto>();
-            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT * FROM ZEMAIL_AUTO" + DadosL2.Where(filtro) + " ORDER BY COD").Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT * FROM ZEMAIL_AUTO WHERE 1=1" + SqlMeta.E(filtro) + " ORDER BY COD").Rows)
             {
                 EmailAuto mail = new EmailAuto();
                 mail.Carrega(r, connectionString, valores);
@@ -61,7 +61,7 @@ namespace Gestor.Classes
         /// <summary>Preenche este objeto com o primeiro e-mail do filtro; sem e-mail, fica sem destinatários.</summary>
         public void Get_MailAuto(string connectionString, string filtro, string valores)
         {
-            DataTable dt = SqlMeta.Tabela(connectionString, "SELECT * FROM ZEMAIL_AUTO" + DadosL2.Where(filtro) + " ORDER BY COD");
+            DataTable dt = SqlMeta.Tabela(connectionString, "SELECT * FROM ZEMAIL_AUTO WHERE 1=1" + SqlMeta.E(filtro) + " ORDER BY COD");
             if (dt.Rows.Count > 0)
             {
                 Carrega(dt.Rows[0], connectionString, valores);
@@ -79,22 +79,22 @@ namespace Gestor.Classes
 
         private void Carrega(DataRow r, string connectionString, string valores)
         {
-            REMETENTE = DadosL2.Inteiro(r, "REMETENTE");
-            ASSUNTO = DadosL2.Texto(r, "ASSUNTO");
-            TEXTO = DadosL2.Texto(r, "TEXTO");
-            COPIA_DESTINO = DadosL2.Texto(r, "COPIA_DESTINO");
-            HTML = DadosL2.Logico(r, "HTML");
-            EXEC_PROCEDURE = DadosL2.Texto(r, "EXEC_PROCEDURE");
+            REMETENTE = SqlMeta.I(r, "REMETENTE");
+            ASSUNTO = SqlMeta.S(r, "ASSUNTO") ?? "";
+            TEXTO = SqlMeta.S(r, "TEXTO") ?? "";
+            COPIA_DESTINO = SqlMeta.S(r, "COPIA_DESTINO") ?? "";
+            HTML = SqlMeta.B(r, "HTML");
+            EXEC_PROCEDURE = SqlMeta.S(r, "EXEC_PROCEDURE") ?? "";
             DESTINATARIOS = new List<Destinatario>();
 
-            string visao = DadosL2.Texto(r, "VISAO_DESTINATARIOS").Trim();
-            string chave = DadosL2.Texto(r, "CAMPO_CHAVE").Trim();
+            string visao = (SqlMeta.S(r, "VISAO_DESTINATARIOS") ?? "").Trim();
+            string chave = (SqlMeta.S(r, "CAMPO_CHAVE") ?? "").Trim();
             if (visao.Length == 0)
             {
                 return;
             }
             DataTable campos = SqlMeta.Tabela(connectionString,
-                "SELECT CAMPOTAG, CAMPO FROM ZEMAIL_AUTO_CAMPO WHERE EMAIL_AUTO = @cod ORDER BY COD", "@cod", DadosL2.Inteiro(r, "COD"));
+                "SELECT CAMPOTAG, CAMPO FROM ZEMAIL_AUTO_CAMPO WHERE EMAIL_AUTO = @cod ORDER BY COD", "@cod", SqlMeta.I(r, "COD"));
             string sql = "SELECT * FROM " + visao;
             if (chave.Length > 0)
             {
@@ -108,17 +108,17 @@ namespace Gestor.Classes
             }
             foreach (DataRow linha in SqlMeta.Tabela(connectionString, sql).Rows)
             {
-                Destinatario dest = new Destinatario() { NOME = DadosL2.Texto(linha, "NOME"), EMAIL = DadosL2.Texto(linha, "EMAIL").Trim() };
+                Destinatario dest = new Destinatario() { NOME = SqlMeta.S(linha, "NOME") ?? "", EMAIL = (SqlMeta.S(linha, "EMAIL") ?? "").Trim() };
                 if (dest.EMAIL.Length == 0)
                 {
                     continue;
                 }
                 foreach (DataRow campo in campos.Rows)
                 {
-                    string tag = DadosL2.Texto(campo, "CAMPOTAG");
+                    string tag = SqlMeta.S(campo, "CAMPOTAG") ?? "";
                     if (tag.Length > 0)
                     {
-                        dest.CAMPOSR.Add(new CamposReplace() { CAMPOTAG = tag, VALOR = DadosL2.Texto(linha, DadosL2.Texto(campo, "CAMPO").Trim()) });
+                        dest.CAMPOSR.Add(new CamposReplace() { CAMPOTAG = tag, VALOR = SqlMeta.S(linha, (SqlMeta.S(campo, "CAMPO") ?? "").Trim()) ?? "" });
                     }
                 }
                 DESTINATARIOS.Add(dest);

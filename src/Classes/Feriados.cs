@@ -21,9 +21,9 @@ namespace Gestor.Classes
         public List<Feriados> Get_allFeriados(string connectionString, string filtro)
         {
             List<Feriados> lista = new List<Feriados>();
-            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT DIA, MES FROM ZFERIADOS" + DadosL2.Where(filtro) + " ORDER BY MES, DIA").Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT DIA, MES FROM ZFERIADOS WHERE 1=1" + SqlMeta.E(filtro) + " ORDER BY MES, DIA").Rows)
             {
-                lista.Add(new Feriados() { DIA = DadosL2.Inteiro(r, "DIA"), MES = DadosL2.Inteiro(r, "MES") });
+                lista.Add(new Feriados() { DIA = SqlMeta.I(r, "DIA"), MES = SqlMeta.I(r, "MES") });
             }
             return lista;
         }

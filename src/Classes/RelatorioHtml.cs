@@ -26,16 +26,16 @@ namespace Gestor.Classes
         /// <summary>Todos os relatórios que atendem ao filtro (ex.: "R.MENU=3").</summary>
         public List<RelatorioHtml> GetRelatorios(string connectionString, string filtro)
         {
-            return Carrega(SqlParte3.Tabela(connectionString, Selecao + SqlParte3.E(filtro) + " ORDER BY R.NOME"));
+            return Carrega(SqlMeta.Tabela(connectionString, Selecao + SqlMeta.E(filtro) + " ORDER BY R.NOME"));
         }
 
         /// <summary>Só os relatórios que o usuário pode abrir.</summary>
         public List<RelatorioHtml> GetRelatoriosUsuario(int codUsuario, string connectionString, string filtro)
         {
-            return Carrega(SqlParte3.Tabela(connectionString,
+            return Carrega(SqlMeta.Tabela(connectionString,
                 Selecao + " AND R.COD IN (SELECT A.COD_RELATORIO FROM ZRELATORIO_HTML_ACESSO A WHERE A.COD_USUARIO = @usuario)"
-                + SqlParte3.E(filtro) + " ORDER BY R.NOME",
-                SqlParte3.Param("@usuario", codUsuario)));
+                + SqlMeta.E(filtro) + " ORDER BY R.NOME",
+                "@usuario", codUsuario));
         }
 
         private static List<RelatorioHtml> Carrega(DataTable dt)
@@ -45,12 +45,12 @@ namespace Gestor.Classes
             {
                 lista.Add(new RelatorioHtml
                 {
-                    COD = SqlParte3.Inteiro(r, "COD"),
-                    NOME = SqlParte3.Texto(r, "NOME"),
-                    HTML = SqlParte3.Texto(r, "HTML"),
-                    VIEW_BD = SqlParte3.Inteiro(r, "VIEW_BD").ToString(),
-                    NOME_VIEW = SqlParte3.Texto(r, "NOME_VIEW"),
-                    TIPO_REL = (tipo_relatorio)SqlParte3.Inteiro(r, "TIPO_REL")
+                    COD = SqlMeta.I(r, "COD"),
+                    NOME = SqlMeta.S(r, "NOME") ?? "",
+                    HTML = SqlMeta.S(r, "HTML") ?? "",
+                    VIEW_BD = SqlMeta.I(r, "VIEW_BD").ToString(),
+                    NOME_VIEW = SqlMeta.S(r, "NOME_VIEW") ?? "",
+                    TIPO_REL = (tipo_relatorio)SqlMeta.I(r, "TIPO_REL")
                 });
             }
             return lista;
@@ -77,20 +77,20 @@ namespace Gestor.Classes
         public List<ParametroView> GetParametros(string connectionString, string filtro)
         {
             List<ParametroView> lista = new List<ParametroView>();
-            foreach (DataRow r in SqlParte3.Tabela(connectionString,
-                "SELECT * FROM ZVISAO_PARAMETRO WHERE 1=1" + SqlParte3.E(filtro) + " ORDER BY COD").Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString,
+                "SELECT * FROM ZVISAO_PARAMETRO WHERE 1=1" + SqlMeta.E(filtro) + " ORDER BY COD").Rows)
             {
                 lista.Add(new ParametroView
                 {
-                    PARAMETRO = SqlParte3.Texto(r, "PARAMETRO"),
-                    NOME_TELA = SqlParte3.Texto(r, "NOME_TELA"),
-                    TIPOEB = SqlParte3.Inteiro(r, "TIPOEB"),
-                    TAMANHO = SqlParte3.Inteiro(r, "TAMANHO"),
-                    OBRIGATORIO = SqlParte3.Booleano(r, "OBRIGATORIO"),
-                    TABELA_REL = SqlParte3.Inteiro(r, "TABELA_REL"),
-                    CAMPO_REL = SqlParte3.Inteiro(r, "CAMPO_REL"),
-                    FILTRO_RELACAO = SqlParte3.Texto(r, "FILTRO_RELACAO"),
-                    VALORES = SqlParte3.Texto(r, "VALORES")
+                    PARAMETRO = SqlMeta.S(r, "PARAMETRO") ?? "",
+                    NOME_TELA = SqlMeta.S(r, "NOME_TELA") ?? "",
+                    TIPOEB = SqlMeta.I(r, "TIPOEB"),
+                    TAMANHO = SqlMeta.I(r, "TAMANHO"),
+                    OBRIGATORIO = SqlMeta.B(r, "OBRIGATORIO"),
+                    TABELA_REL = SqlMeta.I(r, "TABELA_REL"),
+                    CAMPO_REL = SqlMeta.I(r, "CAMPO_REL"),
+                    FILTRO_RELACAO = SqlMeta.S(r, "FILTRO_RELACAO") ?? "",
+                    VALORES = SqlMeta.S(r, "VALORES") ?? ""
                 });
             }
             return lista;
@@ -115,12 +115,12 @@ namespace Gestor.Classes
             {
                 return lista;
             }
-            DataTable dt = SqlParte3.Visao(connectionString, nomeView, valores);
+            DataTable dt = SqlMeta.Visao(connectionString, nomeView, valores);
             if (dt.Rows.Count > 0)
             {
                 foreach (DataColumn col in dt.Columns)
                 {
-                    lista.Add(new TagValores { TAG = "{" + col.ColumnName + "}", VALOR = SqlParte3.Texto(dt.Rows[0][col]) });
+                    lista.Add(new TagValores { TAG = "{" + col.ColumnName + "}", VALOR = SqlMeta.Exibe(dt.Rows[0][col]) });
                 }
             }
             return lista;

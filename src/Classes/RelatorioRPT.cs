@@ -22,30 +22,30 @@ namespace Gestor.Classes
         public List<RelatorioRPT> Get_RelatorioRPT(string connectionString, string filtro)
         {
             List<RelatorioRPT> lista = new List<RelatorioRPT>();
-            DataTable dt = SqlParte3.Tabela(connectionString,
-                "SELECT COD, DESCRICAO, ARQUIVORPT, VISAOBD FROM ZRELATORIO_RPT WHERE 1=1" + SqlParte3.E(filtro) + " ORDER BY DESCRICAO");
+            DataTable dt = SqlMeta.Tabela(connectionString,
+                "SELECT COD, DESCRICAO, ARQUIVORPT, VISAOBD FROM ZRELATORIO_RPT WHERE 1=1" + SqlMeta.E(filtro) + " ORDER BY DESCRICAO");
             foreach (DataRow r in dt.Rows)
             {
                 RelatorioRPT rel = new RelatorioRPT
                 {
-                    COD = SqlParte3.Inteiro(r, "COD"),
-                    DESCRICAO = SqlParte3.Texto(r, "DESCRICAO"),
-                    ARQUIVORPT = SqlParte3.Texto(r, "ARQUIVORPT"),
-                    VISAOBD = SqlParte3.Texto(r, "VISAOBD")
+                    COD = SqlMeta.I(r, "COD"),
+                    DESCRICAO = SqlMeta.S(r, "DESCRICAO") ?? "",
+                    ARQUIVORPT = SqlMeta.S(r, "ARQUIVORPT") ?? "",
+                    VISAOBD = SqlMeta.S(r, "VISAOBD") ?? ""
                 };
-                foreach (DataRow p in SqlParte3.Tabela(connectionString,
-                    "SELECT * FROM ZRELATORIO_RPT_PARAMETRO WHERE RELATORIO = @rel ORDER BY COD", SqlParte3.Param("@rel", rel.COD)).Rows)
+                foreach (DataRow p in SqlMeta.Tabela(connectionString,
+                    "SELECT * FROM ZRELATORIO_RPT_PARAMETRO WHERE RELATORIO = @rel ORDER BY COD", "@rel", rel.COD).Rows)
                 {
                     rel.PARAMETROS.Add(new ParametroRPT
                     {
-                        NOMEPARAMETRO = SqlParte3.Texto(p, "NOMEPARAMETRO"),
-                        PARAMETRO = SqlParte3.Texto(p, "PARAMETRO"),
-                        TIPOTELA = SqlParte3.Inteiro(p, "TIPOTELA"),
-                        MASCARA = SqlParte3.Inteiro(p, "MASCARA"),
-                        TAMANHO = SqlParte3.Inteiro(p, "TAMANHO"),
-                        TABELA_REL = SqlParte3.Inteiro(p, "TABELA_REL"),
-                        CAMPO_REL = SqlParte3.Inteiro(p, "CAMPO_REL"),
-                        FILTRO_RELACAO = SqlParte3.Texto(p, "FILTRO_RELACAO")
+                        NOMEPARAMETRO = SqlMeta.S(p, "NOMEPARAMETRO") ?? "",
+                        PARAMETRO = SqlMeta.S(p, "PARAMETRO") ?? "",
+                        TIPOTELA = SqlMeta.I(p, "TIPOTELA"),
+                        MASCARA = SqlMeta.I(p, "MASCARA"),
+                        TAMANHO = SqlMeta.I(p, "TAMANHO"),
+                        TABELA_REL = SqlMeta.I(p, "TABELA_REL"),
+                        CAMPO_REL = SqlMeta.I(p, "CAMPO_REL"),
+                        FILTRO_RELACAO = SqlMeta.S(p, "FILTRO_RELACAO") ?? ""
                     });
                 }
                 lista.Add(rel);
@@ -56,7 +56,9 @@ namespace Gestor.Classes
         /// <summary>Roda o SQL do relatório (parâmetros já trocados pela página).</summary>
         public DataSet GetDados(string connectionString, string sql)
         {
-            return SqlParte3.Consulta(connectionString, sql);
+            DataSet ds = new DataSet("DataSet1");
+            ds.Tables.Add(SqlMeta.Tabela(connectionString, sql));
+            return ds;
         }
     }
 

@@ -29,16 +29,16 @@ namespace Gestor.Classes
             string nn15 = nn.Length == 17 ? nn.Substring(2) : nn;
             string nnCurto = nn15.TrimStart('0');
 
-            DataTable dt = SqlParte3.Tabela(connectionString,
+            DataTable dt = SqlMeta.Tabela(connectionString,
                 "SELECT COD FROM CONTAS_RECEBER WHERE NOSSO_NUMERO = @nn OR NOSSO_NUMERO = @nn15 OR NOSSO_NUMERO = @nnCurto",
-                SqlParte3.Param("@nn", nn), SqlParte3.Param("@nn15", nn15), SqlParte3.Param("@nnCurto", nnCurto));
+                "@nn", nn, "@nn15", nn15, "@nnCurto", nnCurto);
             foreach (DataRow r in dt.Rows)
             {
-                SqlParte3.Executa(connectionString,
+                SqlMeta.Executa(connectionString,
                     "UPDATE CONTAS_RECEBER SET PAGO = 1, DATA_PAGAMENTO = @data, VALOR_PAGO = @valor WHERE COD = @cod",
-                    SqlParte3.Param("@data", DATAPAGAMENTO == DateTime.MinValue ? (object)null : DATAPAGAMENTO),
-                    SqlParte3.Param("@valor", VALORPAGO),
-                    SqlParte3.Param("@cod", SqlParte3.Inteiro(r, "COD")));
+                    "@data", DATAPAGAMENTO == DateTime.MinValue ? (object)null : DATAPAGAMENTO,
+                    "@valor", VALORPAGO,
+                    "@cod", SqlMeta.I(r, "COD"));
             }
             return dt.Rows.Count > 0;
         }

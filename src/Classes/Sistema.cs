@@ -29,16 +29,16 @@ namespace Gestor.Classes
                 return;
             }
             DataRow r = dt.Rows[0];
-            NOME = DadosL2.Texto(r, "NOME");
-            LOGO = DadosL2.Texto(r, "LOGO");
-            SCRIPT_CSS = DadosL2.Texto(r, "SCRIPT_CSS");
-            TELA_PRINCIPAL = DadosL2.Texto(r, "TELA_PRINCIPAL");
-            TELA_HOME = DadosL2.Texto(r, "TELA_HOME");
-            EXIBE_LOGO_LOGIN = DadosL2.Logico(r, "EXIBE_LOGO_LOGIN");
-            TELA_NOVO_USUARIO = DadosL2.Inteiro(r, "TELA_NOVO_USUARIO");
-            MAIL_LEMBRAR_SENHA = DadosL2.Inteiro(r, "MAIL_LEMBRAR_SENHA");
-            DIA_VENCIMENTO = DadosL2.Inteiro(r, "DIA_VENCIMENTO");
-            AZURE = DadosL2.Logico(r, "AZURE");
+            NOME = SqlMeta.S(r, "NOME") ?? "";
+            LOGO = SqlMeta.S(r, "LOGO") ?? "";
+            SCRIPT_CSS = SqlMeta.S(r, "SCRIPT_CSS") ?? "";
+            TELA_PRINCIPAL = SqlMeta.S(r, "TELA_PRINCIPAL") ?? "";
+            TELA_HOME = SqlMeta.S(r, "TELA_HOME") ?? "";
+            EXIBE_LOGO_LOGIN = SqlMeta.B(r, "EXIBE_LOGO_LOGIN");
+            TELA_NOVO_USUARIO = SqlMeta.I(r, "TELA_NOVO_USUARIO");
+            MAIL_LEMBRAR_SENHA = SqlMeta.I(r, "MAIL_LEMBRAR_SENHA");
+            DIA_VENCIMENTO = SqlMeta.I(r, "DIA_VENCIMENTO");
+            AZURE = SqlMeta.B(r, "AZURE");
         }
     }
 }

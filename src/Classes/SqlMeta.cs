@@ -97,6 +97,40 @@ namespace Gestor.Classes
             return !string.IsNullOrEmpty(filtro) && Regex.IsMatch(Regex.Replace(filtro, "'[^']*'", ""), @"[@$]\w");
         }
 
+        /// <summary>
+        /// A value as the pages show it: empty for NULL, dates dd/MM/yyyy (with the time when it has
+        /// one), the rest in the current culture.
+        /// </summary>
+        public static string Exibe(object v)
+        {
+            if (v == null || v is DBNull) return "";
+            if (v is DateTime) return ((DateTime)v).ToString(((DateTime)v).TimeOfDay == TimeSpan.Zero ? "dd/MM/yyyy" : "dd/MM/yyyy HH:mm:ss");
+            return Convert.ToString(v);
+        }
+
+        /// <summary>The caller's filter (an SQL predicate without WHERE) joined with AND; empty for none.</summary>
+        public static string E(string filtro)
+        {
+            return string.IsNullOrWhiteSpace(filtro) ? "" : " AND (" + filtro + ")";
+        }
+
+        /// <summary>
+        /// Runs the named view or procedure: without arguments SELECT * FROM nome; with arguments (an SQL
+        /// list the page built, in parentheses or not) EXEC nome args.
+        /// </summary>
+        public static DataTable Visao(string conn, string nome, string argumentos)
+        {
+            string args = Argumentos(argumentos);
+            return Tabela(conn, args.Length == 0 ? "SELECT * FROM " + nome : "EXEC " + nome + " " + args);
+        }
+
+        /// <summary>An argument list without its outer parentheses: "('a',1)" -> "'a',1".</summary>
+        public static string Argumentos(string argumentos)
+        {
+            string args = (argumentos ?? "").Trim();
+            return args.StartsWith("(") && args.EndsWith(")") ? args.Substring(1, args.Length - 2).Trim() : args;
+        }
+
         public static string S(DataRow r, string col)
         {
             return r.Table.Columns.Contains(col) && !(r[col] is DBNull) ? Convert.ToString(r[col], CultureInfo.InvariantCulture) : null;
@@ -110,6 +144,16 @@ namespace Gestor.Classes
         public static bool B(DataRow r, string col)
         {
             return r.Table.Columns.Contains(col) && !(r[col] is DBNull) && Convert.ToBoolean(r[col], CultureInfo.InvariantCulture);
+        }
+
+        public static decimal D(DataRow r, string col)
+        {
+            return r.Table.Columns.Contains(col) && !(r[col] is DBNull) ? Convert.ToDecimal(r[col], CultureInfo.InvariantCulture) : 0m;
+        }
+
+        public static DateTime Data(DataRow r, string col)
+        {
+            return r.Table.Columns.Contains(col) && !(r[col] is DBNull) ? Convert.ToDateTime(r[col], CultureInfo.InvariantCulture) : DateTime.MinValue;
         }
     }
 }

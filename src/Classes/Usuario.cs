@@ -31,13 +31,13 @@ namespace Gestor.Classes
             DataRow r = dt.Rows[0];
             return new Usuario()
             {
-                COD = DadosL2.Inteiro(r, "COD"),
-                USUARIO = DadosL2.Texto(r, "USUARIO"),
-                SENHA = DadosL2.Texto(r, "SENHA"),
-                ATIVO = DadosL2.Logico(r, "ATIVO"),
-                LOG = DadosL2.Logico(r, "LOG"),
-                ALTERAR_SENHA_LOGIN = DadosL2.Logico(r, "ALTERAR_SENHA_LOGIN"),
-                FILTRAR_TELA = DadosL2.Logico(r, "FILTRAR_TELA")
+                COD = SqlMeta.I(r, "COD"),
+                USUARIO = SqlMeta.S(r, "USUARIO") ?? "",
+                SENHA = SqlMeta.S(r, "SENHA") ?? "",
+                ATIVO = SqlMeta.B(r, "ATIVO"),
+                LOG = SqlMeta.B(r, "LOG"),
+                ALTERAR_SENHA_LOGIN = SqlMeta.B(r, "ALTERAR_SENHA_LOGIN"),
+                FILTRAR_TELA = SqlMeta.B(r, "FILTRAR_TELA")
             };
         }
 

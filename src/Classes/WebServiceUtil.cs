@@ -19,17 +19,17 @@ namespace Gestor.Classes
             NAMESPACE = "";
             METODOS = new List<WsMetodo>();
 
-            DataTable dt = SqlParte3.Tabela(connectionString, "SELECT URL, NAMESPACE FROM ZWEBSERVICE WHERE COD = @cod", SqlParte3.Param("@cod", cod));
+            DataTable dt = SqlMeta.Tabela(connectionString, "SELECT URL, NAMESPACE FROM ZWEBSERVICE WHERE COD = @cod", "@cod", cod);
             if (dt.Rows.Count == 0)
             {
                 return;
             }
-            URL = SqlParte3.Texto(dt.Rows[0], "URL");
-            NAMESPACE = SqlParte3.Texto(dt.Rows[0], "NAMESPACE");
+            URL = SqlMeta.S(dt.Rows[0], "URL") ?? "";
+            NAMESPACE = SqlMeta.S(dt.Rows[0], "NAMESPACE") ?? "";
 
-            foreach (DataRow r in SqlParte3.Tabela(connectionString, "SELECT COD, NOME FROM ZWEBSERVICE_METODO WHERE WS = @cod ORDER BY COD", SqlParte3.Param("@cod", cod)).Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT COD, NOME FROM ZWEBSERVICE_METODO WHERE WS = @cod ORDER BY COD", "@cod", cod).Rows)
             {
-                METODOS.Add(new WsMetodo { COD = SqlParte3.Inteiro(r, "COD"), NOME = SqlParte3.Texto(r, "NOME") });
+                METODOS.Add(new WsMetodo { COD = SqlMeta.I(r, "COD"), NOME = SqlMeta.S(r, "NOME") ?? "" });
             }
         }
 

@@ -52,13 +52,13 @@ namespace Gestor.Classes
         /// <summary>Roda NOME_FUNCAO com PARAM_FUNCAO e guarda as colunas da primeira linha.</summary>
         public void ExecutaView(string connectionString)
         {
-            DataTable dt = SqlParte3.Visao(connectionString, NOME_FUNCAO, PARAM_FUNCAO);
+            DataTable dt = SqlMeta.Visao(connectionString, NOME_FUNCAO, PARAM_FUNCAO);
             VALORESVIEW = new List<ValoresView>();
             if (dt.Rows.Count > 0)
             {
                 foreach (DataColumn col in dt.Columns)
                 {
-                    VALORESVIEW.Add(new ValoresView { CAMPO = col.ColumnName.ToUpper(), VALOR = SqlParte3.Texto(dt.Rows[0][col]) });
+                    VALORESVIEW.Add(new ValoresView { CAMPO = col.ColumnName.ToUpper(), VALOR = SqlMeta.Exibe(dt.Rows[0][col]) });
                 }
             }
         }
@@ -66,58 +66,58 @@ namespace Gestor.Classes
         /// <summary>Executa o procedimento NOME_FUNCAO_RET com os argumentos de PARAM_FUNC_RET.</summary>
         public void ExecutaFuncao(string connectionString)
         {
-            SqlParte3.Executa(connectionString, ("EXEC " + NOME_FUNCAO_RET + " " + SqlParte3.Argumentos(PARAM_FUNC_RET)).Trim());
+            SqlMeta.Executa(connectionString, ("EXEC " + NOME_FUNCAO_RET + " " + SqlMeta.Argumentos(PARAM_FUNC_RET)).Trim());
         }
 
         private static List<WsTela> Carrega(string connectionString, string condicao, int cod)
         {
             List<WsTela> lista = new List<WsTela>();
-            DataTable dt = SqlParte3.Tabela(connectionString, "SELECT * FROM ZWS_TELA WHERE " + condicao + " ORDER BY COD", SqlParte3.Param("@cod", cod));
+            DataTable dt = SqlMeta.Tabela(connectionString, "SELECT * FROM ZWS_TELA WHERE " + condicao + " ORDER BY COD", "@cod", cod);
             foreach (DataRow r in dt.Rows)
             {
                 WsTela ws = new WsTela
                 {
-                    COD = SqlParte3.Inteiro(r, "COD"),
-                    NOME = SqlParte3.Texto(r, "NOME"),
-                    TABELA = SqlParte3.Inteiro(r, "TABELA"),
-                    WS = SqlParte3.Inteiro(r, "WS"),
-                    SERVICO = SqlParte3.Inteiro(r, "SERVICO"),
-                    PROCESSO = SqlParte3.Booleano(r, "PROCESSO"),
-                    EXEC_ABRIR_TELA = SqlParte3.Booleano(r, "EXEC_ABRIR_TELA"),
-                    EXEC_SALVAR_REGISTRO = SqlParte3.Booleano(r, "EXEC_SALVAR_REGISTRO"),
-                    EXEC_EDITAR_REGISTRO = SqlParte3.Booleano(r, "EXEC_EDITAR_REGISTRO"),
-                    EXEC_EXCLUIR_REGISTRO = SqlParte3.Booleano(r, "EXEC_EXCLUIR_REGISTRO"),
-                    EXEC_INSERIR_REGISTRO = SqlParte3.Booleano(r, "EXEC_INSERIR_REGISTRO"),
-                    EXEC_CAMPO = SqlParte3.Inteiro(r, "EXEC_CAMPO"),
-                    NOME_FUNCAO = SqlParte3.Texto(r, "NOME_FUNCAO"),
-                    PARAM_FUNCAO = SqlParte3.Texto(r, "PARAM_FUNCAO"),
-                    NOME_FUNCAO_RET = SqlParte3.Texto(r, "NOME_FUNCAO_RET"),
-                    PARAM_FUNC_RET = SqlParte3.Texto(r, "PARAM_FUNC_RET"),
-                    NOME_LIST_RET = SqlParte3.Texto(r, "NOME_LIST_RET")
+                    COD = SqlMeta.I(r, "COD"),
+                    NOME = SqlMeta.S(r, "NOME") ?? "",
+                    TABELA = SqlMeta.I(r, "TABELA"),
+                    WS = SqlMeta.I(r, "WS"),
+                    SERVICO = SqlMeta.I(r, "SERVICO"),
+                    PROCESSO = SqlMeta.B(r, "PROCESSO"),
+                    EXEC_ABRIR_TELA = SqlMeta.B(r, "EXEC_ABRIR_TELA"),
+                    EXEC_SALVAR_REGISTRO = SqlMeta.B(r, "EXEC_SALVAR_REGISTRO"),
+                    EXEC_EDITAR_REGISTRO = SqlMeta.B(r, "EXEC_EDITAR_REGISTRO"),
+                    EXEC_EXCLUIR_REGISTRO = SqlMeta.B(r, "EXEC_EXCLUIR_REGISTRO"),
+                    EXEC_INSERIR_REGISTRO = SqlMeta.B(r, "EXEC_INSERIR_REGISTRO"),
+                    EXEC_CAMPO = SqlMeta.I(r, "EXEC_CAMPO"),
+                    NOME_FUNCAO = SqlMeta.S(r, "NOME_FUNCAO") ?? "",
+                    PARAM_FUNCAO = SqlMeta.S(r, "PARAM_FUNCAO") ?? "",
+                    NOME_FUNCAO_RET = SqlMeta.S(r, "NOME_FUNCAO_RET") ?? "",
+                    PARAM_FUNC_RET = SqlMeta.S(r, "PARAM_FUNC_RET") ?? "",
+                    NOME_LIST_RET = SqlMeta.S(r, "NOME_LIST_RET") ?? ""
                 };
 
-                foreach (DataRow p in SqlParte3.Tabela(connectionString, "SELECT * FROM ZWS_TELA_PARAMETRO WHERE WS_TELA = @ws ORDER BY COD", SqlParte3.Param("@ws", ws.COD)).Rows)
+                foreach (DataRow p in SqlMeta.Tabela(connectionString, "SELECT * FROM ZWS_TELA_PARAMETRO WHERE WS_TELA = @ws ORDER BY COD", "@ws", ws.COD).Rows)
                 {
                     ws.PARAMETROS.Add(new WsTelaParametro
                     {
-                        PARAMETRO = SqlParte3.Texto(p, "PARAMETRO"),
-                        CAMPO = SqlParte3.Texto(p, "CAMPO"),
-                        PARAMETRO_TELA = SqlParte3.Booleano(p, "PARAMETRO_TELA"),
-                        VALOR_CAMPO = SqlParte3.Texto(p, "VALOR_CAMPO")
+                        PARAMETRO = SqlMeta.S(p, "PARAMETRO") ?? "",
+                        CAMPO = SqlMeta.S(p, "CAMPO") ?? "",
+                        PARAMETRO_TELA = SqlMeta.B(p, "PARAMETRO_TELA"),
+                        VALOR_CAMPO = SqlMeta.S(p, "VALOR_CAMPO") ?? ""
                     });
                 }
 
-                foreach (DataRow t in SqlParte3.Tabela(connectionString, "SELECT * FROM ZWS_TELA_RETORNO WHERE WS_TELA = @ws ORDER BY COD", SqlParte3.Param("@ws", ws.COD)).Rows)
+                foreach (DataRow t in SqlMeta.Tabela(connectionString, "SELECT * FROM ZWS_TELA_RETORNO WHERE WS_TELA = @ws ORDER BY COD", "@ws", ws.COD).Rows)
                 {
                     ws.RETORNOS.Add(new WsTelaRetorno
                     {
-                        PARAM_RETORNO = SqlParte3.Texto(t, "PARAM_RETORNO"),
-                        EXIBIR_MSG_RET = SqlParte3.Booleano(t, "EXIBIR_MSG_RET"),
-                        ISLISTA = SqlParte3.Booleano(t, "ISLISTA"),
-                        ATU_PARAM_TELA = SqlParte3.Texto(t, "ATU_PARAM_TELA"),
-                        CAMPOS_LISTA = SqlParte3.Texto(t, "CAMPOS_LISTA"),
-                        ATU_BLOCK_TELA = SqlParte3.Texto(t, "ATU_BLOCK_TELA"),
-                        SEPARADOR_LISTA = SqlParte3.Texto(t, "SEPARADOR_LISTA")
+                        PARAM_RETORNO = SqlMeta.S(t, "PARAM_RETORNO") ?? "",
+                        EXIBIR_MSG_RET = SqlMeta.B(t, "EXIBIR_MSG_RET"),
+                        ISLISTA = SqlMeta.B(t, "ISLISTA"),
+                        ATU_PARAM_TELA = SqlMeta.S(t, "ATU_PARAM_TELA") ?? "",
+                        CAMPOS_LISTA = SqlMeta.S(t, "CAMPOS_LISTA") ?? "",
+                        ATU_BLOCK_TELA = SqlMeta.S(t, "ATU_BLOCK_TELA") ?? "",
+                        SEPARADOR_LISTA = SqlMeta.S(t, "SEPARADOR_LISTA") ?? ""
                     });
                 }
 

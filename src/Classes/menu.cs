@@ -14,9 +14,9 @@ namespace Gestor.Classes
         public List<menu> Get_allMenus(string connectionString, string filtro)
         {
             List<menu> lista = new List<menu>();
-            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT COD, NOME FROM ZMENU" + DadosL2.Where(filtro) + " ORDER BY COD").Rows)
+            foreach (DataRow r in SqlMeta.Tabela(connectionString, "SELECT COD, NOME FROM ZMENU WHERE 1=1" + SqlMeta.E(filtro) + " ORDER BY COD").Rows)
             {
-                lista.Add(new menu() { COD = DadosL2.Inteiro(r, "COD"), NOME = DadosL2.Texto(r, "NOME") });
+                lista.Add(new menu() { COD = SqlMeta.I(r, "COD"), NOME = SqlMeta.S(r, "NOME") ?? "" });
             }
             return lista;
         }

@@ -29,11 +29,11 @@ namespace Gestor.Classes
             {
                 lista.Add(new menuItem()
                 {
-                    COD = DadosL2.Inteiro(r, "COD"),
-                    NOME = DadosL2.Texto(r, "NOME"),
-                    CONTROLE = DadosL2.Texto(r, "CONTROLE"),
-                    URL_CUSTOM = DadosL2.Texto(r, "URL_CUSTOM"),
-                    ACESSO_EXCLUSIVO = DadosL2.Texto(r, "ACESSO_EXCLUSIVO")
+                    COD = SqlMeta.I(r, "COD"),
+                    NOME = SqlMeta.S(r, "NOME") ?? "",
+                    CONTROLE = SqlMeta.S(r, "CONTROLE") ?? "",
+                    URL_CUSTOM = SqlMeta.S(r, "URL_CUSTOM") ?? "",
+                    ACESSO_EXCLUSIVO = SqlMeta.S(r, "ACESSO_EXCLUSIVO") ?? ""
                 });
             }
             return lista;
