@@ -1,6 +1,6 @@
 -- Gestor schema (T-SQL), loaded through the SQL Server stand-in by scripts/gestor.sh.
 
--- Layer 1: the screen engine's metadata (src/Classes, issue 7) and the notices of the dashboard
+-- The screen engine's metadata and the notices of the dashboard
 
 CREATE TABLE ZTABELAS (
     COD INT IDENTITY(1,1) PRIMARY KEY,
@@ -157,7 +157,7 @@ GO
 
 GO
 
--- Layer 2: users, settings, menus, access log, e-mail, holidays (src/Classes, issue 8)
+-- Users, settings, menus, access log, e-mail, holidays
 
 CREATE TABLE ZSISTEMA (
     COD INT IDENTITY(1,1) PRIMARY KEY,
@@ -263,7 +263,7 @@ GO
 
 GO
 
--- Layer 3: reports, bank slips, balance sheet, web-service bindings (src/Classes, issue 9)
+-- Reports, bank slips, balance sheet, web-service bindings
 
 -- RDLC reports (RelatorioRPT); VISAOBD is the report's SQL, PARAMETRO the token replaced in it
 CREATE TABLE ZRELATORIO_RPT (
@@ -466,7 +466,7 @@ GO
 
 GO
 
--- Issue 16: public sign-up (CadPublic), duty roster (User_Controls/Escala), budget items (User_Controls/CadastroItens)
+-- Public sign-up (CadPublic), duty roster (User_Controls/Escala), budget items (User_Controls/CadastroItens)
 CREATE TABLE CLIENTES_BARBEARIA (
     COD INT IDENTITY(1,1) PRIMARY KEY,
     NOME NVARCHAR(100) NOT NULL,

@@ -1,6 +1,6 @@
 -- Rows a fresh Gestor install needs (T-SQL).
 
--- Layer 1 seed: the system's own tables in ZTABELAS, with fixed codes (screen definitions and
+-- The system's own tables in ZTABELAS, with fixed codes (screen definitions and
 -- atributos.REL_APTOS = 14 refer to them; later rows take codes after the highest one).
 
 SET IDENTITY_INSERT ZTABELAS ON;
@@ -33,7 +33,7 @@ GO
 
 GO
 
--- Layer 2 seed: ADMIN user (password 'admin'), the ZSISTEMA row, the SMTP sender account
+-- ADMIN user (password 'admin'), the ZSISTEMA row, the SMTP sender account
 
 INSERT INTO ZUSUARIO (USUARIO, SENHA, NOME, EMAIL, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA)
 VALUES ('ADMIN', 'admin', 'Administrador', 'admin@gestor.local', 1, 0, 0, 0)
@@ -52,7 +52,7 @@ GO
 
 GO
 
--- Layer 3 seed. The report, slip, balance-sheet and web-service tables start empty (they hold the
+-- The report, slip, balance-sheet and web-service tables start empty (they hold the
 -- customer's configuration and data). The bank-slip page lists apartments through
 -- objetos.CAD_CONTAS_RECEBER = 1000: the ZCAMPOS row of the APARTAMENTOS (ZTABELAS 14) column
 -- that names an apartment.
@@ -65,8 +65,8 @@ GO
 
 GO
 
--- Issue 10 seed: the top menus of the site frame, with fixed codes so the other issues can put
--- their screens, reports and items in them (ZTELA.MENU, ZRELATORIO_*.MENU, ZMENU_ITEM.MENU_PAI).
+-- The top menus of the site frame, with fixed codes so that screens, reports and menu items can
+-- name them (ZTELA.MENU, ZRELATORIO_*.MENU, ZMENU_ITEM.MENU_PAI).
 
 SET IDENTITY_INSERT ZMENU ON;
 INSERT INTO ZMENU (COD, NOME) VALUES (1, N'Cadastros');
@@ -74,7 +74,7 @@ INSERT INTO ZMENU (COD, NOME) VALUES (2, N'Relatórios');
 INSERT INTO ZMENU (COD, NOME) VALUES (3, N'Condomínio');
 SET IDENTITY_INSERT ZMENU OFF;
 
--- Issue 15: web service 1 is the SOAP stand-in served by the host (stubs/WebService, /ws); its
+-- Web service 1 is the SOAP stand-in served by the host (stubs/WebService, /ws); its
 -- method 1 is the one Teste_WS_2.aspx invokes (Testar, parameter CTESTE).
 
 SET IDENTITY_INSERT ZWEBSERVICE ON;
@@ -87,7 +87,7 @@ INSERT INTO ZWEBSERVICE_METODO (COD, WS, NOME) VALUES (3, 1, 'Listar');
 INSERT INTO ZWEBSERVICE_METODO (COD, WS, NOME) VALUES (4, 1, 'Falhar');
 SET IDENTITY_INSERT ZWEBSERVICE_METODO OFF;
 
--- Issue 16: the public sign-up table CLIENTES_BARBEARIA (screen 112, CadPublic.aspx) and the budget
+-- The public sign-up table CLIENTES_BARBEARIA (screen 112, CadPublic.aspx) and the budget
 -- items ITENS_ORCAMENTO (User_Controls/CadastroItens), with their fields
 
 INSERT INTO ZTABELAS (NOME) VALUES ('CLIENTES_BARBEARIA');
@@ -117,7 +117,7 @@ SELECT COD, 'QUANTIDADE', 'Quantidade', 1, NULL, 80, 1, 1, 0, 0, 2 FROM ZTABELAS
 INSERT INTO ZCAMPOS (COD_TABELA, NOME_CAMPO, NOME_CAPTION, TIPO_CAMPO, DBTAMANHO, TAMANHO_CAMPO, VISIVEL, EDITAVEL, OBRIGATORIO, PESQUISAVEL, ORDEM)
 SELECT COD, 'VALOR', 'Valor', 1, NULL, 100, 1, 1, 0, 0, 3 FROM ZTABELAS WHERE NOME = 'ITENS_ORCAMENTO';
 
--- Issue 14 seed: the forgot-password e-mail of login (ZSISTEMA.MAIL_LEMBRAR_SENHA), sent from the
+-- The forgot-password e-mail of login (ZSISTEMA.MAIL_LEMBRAR_SENHA), sent from the
 -- sender account above to the user whose e-mail is typed, with the user's name, login and password.
 
 INSERT INTO ZEMAIL_AUTO (REMETENTE, ASSUNTO, TEXTO, COPIA_DESTINO, HTML, VISAO_DESTINATARIOS, CAMPO_CHAVE)
@@ -127,7 +127,7 @@ INSERT INTO ZEMAIL_AUTO_CAMPO (EMAIL_AUTO, CAMPOTAG, CAMPO) SELECT MAX(COD), '#L
 INSERT INTO ZEMAIL_AUTO_CAMPO (EMAIL_AUTO, CAMPOTAG, CAMPO) SELECT MAX(COD), '#SENHA#', 'SENHA' FROM ZEMAIL_AUTO WHERE ASSUNTO = N'Lembrar senha';
 UPDATE ZSISTEMA SET MAIL_LEMBRAR_SENHA = (SELECT MAX(COD) FROM ZEMAIL_AUTO WHERE ASSUNTO = N'Lembrar senha');
 
--- Issue 11 seed: screens for the system's own tables, in the menu Cadastros (issue 10, ZMENU 1): users (master) with
+-- Screens for the system's own tables, in the menu Cadastros (ZMENU 1): users (master) with
 -- their screen grants (ZCONTROLE_ACESSO) as detail, notices (AVISOS) and the settings (ZSISTEMA).
 -- Tables are the fixed ZTABELAS codes above (2 ZTELA, 3 ZCONTROLE_ACESSO, 13 AVISOS, 15 ZSISTEMA,
 -- 16 ZUSUARIO); a screen needs its COD field visible and not editable to save and delete.
