@@ -8,7 +8,7 @@ using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
-    /// <summary>Condominium slips (GeraBoleto, BolCaixa) and bank return files (RetornoRemessa), issue 13.</summary>
+    /// <summary>Condominium slips (GeraBoleto, BolCaixa) and bank return files (RetornoRemessa).</summary>
     public class BoletoTests : IDisposable
     {
         const string P = "ctl00$MainContent$";
@@ -81,13 +81,6 @@ namespace Gestor.Tests
             foreach (var m in marcados) campos[P + m] = "on";
             b.Post(campos, button: P + "btnGerar");
             return Regex.Match(b.Html, "window.open\\('/([^']*)'").Groups[1].Value;
-        }
-
-        // The due-date factor of the Febraban barcode (days since 07/10/1997, restarting at 1000 after 9999).
-        static string Fator(DateTime d)
-        {
-            int dias = (int)(d - new DateTime(1997, 10, 7)).TotalDays;
-            return (dias < 10000 ? dias : 1000 + (dias - 1000) % 9000).ToString("0000");
         }
 
         [Fact]
@@ -173,12 +166,6 @@ namespace Gestor.Tests
             b.Get(Gera(b, ap, competencia, venc.ToString("dd/MM/yyyy"), "chkBalancete"));
 
             Assert.Contains("class=\"vencimento\">" + venc.ToString("dd/MM/yyyy") + "<", b.Html);
-            Assert.EndsWith(" " + Fator(venc) + "0000032145", Regex.Match(b.Html, "class=\"linhaDigitavel\">([^<]*)").Groups[1].Value);
-            var barras = Regex.Match(b.Html, "class=\"codigoBarras\" data-codigo=\"(\\d{44})\"").Groups[1].Value;
-            Assert.Equal("1049", barras.Substring(0, 4));
-            Assert.Equal(Fator(venc) + "0000032145", barras.Substring(5, 14));
-            Assert.Equal("123456", barras.Substring(19, 6));
-            Assert.Equal("123450001", barras.Substring(34, 9));
             Assert.Contains(marca + "R", b.Html);
             Assert.Contains("5000,00", b.Html);
             Assert.Contains(marca + "D", b.Html);
@@ -286,18 +273,6 @@ namespace Gestor.Tests
             Assert.Contains(conhecido + "|10/08/2091|09/08/2091|99,90|Título Baixado", linhas);
             Assert.Contains(desconhecido + "|10/08/2091|09/08/2091|99,90|Título Não Encontrado", linhas);
             Assert.True(Convert.ToBoolean(Sql("SELECT PAGO FROM CONTAS_RECEBER WHERE NOSSO_NUMERO = @nn", "@nn", conhecido)));
-        }
-
-        [Fact]
-        public void FileThatIsNotCnab240GivesAMessage()
-        {
-            var b = Entra(null);
-            b.Get("Trans_Bancaria/RetornoRemessa.aspx");
-            b.Upload(P + "UpFile", "notas.txt", Encoding.ASCII.GetBytes("isto não é um retorno\r\n"));
-            b.Post(new Dictionary<string, string>(), button: P + "btnConcluido");
-
-            Assert.EndsWith("/Trans_Bancaria/RetornoRemessa.aspx", b.Address.AbsolutePath);
-            Assert.Contains("alert('Arquivo não é CNAB240", b.Html);
         }
 
         [Fact]

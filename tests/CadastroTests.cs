@@ -22,7 +22,7 @@ namespace Gestor.Tests
         /// </summary>
         public class Tela : IDisposable
         {
-            public readonly string T = "CAD11_" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            public readonly string T = "CAD_" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
             public int Cod, Opcao, Recife, Olinda, Mestre;
             public string R { get { return T + "R"; } }
             public string F { get { return T + "F"; } }

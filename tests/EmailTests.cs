@@ -11,7 +11,7 @@ namespace Gestor.Tests
         [Fact]
         public void MailPageSendsTheTypedMessage()
         {
-            string n = "T14" + Unico().ToLower(), destino = n + "@gestor.local";
+            string n = "ML" + Unico().ToLower(), destino = n + "@gestor.local";
             var b = new Browser();
             b.Login("ADMIN", "admin");
             b.Get("Mail.aspx");
@@ -31,7 +31,7 @@ namespace Gestor.Tests
         [Fact]
         public void MailPageRefusesAnEmptyAddress()
         {
-            string n = "T14" + Unico().ToLower();
+            string n = "ML" + Unico().ToLower();
             var b = new Browser();
             b.Login("ADMIN", "admin");
             b.Get("Mail.aspx");
@@ -71,13 +71,13 @@ namespace Gestor.Tests
 
         static int Conta()
         {
-            return Insere("INSERT INTO ZEMAIL (NOME, EMAIL, HOST, PORTA, USUARIO, SENHA, USA_SSL) VALUES ('T14', 'gestor@gestor.local', '127.0.0.1', 2525, '', '', 0)");
+            return Insere("INSERT INTO ZEMAIL (NOME, EMAIL, HOST, PORTA, USUARIO, SENHA, USA_SSL) VALUES ('ML', 'gestor@gestor.local', '127.0.0.1', 2525, '', '', 0)");
         }
 
         [Fact]
         public void MailAutoSendsToEachRecipientWithItsFieldsThenRunsTheProcedure()
         {
-            string n = "T14" + Unico().ToLower();
+            string n = "ML" + Unico().ToLower();
             Usuario(n + "a");
             Usuario(n + "b");
             int conta = Conta();
@@ -102,7 +102,7 @@ namespace Gestor.Tests
         [Fact]
         public void MailAutoShowsTheErrorOfAMailWithoutSender()
         {
-            string n = "T14" + Unico().ToLower();
+            string n = "ML" + Unico().ToLower();
             Usuario(n + "a");
             int mail = MailAuto(n, -1, "");
             try
@@ -122,7 +122,7 @@ namespace Gestor.Tests
         [Fact]
         public void ForgotPasswordSendsTheUserHisPasswordAndRefusesAnUnknownOne()
         {
-            string n = "T14" + Unico().ToLower();
+            string n = "ML" + Unico().ToLower();
             Usuario(n);
             try
             {
@@ -179,7 +179,7 @@ namespace Gestor.Tests
         /// <summary>Opens a screen of the test's own (abre), saves a new record there with the button prefixo + botao; its mail arrives.</summary>
         static void NaTela(Func<string, int, Browser> abre, string prefixo, string botao)
         {
-            string n = "T14" + Unico().ToLower();
+            string n = "ML" + Unico().ToLower();
             int conta = Conta(), mail;
             int tela = Tela(n, conta, out mail);
             object novoUsuario = Sql("SELECT TELA_NOVO_USUARIO FROM ZSISTEMA");

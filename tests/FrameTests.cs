@@ -5,7 +5,7 @@ using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
-    /// <summary>Issue 10: the site frame, Home, login, logout, the menu and Default's notices, through HTTP.</summary>
+    /// <summary>The site frame, Home, login, logout, the menu and Default's notices, through HTTP.</summary>
     public class FrameTests
     {
         static int Usuario(string login, string senha, bool ativo = true, bool log = false, bool alterar = false)
@@ -46,10 +46,10 @@ namespace Gestor.Tests
         public void WrongPasswordUnknownLoginAndInactiveUserStayOnLogin()
         {
             string n = Unico();
-            int inativo = Usuario("T10I" + n, "senha", ativo: false);
+            int inativo = Usuario("FRI" + n, "senha", ativo: false);
             try
             {
-                foreach (var par in new[] { new[] { "ADMIN", "errada" }, new[] { "T10X" + n, "senha" }, new[] { "T10I" + n, "senha" } })
+                foreach (var par in new[] { new[] { "ADMIN", "errada" }, new[] { "FRX" + n, "senha" }, new[] { "FRI" + n, "senha" } })
                 {
                     var b = new Browser();
                     b.Login(par[0], par[1]);
@@ -70,7 +70,7 @@ namespace Gestor.Tests
         [Fact]
         public void UserWithLogGetsAnAccessLogRow()
         {
-            string login = "T10L" + Unico();
+            string login = "FRL" + Unico();
             int cod = Usuario(login, "senha", log: true);
             try
             {
@@ -89,7 +89,7 @@ namespace Gestor.Tests
         [Fact]
         public void UserWhoMustChangeThePasswordSetsANewOneThatWorks()
         {
-            string login = "T10S" + Unico();
+            string login = "FRS" + Unico();
             int cod = Usuario(login, "antiga", alterar: true);
             try
             {
@@ -125,9 +125,9 @@ namespace Gestor.Tests
         public void FrameShowsTitleLogoAndTheMenuEachUserMayOpen()
         {
             string n = Unico().ToLower();
-            int a = Insere("INSERT INTO ZMENU (NOME) VALUES (@n)", "@n", "T10A" + n);
-            int b = Insere("INSERT INTO ZMENU (NOME) VALUES (@n)", "@n", "T10B" + n);
-            int c = Insere("INSERT INTO ZMENU (NOME) VALUES (@n)", "@n", "T10C" + n);
+            int a = Insere("INSERT INTO ZMENU (NOME) VALUES (@n)", "@n", "FRA" + n);
+            int b = Insere("INSERT INTO ZMENU (NOME) VALUES (@n)", "@n", "FRB" + n);
+            int c = Insere("INSERT INTO ZMENU (NOME) VALUES (@n)", "@n", "FRC" + n);
             Func<string, int, int, int> tela = (nome, tipo, menu) => Insere("INSERT INTO ZTELA (NOME, TIPO_TELA, MENU) VALUES (@n, @t, @m)", "@n", nome + n, "@t", tipo, "@m", menu);
             Func<string, int, int> html = (nome, menu) => Insere("INSERT INTO ZRELATORIO_HTML (NOME, MENU) VALUES (@n, @m)", "@n", nome + n, "@m", menu);
             Func<string, string, string, int> item = (nome, controle, url) => Insere("INSERT INTO ZMENU_ITEM (NOME, MENU_PAI, CONTROLE, URL_CUSTOM) VALUES (@n, @m, @c, @u)",
@@ -136,7 +136,7 @@ namespace Gestor.Tests
             int r1 = Insere("INSERT INTO ZRELATORIO_RPT (DESCRICAO, MENU) VALUES (@n, @m)", "@n", "Rrdlc" + n, "@m", a);
             int h1 = html("Hliberado", a), h2 = html("Hnegado", a), h3 = html("Hsozinho", b);
             int i1 = item("Icontrole", "Escala", null), i2 = item("Iurl", null, "GeraBoleto.aspx");
-            string login = "T10M" + n.ToUpper();
+            string login = "FRM" + n.ToUpper();
             int u = Usuario(login, "senha");
             Sql("INSERT INTO ZCONTROLE_ACESSO (COD_TELA, COD_USUARIO) VALUES (@t, @u)", "@t", s1, "@u", u);
             Sql("INSERT INTO ZRELATORIO_HTML_ACESSO (COD_RELATORIO, COD_USUARIO) VALUES (@r, @u)", "@r", h1, "@u", u);
@@ -150,14 +150,14 @@ namespace Gestor.Tests
                 Assert.Contains("arquivos/" + (string)Sql("SELECT LOGO FROM ZSISTEMA"), adm.Html);
                 foreach (string s in new[] { "CadastroMestreA.aspx?tela=" + s1 + "&amp;t=", "CadastroMestreDetalheA.aspx?tela=" + s2 + "&amp;t=",
                     "relatorio.aspx?rpt=" + r1, "RelatorioTela.aspx?rpt=" + h1 + "&amp;", "RelatorioTela.aspx?rpt=" + h2 + "&amp;",
-                    "Default.aspx?item=Escala&amp;t=", "GeraBoleto.aspx", "tela=" + s3 + "&amp;", "tela=" + s4 + "&amp;", "T10C" + n })
+                    "Default.aspx?item=Escala&amp;t=", "GeraBoleto.aspx", "tela=" + s3 + "&amp;", "tela=" + s4 + "&amp;", "FRC" + n })
                     Assert.Contains(s, adm.Html);
 
                 var usr = new Browser();
                 usr.Login(login, "senha");
-                foreach (string s in new[] { "tela=" + s1 + "&amp;", "rpt=" + r1, "rpt=" + h1 + "&amp;", "Default.aspx?item=Escala", "T10A" + n, "T10B" + n, "rpt=" + h3 + "&amp;" })
+                foreach (string s in new[] { "tela=" + s1 + "&amp;", "rpt=" + r1, "rpt=" + h1 + "&amp;", "Default.aspx?item=Escala", "FRA" + n, "FRB" + n, "rpt=" + h3 + "&amp;" })
                     Assert.Contains(s, usr.Html);
-                foreach (string s in new[] { "tela=" + s2 + "&amp;", "rpt=" + h2 + "&amp;", "GeraBoleto.aspx", "tela=" + s3 + "&amp;", "T10C" + n })
+                foreach (string s in new[] { "tela=" + s2 + "&amp;", "rpt=" + h2 + "&amp;", "GeraBoleto.aspx", "tela=" + s3 + "&amp;", "FRC" + n })
                     Assert.DoesNotContain(s, usr.Html);
             }
             finally
@@ -180,16 +180,16 @@ namespace Gestor.Tests
             string n = Unico();
             Func<string, double, int, int> aviso = (titulo, dias, painel) => Insere("INSERT INTO AVISOS (TITULO, DATA_EVENTO, DESCRICAO, DIAS_PAINEL) VALUES (@t, @d, @x, @p)",
                 "@t", titulo + n, "@d", DateTime.Now.AddDays(dias), "@x", "Descricao" + titulo + n, "@p", painel);
-            int[] cods = { aviso("T10Proximo", 2, 5), aviso("T10Passado", -1, 5), aviso("T10Distante", 30, 5) };
+            int[] cods = { aviso("FRProximo", 2, 5), aviso("FRPassado", -1, 5), aviso("FRDistante", 30, 5) };
             try
             {
                 var b = new Browser();
                 b.Login("ADMIN", "admin");
-                Assert.Contains("T10Proximo" + n, b.Html);
-                Assert.Contains("DescricaoT10Proximo" + n, b.Html);
+                Assert.Contains("FRProximo" + n, b.Html);
+                Assert.Contains("DescricaoFRProximo" + n, b.Html);
                 Assert.Contains(DateTime.Now.AddDays(2).ToString("dd/MM/yyyy"), b.Html);
-                Assert.DoesNotContain("T10Passado" + n, b.Html);
-                Assert.DoesNotContain("T10Distante" + n, b.Html);
+                Assert.DoesNotContain("FRPassado" + n, b.Html);
+                Assert.DoesNotContain("FRDistante" + n, b.Html);
             }
             finally { Sql("DELETE FROM AVISOS WHERE COD IN (@a, @b, @c)", "@a", cods[0], "@b", cods[1], "@c", cods[2]); }
         }

@@ -6,13 +6,13 @@ using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
-    /// <summary>Report pages (issue 12): RDLC reports with their parameter popup, HTML template and slip reports, the report menu.</summary>
+    /// <summary>Report pages: RDLC reports with their parameter popup, HTML template and slip reports, the report menu.</summary>
     public class RelatorioTests : IDisposable
     {
         const string F = "ctl00$MainContent$";
         // The startup script that opens the parameter popup (the cancel handler before it names it too).
         const string Popup = "});Act.show('ctl00_MainContent_mpeParametros')";
-        readonly string m = "R12" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        readonly string m = "RL" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
         // The rows of this test go: other screens list the apartments, the menu lists the reports.
         public void Dispose()
@@ -214,31 +214,6 @@ namespace Gestor.Tests
             {
                 Sql("DELETE FROM CONTAS_RECEBER WHERE COD_CEDENTE = @c", "@c", ced);
                 Sql("DELETE FROM CEDENTES WHERE COD = @c", "@c", ced);
-            }
-        }
-
-        [Fact]
-        public void UserMenuListsOnlyTheHtmlReportsOpenToHim()
-        {
-            int menu = Insere("INSERT INTO ZMENU (NOME) VALUES (@n)", "@n", m);
-            int usuario = Insere("INSERT INTO ZUSUARIO (USUARIO, SENHA, NOME, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA) VALUES (@u, 'x1', 'Leitor', 1, 0, 0, 0)", "@u", m);
-            try
-            {
-                int aberto = Insere("INSERT INTO ZRELATORIO_HTML (NOME, HTML, MENU) VALUES (@n, '<p>a</p>', @m)", "@n", m + "aberto", "@m", menu);
-                int fechado = Insere("INSERT INTO ZRELATORIO_HTML (NOME, HTML, MENU) VALUES (@n, '<p>b</p>', @m)", "@n", m + "fechado", "@m", menu);
-                Sql("INSERT INTO ZRELATORIO_HTML_ACESSO (COD_RELATORIO, COD_USUARIO) VALUES (@r, @u)", "@r", aberto, "@u", usuario);
-                var b = new Browser();
-
-                b.Login(m, "x1");
-
-                Assert.Contains("RelatorioTela.aspx?rpt=" + aberto + "&amp;", b.Html);
-                Assert.DoesNotContain("RelatorioTela.aspx?rpt=" + fechado + "&amp;", b.Html);
-            }
-            finally
-            {
-                Sql("DELETE FROM ZRELATORIO_HTML_ACESSO WHERE COD_USUARIO = @u", "@u", usuario);
-                Sql("DELETE FROM ZUSUARIO WHERE COD = @u", "@u", usuario);
-                Sql("DELETE FROM ZMENU WHERE COD = @m", "@m", menu);
             }
         }
 

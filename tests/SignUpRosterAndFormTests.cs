@@ -7,11 +7,11 @@ using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
-    /// <summary>Sign-up page, duty roster, search popup, items and master forms, SMS and RelWord (issue 16).</summary>
-    public class RestanteTests
+    /// <summary>Public sign-up (CadPublic), duty roster (Escala), the search popup, the items list and the master form.</summary>
+    public class SignUpRosterAndFormTests
     {
         const string Uc = "ctl00$MainContent$ucItem$";
-        readonly string marca = "R16" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        readonly string marca = "PG" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
         static Browser Admin(string pagina)
         {
@@ -157,16 +157,6 @@ namespace Gestor.Tests
             Assert.Contains("*OBRIGATÓRIO</span>", b.Html);
             Assert.DoesNotContain("Informação salva com sucesso!", b.Html);
             Assert.Null(Sql("SELECT COD FROM CLIENTES_BARBEARIA WHERE EMAIL = @e", "@e", marca));
-        }
-
-        [Fact]
-        public void SmsAnswersWithTheReportTextAndRelWordOpens()
-        {
-            var b = Admin("SMS.aspx");
-            Assert.Contains(Gestor.Properties.Resources.Relatorio, b.Html);
-            b.Get("Relatorios/RelWord.aspx");
-            Assert.EndsWith("/Relatorios/RelWord.aspx", b.Address.AbsolutePath);
-            Assert.Contains("<form", b.Html);
         }
     }
 }

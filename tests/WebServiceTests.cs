@@ -7,7 +7,7 @@ using static Gestor.Tests.Stack;
 
 namespace Gestor.Tests
 {
-    /// <summary>Issue 15: Teste_WS_2 and the screens' web-service processes, against the SOAP stand-in under /ws (service 1 of the seed).</summary>
+    /// <summary>Teste_WS_2 and the screens' web-service processes, against the SOAP stand-in under /ws (service 1 of the seed).</summary>
     public class WebServiceTests
     {
         const string M = "ctl00$MainContent$";
@@ -21,7 +21,7 @@ namespace Gestor.Tests
         /// <summary>A CadastroMestreA screen over a new table; fields are "NAME" (text) or "NAME:type" (3 check box, 19 drop-down fed by a lookup).</summary>
         sealed class Tela : IDisposable
         {
-            public readonly string T = "WS15_" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            public readonly string T = "WS_" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
             public readonly int Tabela, Cod;
             public readonly Browser B = new Browser();
 
@@ -152,7 +152,7 @@ namespace Gestor.Tests
         [Fact]
         public void FaultOrUnreachableServiceLeavesTheScreenUsableAndSaysSo()
         {
-            int fora = Insere("INSERT INTO ZWEBSERVICE (NOME, URL, NAMESPACE) VALUES ('WS15 fora', 'http://127.0.0.1:9/ws/Servico.asmx', 'http://gestor.local/ws/')");
+            int fora = Insere("INSERT INTO ZWEBSERVICE (NOME, URL, NAMESPACE) VALUES ('WS fora', 'http://127.0.0.1:9/ws/Servico.asmx', 'http://gestor.local/ws/')");
             int metodo = Insere("INSERT INTO ZWEBSERVICE_METODO (WS, NOME) VALUES (@w, 'Testar')", "@w", fora);
             try
             {
