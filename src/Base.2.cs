@@ -72,9 +72,8 @@ namespace Gestor
                                 TextBox txtPesquisa = new TextBox();
                                 txtPesquisa.ID = "txtP" + tabela + campo.NOME_CAMPO;
                                 // On Enter the keypress handler clicks the page's search button
-                                // and cancels the keystroke, so the form is not submitted another
-                                // way. The selector depends on the rendered ID
-                                // MainContent_btnPesquisa.
+                                // (the element whose client ID ends in MainContent_btnPesquisa)
+                                // and cancels the keystroke, so the form is not submitted another way.
                                 txtPesquisa.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                                 txtPesquisa.CssClass = "";
                                 txtPesquisa.Width = campo.TAMANHO_CAMPO;

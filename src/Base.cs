@@ -70,10 +70,9 @@ namespace Gestor
                                     txt.ToolTip = campo.HELP;
                                     if(grupo.Equals("salvarMestre"))
                                     {
-                                        // Enter triggers the page's save button and returns false
-                                        // so the browser does not also submit the form. The target
-                                        // is a hard-coded client ID, so it only works while the
-                                        // button keeps that rendered ID.
+                                        // Enter triggers the page's save button (the element whose
+                                        // client ID ends in MainContent_btnSalvarMestre) and returns
+                                        // false so the browser does not also submit the form.
                                         txt.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnSalvarMestre]').click();return false;}} else {return true}; ");
                                     }
                                     else
