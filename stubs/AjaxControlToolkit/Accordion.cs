@@ -66,24 +66,6 @@ namespace AjaxControlToolkit
             set { ViewState["SelectedIndex"] = value; }
         }
 
-        public string HeaderCssClass
-        {
-            get { return (string)ViewState["HeaderCssClass"] ?? ""; }
-            set { ViewState["HeaderCssClass"] = value; }
-        }
-
-        public string HeaderSelectedCssClass
-        {
-            get { return (string)ViewState["HeaderSelectedCssClass"] ?? ""; }
-            set { ViewState["HeaderSelectedCssClass"] = value; }
-        }
-
-        public string ContentCssClass
-        {
-            get { return (string)ViewState["ContentCssClass"] ?? ""; }
-            set { ViewState["ContentCssClass"] = value; }
-        }
-
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
@@ -92,8 +74,9 @@ namespace AjaxControlToolkit
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
-            writer.AddAttribute("data-hc", HeaderCssClass);
-            writer.AddAttribute("data-hsc", HeaderSelectedCssClass.Length > 0 ? HeaderSelectedCssClass : HeaderCssClass);
+            // The accordion script sets each header's class from these (no header classes here).
+            writer.AddAttribute("data-hc", "");
+            writer.AddAttribute("data-hsc", "");
             base.AddAttributesToRender(writer);
         }
 
@@ -113,10 +96,8 @@ namespace AjaxControlToolkit
                 if (pane == null) { c.RenderControl(writer); continue; }
                 bool open = i == SelectedIndex;
                 pane.Attributes["data-i"] = i.ToString();
-                pane.HeaderContainer.CssClass = open && HeaderSelectedCssClass.Length > 0 ? HeaderSelectedCssClass : HeaderCssClass;
                 pane.HeaderContainer.Attributes["onclick"] = "Act.acc(" + Act.Str(ClientID) + "," + i + ")";
                 pane.HeaderContainer.Style[HtmlTextWriterStyle.Cursor] = "pointer";
-                pane.ContentContainer.CssClass = ContentCssClass;
                 ExtenderControlBase.SetStyle(pane.ContentContainer, "display", open ? "" : "none");
                 pane.RenderControl(writer);
                 i++;

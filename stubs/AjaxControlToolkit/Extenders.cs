@@ -101,11 +101,11 @@ namespace AjaxControlToolkit
         public string Format { get; set; }
     }
 
-    public enum MaskedEditType { None, Date, Number, Time, DateTime }
+    public enum MaskedEditType { None, Date, Number, Time }
 
     public enum MaskedEditInputDirection { LeftToRight, RightToLeft }
 
-    public enum MaskedEditShowSymbol { None, Left, Right }
+    public enum MaskedEditShowSymbol { None, Left }
 
     /// <summary>Input mask for None/Date/Time masks: typed characters are fitted into the mask
     /// (9 digit, L letter, $ letter or space, C Filtered, A letter or Filtered, N digit or Filtered,
@@ -168,9 +168,9 @@ namespace AjaxControlToolkit
         }
     }
 
-    public enum DisplayPosition { RightSide, AboveRight, AboveLeft, LeftSide, BelowRight, BelowLeft }
+    public enum DisplayPosition { BelowLeft }
 
-    public enum StrengthIndicatorTypes { Text, BarIndicator }
+    public enum StrengthIndicatorTypes { Text }
 
     /// <summary>Shows PrefixText plus one of TextStrengthDescriptions under the password box as the
     /// user types, scored by CalculationWeightings (length; digits; mixed case; symbols).</summary>

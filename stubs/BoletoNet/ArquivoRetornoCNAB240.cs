@@ -7,10 +7,8 @@
 //                5 lot trailer, 9 file trailer), 14 detail segment code (T, U; others are skipped).
 //   file header (0): must be the first line, with the bank's code; 143 = '1' (remessa) is refused,
 //                    anything else (Febraban: '2' = retorno) is read. The last record must be a 9.
-//   segment T:  16-17 movement code; 38-57 nosso número (Caixa 104: 40-56, 17 digits); 59-73 document
-//               number; 74-81 due date DDMMAAAA; 82-96 face value (13 integers + 2 decimals).
-//   segment U:  16-17 movement code; 18-32 interest/fine; 33-47 discount; 78-92 value paid by the payer;
-//               93-107 net value credited; 138-145 occurrence date; 146-153 credit date (DDMMAAAA).
+//   segment T:  40-56 nosso número (Caixa 104, 17 digits); 74-81 due date DDMMAAAA.
+//   segment U:  78-92 value paid by the payer (13 integers + 2 decimals); 146-153 credit date (DDMMAAAA).
 // Each T must be followed by its U (other segments may stand between them); the pair becomes one
 // DetalheRetornoCNAB240. Dates of all zeros or blanks read as DateTime.MinValue, blank values as 0.
 // Text fields are trimmed. Anything else wrong throws InvalidDataException naming the line.
@@ -32,21 +30,13 @@ namespace BoletoNet
 
     public class DetalheSegmentoTRetornoCNAB240
     {
-        public string CodigoMovimento { get; set; }
         public string NossoNumero { get; set; }
-        public string NumeroDocumento { get; set; }
         public DateTime DataVencimento { get; set; }
-        public decimal ValorTitulo { get; set; }
     }
 
     public class DetalheSegmentoURetornoCNAB240
     {
-        public string CodigoMovimento { get; set; }
-        public decimal JurosMultaEncargos { get; set; }
-        public decimal ValorDesconto { get; set; }
         public decimal ValorPagoPeloSacado { get; set; }
-        public decimal ValorLiquidoASerCreditado { get; set; }
-        public DateTime DataOcorrencia { get; set; }
         public DateTime DataCredito { get; set; }
     }
 
@@ -96,11 +86,8 @@ namespace BoletoNet
                     if (pendente != null) throw new InvalidDataException("Segmento T da linha " + linhaT + " sem o segmento U correspondente.");
                     pendente = new DetalheSegmentoTRetornoCNAB240
                     {
-                        CodigoMovimento = Campo(l, 16, 17),
-                        NossoNumero = b.Codigo == 104 ? Campo(l, 40, 56) : Campo(l, 38, 57),
-                        NumeroDocumento = Campo(l, 59, 73),
+                        NossoNumero = Campo(l, 40, 56),
                         DataVencimento = DataCampo(l, 74, 81, n),
-                        ValorTitulo = ValorCampo(l, 82, 96, n),
                     };
                     linhaT = n;
                 }
@@ -112,12 +99,7 @@ namespace BoletoNet
                         SegmentoT = pendente,
                         SegmentoU = new DetalheSegmentoURetornoCNAB240
                         {
-                            CodigoMovimento = Campo(l, 16, 17),
-                            JurosMultaEncargos = ValorCampo(l, 18, 32, n),
-                            ValorDesconto = ValorCampo(l, 33, 47, n),
                             ValorPagoPeloSacado = ValorCampo(l, 78, 92, n),
-                            ValorLiquidoASerCreditado = ValorCampo(l, 93, 107, n),
-                            DataOcorrencia = DataCampo(l, 138, 145, n),
                             DataCredito = DataCampo(l, 146, 153, n),
                         }
                     });

@@ -9,12 +9,7 @@
 //   interleaved with five spaces (second digit), stop p3 b1 p1;
 // - spans with classes vencimento, cedente, agenciaCodigoCedente, nossoNumero, numeroDocumento,
 //   especie, dataDocumento, dataProcessamento, valorDocumento, sacado, enderecoSacado, instrucoes.
-// Flags: OcultarReciboSacado hides the payer's receipt (div.bol-recibo-sacado) above the slip;
-// OcultarInstrucoes hides the printing instructions (div.bol-instrucoes-impressao) - the cedente's
-// instructions inside the slip are always printed; MostrarComprovanteEntrega adds the delivery
-// receipt (div.bol-comprovante-entrega); MostrarContraApresentacaoNaDataVencimento prints
-// "Contra Apresentação" as the due date; FormatoCarne lays the slip out as a carnê page, the receipt
-// as a stub at the left (td.bol-canhoto) and the ficha at the right. GerarArquivoRemessa is kept only.
+// The layout flags are kept only: the callers set them to the plain ficha de compensação.
 // Invalid data renders <div class="bol-erro"> with the message of Boleto.Valida().
 using System;
 using System.Globalization;
@@ -56,12 +51,6 @@ namespace BoletoNet
 
         protected override HtmlTextWriterTag TagKey => HtmlTextWriterTag.Div;
 
-        protected override void AddAttributesToRender(HtmlTextWriter writer)
-        {
-            if (FormatoCarne && !CssClass.Contains("bol-carne")) CssClass += " bol-carne";
-            base.AddAttributesToRender(writer);
-        }
-
         protected override void RenderContents(HtmlTextWriter writer)
         {
             string html;
@@ -99,7 +88,7 @@ namespace BoletoNet
 
         static string Linha(params string[] celulas) => "<table><tr>" + string.Concat(celulas) + "</tr></table>";
 
-        string Vencimento => MostrarContraApresentacaoNaDataVencimento ? "Contra Apresentação" : Data(boleto.DataVencimento);
+        string Vencimento => Data(boleto.DataVencimento);
         string Valor => boleto.ValorBoleto.ToString("N2", Br);
         string CedenteNome => (boleto.Cedente.Nome ?? "") + (string.IsNullOrWhiteSpace(boleto.Cedente.CPFCNPJ) ? "" : " - CPF/CNPJ: " + Documento(boleto.Cedente.CPFCNPJ));
         string AgenciaCodigo => (boleto.Cedente.Agencia ?? "").Trim().PadLeft(4, '0') + "/" + boleto.CodigoCedente + "-" + boleto.DVCedente;
@@ -117,60 +106,18 @@ namespace BoletoNet
         {
             var sb = new StringBuilder();
             sb.Append("<style>.boletoBancario{font-family:Arial,Helvetica,sans-serif;font-size:11px;color:#000;width:666px;margin:0 auto 12px auto}")
-              .Append(".boletoBancario.bol-carne{width:860px}.boletoBancario table{border-collapse:collapse;width:100%}")
+              .Append(".boletoBancario table{border-collapse:collapse;width:100%}")
               .Append(".boletoBancario td{border:1px solid #000;padding:1px 4px;vertical-align:top;font-size:11px}.boletoBancario .bol-r{font-size:9px}")
               .Append(".boletoBancario .bol-v{font-weight:bold;min-height:13px}.boletoBancario .bol-dir{width:170px}.boletoBancario .bol-d{text-align:right}")
               .Append(".boletoBancario .bol-cab td{border:none;border-bottom:2px solid #000;vertical-align:bottom;padding:2px 6px}")
               .Append(".boletoBancario .bol-logo{font-size:20px;font-weight:bold;font-style:italic;color:#005ca9;width:120px}")
               .Append(".boletoBancario td.bol-banco{font-size:18px;font-weight:bold;border-left:2px solid #000;border-right:2px solid #000;width:60px;text-align:center;white-space:nowrap}")
-              .Append(".boletoBancario .bol-canhoto .bol-logo{font-size:14px;width:auto}.boletoBancario .bol-canhoto td.bol-banco{font-size:13px;width:40px}")
-              .Append(".boletoBancario .linhaDigitavel{font-size:14px;font-weight:bold}.boletoBancario .bol-corte{border-top:1px dashed #000;margin:10px 0;font-size:9px;text-align:right}")
-              .Append(".boletoBancario .bol-texto{font-size:10px;padding:2px 4px}.boletoBancario td.bol-canhoto{border:none;border-right:1px dashed #000;width:180px;padding:0 8px 0 0}")
-              .Append(".boletoBancario td.bol-ficha{border:none;padding:0 0 0 8px}")
+              .Append(".boletoBancario .linhaDigitavel{font-size:14px;font-weight:bold}.boletoBancario .bol-texto{font-size:10px;padding:2px 4px}")
               .Append(".codigoBarras{font-size:0;line-height:0;white-space:nowrap;height:50px;margin:8px 0 4px 6px}")
               .Append(".codigoBarras i{display:inline-block;height:50px;vertical-align:top}.codigoBarras .p1{border-left:1px solid #000}")
               .Append(".codigoBarras .p3{border-left:3px solid #000}.codigoBarras .b1{width:1px}.codigoBarras .b3{width:3px}</style>");
-            if (FormatoCarne)
-            {
-                sb.Append("<table class=\"bol-carne\"><tr><td class=\"bol-canhoto\">").Append(Canhoto())
-                  .Append("</td><td class=\"bol-ficha\">").Append(Ficha()).Append("</td></tr></table>");
-                return sb.ToString();
-            }
-            if (!OcultarInstrucoes)
-                sb.Append("<div class=\"bol-instrucoes-impressao bol-texto\"><b>Instruções de impressão</b><ul>")
-                  .Append("<li>Imprima em impressora jato de tinta ou laser, em qualidade normal, em papel A4 ou Carta.</li>")
-                  .Append("<li>Corte na linha indicada. Não rasure, risque, fure ou dobre a região do código de barras.</li>")
-                  .Append("<li>Pagável em qualquer banco até o vencimento.</li></ul></div>");
-            if (MostrarComprovanteEntrega)
-                sb.Append("<div class=\"bol-comprovante-entrega\">").Append(Cabecalho("Comprovante de Entrega", "bol-titulo"))
-                  .Append(Linha(C("Beneficiário", CedenteNome), C("Agência/Código do Beneficiário", AgenciaCodigo, null, "class=\"bol-dir\"")))
-                  .Append(Linha(C("Pagador", boleto.Sacado.Nome), C("Nosso Número", boleto.NossoNumeroFormatado),
-                              C("Vencimento", Vencimento), C("Valor do Documento", Valor)))
-                  .Append(Linha(C("Recebi(emos) o bloqueto/título com as características acima.", ""), C("Data", ""), C("Assinatura", "")))
-                  .Append("<div class=\"bol-corte\">Corte na linha pontilhada</div></div>");
-            if (!OcultarReciboSacado)
-                sb.Append("<div class=\"bol-recibo-sacado\">").Append(Cabecalho("Recibo do Pagador", "bol-titulo"))
-                  .Append(Linha(C("Beneficiário", CedenteNome), C("Agência/Código do Beneficiário", AgenciaCodigo),
-                              C("Vencimento", Vencimento, null, "class=\"bol-dir\"")))
-                  .Append(Linha(C("Pagador", SacadoNome), C("Nosso Número", boleto.NossoNumeroFormatado),
-                              C("Nº do Documento", boleto.NumeroDocumento), C("Valor do Documento", Valor, null, "class=\"bol-dir\"")))
-                  .Append("<div class=\"bol-d bol-texto\">Autenticação mecânica</div>")
-                  .Append("<div class=\"bol-corte\">Corte na linha pontilhada</div></div>");
             sb.Append(Ficha());
             return sb.ToString();
-        }
-
-        string Canhoto()
-        {
-            var sb = new StringBuilder("<div class=\"bol-recibo-sacado\">");
-            sb.Append(Cabecalho("Recibo", "bol-titulo"));
-            foreach (var c in new[]
-            {
-                C("Vencimento", Vencimento), C("Agência/Código do Beneficiário", AgenciaCodigo), C("Nosso Número", boleto.NossoNumeroFormatado),
-                C("Nº do Documento", boleto.NumeroDocumento), C("(=) Valor do Documento", Valor), C("(-) Desconto/Abatimento", ""),
-                C("(+) Mora/Multa", ""), C("(=) Valor Cobrado", ""), C("Pagador", boleto.Sacado.Nome)
-            }) sb.Append("<table><tr>").Append(c).Append("</tr></table>");
-            return sb.Append("<div class=\"bol-texto\">Autenticação mecânica</div></div>").ToString();
         }
 
         string Ficha()
