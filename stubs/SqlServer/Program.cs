@@ -1,6 +1,6 @@
 // Stands in for SQL Server: a TDS 7.4 server on 127.0.0.1 (no encryption) that translates T-SQL and
 // runs it on MariaDB through MySqlConnector. Also runs T-SQL script files (--exec), split on GO lines.
-//   dotnet bin/SqlServer.dll [--port 1433] [--backend "Server=127.0.0.1;Port=3307;User ID=root"] [--log]
+//   dotnet bin/SqlServer.dll [--port 1433] [--backend "Server=127.0.0.1;Port=3307;User ID=root"]
 //   dotnet bin/SqlServer.dll --exec FILE --database GESTOR [--create-database GESTOR] [--backend "..."]
 using System.Net;
 using System.Net.Sockets;
@@ -19,16 +19,10 @@ for (int i = 0; i < args.Length; i++)
 }
 string backend = opt.GetValueOrDefault("backend", "Server=127.0.0.1;Port=3307;User ID=root");
 
-if (opt.TryGetValue("translate", out var tfile)) // prints the MariaDB statements for a T-SQL file
-{
-    foreach (var s in Translator.Translate(File.ReadAllText(tfile))) Console.WriteLine($"[{s.Verb}] {s.Sql}");
-    return 0;
-}
 if (opt.TryGetValue("exec", out var file) || opt.ContainsKey("create-database"))
     return Script.Run(file, opt.GetValueOrDefault("database") ?? opt.GetValueOrDefault("create-database"), opt.GetValueOrDefault("create-database"), backend);
 
 int port = int.Parse(opt.GetValueOrDefault("port", "1433"));
-bool log = opt.ContainsKey("log");
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();
 Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{port}, backend {new MySqlConnectionStringBuilder(backend) { Password = "" }.ConnectionString}");
@@ -36,7 +30,7 @@ while (true)
 {
     var client = listener.AcceptTcpClient();
     client.NoDelay = true;
-    new Thread(() => new Session(client, backend, log).Run()) { IsBackground = true }.Start();
+    new Thread(() => new Session(client, backend).Run()) { IsBackground = true }.Start();
 }
 
 static class Script
@@ -59,7 +53,7 @@ static class Script
             csb.Database = database;
             using var c = new MySqlConnection(csb.ConnectionString);
             c.Open();
-            var ctx = new Ctx { Lookup = n => Session.ProcParams(c, null, n) };
+            var ctx = new Ctx { Lookup = n => Session.ProcParams(c, n) };
             var lines = File.ReadAllLines(file);
             int batches = 0, stmts = 0, start = 0;
             for (int i = 0; i <= lines.Length; i++)

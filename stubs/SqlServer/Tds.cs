@@ -66,36 +66,31 @@ sealed class Reader(byte[] b, int p)
     }
 }
 
-record RpcParam(string Name, bool Output, ColType Type, object Value);
+record RpcParam(string Name, object Value);
 
 sealed class Session
 {
     static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 }; // Latin1_General_CI_AS
-    static readonly Encoding Latin = Encoding.GetEncoding(1252);
 
     readonly Stream net;
     readonly PacketWriter w;
     readonly MemoryStream ms = new();
     readonly BinaryWriter bw;
     readonly string backend;
-    readonly bool log;
     readonly Ctx ctx;
     MySqlConnection db;
-    MySqlTransaction tx;
-    long txId;
     bool nocount, fmtonly;
     int newSize;
     byte doneTok = 0xFD;
     (int st, int cmd, long n)? pend;
 
-    public Session(TcpClient c, string backend, bool log)
+    public Session(TcpClient c, string backend)
     {
         net = c.GetStream();
         w = new PacketWriter(net);
         bw = new BinaryWriter(ms, Encoding.Unicode);
         this.backend = backend;
-        this.log = log;
-        ctx = new Ctx { Lookup = n => ProcParams(db, tx, n) };
+        ctx = new Ctx { Lookup = n => ProcParams(db, n) };
     }
 
     (byte type, byte status, byte[] data)? ReadMessage()
@@ -128,7 +123,7 @@ sealed class Session
             while (ReadMessage() is { } m)
             {
                 var (type, status, data) = m;
-                if ((status & 0x18) != 0 && type != 0x06) Reset((status & 0x08) != 0);
+                if ((status & 0x18) != 0 && type != 0x06) Reset();
                 try
                 {
                     switch (type)
@@ -137,7 +132,6 @@ sealed class Session
                         case 0x10: if (!Login(data)) { Put(); w.Flush(true); return; } break;
                         case 0x01: doneTok = 0xFD; Finish(!RunText(Encoding.Unicode.GetString(data, Headers(data), data.Length - Headers(data)), new())); break;
                         case 0x03: Rpc(data); break;
-                        case 0x0E: TransMgr(data); break;
                         case 0x06: Done(0xFD, 0x20, 0, 0); break; // ATTENTION (Mono sends it after reading the reply)
                         default: Error(50000, "Unsupported TDS packet type " + type); Done(0xFD, 2, 0, 0); break;
                     }
@@ -153,19 +147,18 @@ sealed class Session
                 if (newSize > 0) { w.Size = newSize; newSize = 0; }
             }
         }
-        catch (Exception e) { if (log && e is not IOException) Console.Error.WriteLine("connection ended: " + e); }
+        catch (Exception) { }
         finally
         {
-            try { tx?.Dispose(); db?.Dispose(); } catch { }
+            try { db?.Dispose(); } catch { }
             net.Dispose();
         }
     }
 
     static int Headers(byte[] d) { int n = d.Length >= 4 ? BitConverter.ToInt32(d, 0) : 0; return n >= 4 && n <= d.Length ? n : 0; }
 
-    void Reset(bool full)
+    void Reset()
     {
-        if (full && tx != null) { try { tx.Rollback(); } catch { } tx = null; }
         nocount = fmtonly = false;
         EnvChange(18, Array.Empty<byte>(), Array.Empty<byte>());
     }
@@ -250,7 +243,6 @@ sealed class Session
     void Error(int number, string text, byte cls = 16)
     {
         FlushPend(true);
-        if (log) Console.Error.WriteLine("  error " + number + ": " + text);
         Token(0xAA, () => Msg(number, text, cls));
     }
 
@@ -264,8 +256,8 @@ sealed class Session
     // ---------------------------------------------------------------- execution
     MySqlCommand Cmd(string sql, IEnumerable<(string name, object val)> ps)
     {
-        if (db.State != ConnectionState.Open) { tx = null; db.Open(); }
-        var c = new MySqlCommand(sql, db, tx);
+        if (db.State != ConnectionState.Open) db.Open();
+        var c = new MySqlCommand(sql, db);
         foreach (var (n, v) in ps) c.Parameters.AddWithValue(n, v ?? DBNull.Value);
         return c;
     }
@@ -275,7 +267,6 @@ sealed class Session
         List<Stmt> stmts;
         try { stmts = Translator.Translate(sql, ctx); }
         catch (Exception e) { Error(102, "Could not translate the statement: " + e.Message); return false; }
-        if (log) Console.Error.WriteLine("T-SQL: " + sql.Trim());
         foreach (var s in stmts)
         {
             if (s.Verb == "OPTION")
@@ -292,7 +283,6 @@ sealed class Session
 
     bool RunStmt(Stmt s, List<(string, object)> ps)
     {
-        if (log) Console.Error.WriteLine("  => " + s.Sql);
         try
         {
             using var cmd = Cmd(s.Sql, ps);
@@ -482,87 +472,33 @@ sealed class Session
         }
     }
 
-    // ---------------------------------------------------------------- RPC
+    // ---------------------------------------------------------------- RPC (sp_executesql, as SqlClient sends a command with parameters)
     void Rpc(byte[] data)
     {
         var r = new Reader(data, Headers(data));
         int nameLen = r.U16();
-        string proc = nameLen == 0xFFFF ? (r.U16() == 10 ? "sp_executesql" : "?") : Encoding.Unicode.GetString(r.Take(nameLen * 2));
+        if (nameLen == 0xFFFF) r.U16(); else r.Take(nameLen * 2);
         r.U16(); // option flags
         var ps = new List<RpcParam>();
         while (!r.End && r.B[r.P] is not (0x80 or 0xFF or 0xFE))
         {
             string name = r.BVar();
-            bool output = (r.U8() & 1) != 0;
-            var (t, v) = ReadValue(r);
-            ps.Add(new RpcParam(name, output, t, v));
+            r.U8(); // status flags
+            ps.Add(new RpcParam(name, ReadValue(r)));
         }
         doneTok = 0xFF;
-        proc = string.Join(".", proc.Split('.').Select(x => x.Trim('[', ']')).Where(x => !x.Equals("dbo", StringComparison.OrdinalIgnoreCase)));
-        var outs = new List<RpcParam>();
-        bool ok;
-        if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-        {
-            var rest = ps.Skip(2).ToList();
-            outs = rest.Where(p => p.Output).ToList();
-            ok = SetOutputs(outs) && RunText(ps.Count > 0 ? Convert.ToString(ps[0].Value) : "", rest.Where(p => !p.Output).Select(p => (p.Name, p.Value)).ToList());
-        }
-        else
-        {
-            var info = ProcParams(db, tx, proc);
-            var byName = ps.ToDictionary(p => p.Name.TrimStart('@'), StringComparer.OrdinalIgnoreCase);
-            var order = info.Count > 0 ? info : ps.Select(p => (name: p.Name.TrimStart('@'), mode: p.Output ? "INOUT" : "IN")).ToList();
-            var args = new List<string>();
-            var ins = new List<(string, object)>();
-            foreach (var (n, mode) in order)
-            {
-                if (!byName.TryGetValue(n, out var p)) { args.Add(mode == "IN" ? "NULL" : "@__" + n); continue; }
-                args.Add(p.Name.StartsWith('@') ? p.Name : "@" + p.Name);
-                if (p.Output || mode != "IN") outs.Add(p); else ins.Add((p.Name, p.Value));
-            }
-            ok = SetOutputs(outs) && RunStmt(new Stmt("CALL `" + proc.Replace(".", "`.`") + "`(" + string.Join(", ", args) + ")", "CALL"), ins);
-        }
-        object[] vals = null;
-        if (ok && outs.Count > 0)
-        {
-            try
-            {
-                using var c = Cmd("SELECT " + string.Join(", ", outs.Select(p => p.Name)), Array.Empty<(string, object)>());
-                using var rd = c.ExecuteReader();
-                rd.Read();
-                vals = Enumerable.Range(0, outs.Count).Select(i => rd.IsDBNull(i) ? null : rd.GetValue(i)).ToArray();
-            }
-            catch (MySqlException e) { Error(50000, e.Message); ok = false; }
-        }
+        bool ok = RunText(ps.Count > 0 ? Convert.ToString(ps[0].Value) : "", ps.Skip(2).Select(p => (p.Name, p.Value)).ToList());
         FlushPend(true);
         bw.Write((byte)0x79); bw.Write(ok ? 0 : -6);
-        for (int i = 0; vals != null && i < outs.Count; i++)
-        {
-            var p = outs[i];
-            if (!p.Output) continue;
-            bw.Write((byte)0xAC); bw.Write((ushort)ps.IndexOf(p)); BVar(p.Name); bw.Write((byte)1);
-            bw.Write(0u); bw.Write((ushort)0x09); TypeInfo(p.Type); Value(p.Type, vals[i]);
-        }
         Done(0xFE, ok ? 0 : 2, 0xE0, 0);
         doneTok = 0xFD;
     }
 
-    // Output parameters live in user variables named like the parameter.
-    bool SetOutputs(List<RpcParam> outs)
-    {
-        foreach (var p in outs)
-        {
-            try { using var c = Cmd("SET " + p.Name + " = @__v", new[] { ("@__v", p.Value) }); c.ExecuteNonQuery(); }
-            catch (MySqlException e) { Error(50000, e.Message); return false; }
-        }
-        return true;
-    }
-
-    public static List<(string name, string mode)> ProcParams(MySqlConnection db, MySqlTransaction tx, string proc)
+    public static List<(string name, string mode)> ProcParams(MySqlConnection db, string proc)
     {
         var res = new List<(string, string)>();
         using var c = new MySqlCommand("SELECT PARAMETER_NAME, PARAMETER_MODE FROM information_schema.PARAMETERS WHERE SPECIFIC_SCHEMA = DATABASE() "
-            + "AND SPECIFIC_NAME = @n AND ROUTINE_TYPE = 'PROCEDURE' AND PARAMETER_NAME IS NOT NULL ORDER BY ORDINAL_POSITION", db, tx);
+            + "AND SPECIFIC_NAME = @n AND ROUTINE_TYPE = 'PROCEDURE' AND PARAMETER_NAME IS NOT NULL ORDER BY ORDINAL_POSITION", db);
         c.Parameters.AddWithValue("@n", proc[(proc.LastIndexOf('.') + 1)..]);
         using var r = c.ExecuteReader();
         while (r.Read())
@@ -573,66 +509,33 @@ sealed class Session
         return res;
     }
 
-    // TYPE_INFO + value of an RPC parameter -> the type to echo for output, and the .NET value
-    static (ColType, object) ReadValue(Reader r)
+    // TYPE_INFO + value of an RPC parameter, of the types SqlClient gives Gestor's values
+    // (int, bool, DateTime, decimal, string)
+    static object ReadValue(Reader r)
     {
         byte t = r.U8();
         switch (t)
         {
-            case 0x1F: return (ColType.Int, null);
-            case 0x30: return (new(0x26, 1), r.U8());
-            case 0x32: return (ColType.Bit, r.U8() != 0);
-            case 0x34: return (new(0x26, 2), (short)r.U16());
-            case 0x38: return (ColType.Int, r.I32());
-            case 0x7F: return (ColType.Long, r.I64());
-            case 0x3B: return (new(0x6D, 4), BitConverter.ToSingle(r.Take(4)));
-            case 0x3E: return (ColType.Float, BitConverter.ToDouble(r.Take(8)));
-            case 0x3D: return (ColType.DateTime, Fixed(t, r.Take(8), 0));
-            case 0x3A: return (ColType.DateTime, Fixed(t, r.Take(4), 0));
-            case 0x3C: return (Numeric(19, 4), Fixed(t, r.Take(8), 0));
-            case 0x7A: return (Numeric(10, 4), Fixed(t, r.Take(4), 0));
-            case 0x26 or 0x68 or 0x6D or 0x6E or 0x6F or 0x24:
+            case 0x26 or 0x68 or 0x6F:
                 {
-                    int len = r.U8(), n = r.U8();
-                    var ct = t switch { 0x6E => Numeric(19, 4), 0x6F => ColType.DateTime, _ => new ColType(t, len) };
-                    return (ct, n == 0 ? null : Fixed(t, r.Take(n), 0));
-                }
-            case 0x6A or 0x6C:
-                {
-                    r.U8(); byte p = r.U8(), s = r.U8();
+                    r.U8();
                     int n = r.U8();
-                    return (Numeric(p, s), n == 0 ? null : Fixed(t, r.Take(n), s));
+                    return n == 0 ? null : Fixed(t, r.Take(n), 0);
                 }
-            case 0x28 or 0x29 or 0x2A or 0x2B:
+            case 0x6C:
                 {
-                    byte s = t == 0x28 ? (byte)0 : r.U8();
+                    r.U8(); r.U8(); byte s = r.U8();
                     int n = r.U8();
-                    return (t == 0x29 ? new ColType(0x29, 5, 0, 7) : ColType.DateTime, n == 0 ? null : Fixed(t, r.Take(n), s));
+                    return n == 0 ? null : Fixed(t, r.Take(n), s);
                 }
-            case 0xA5 or 0xA7 or 0xAD or 0xAF or 0xE7 or 0xEF:
+            case 0xE7:
                 {
                     int max = r.U16();
-                    if (t is 0xA7 or 0xAF or 0xE7 or 0xEF) r.Take(5);
+                    r.Take(5);
                     byte[] b;
                     if (max == 0xFFFF) b = r.Plp();
                     else { int n = r.U16(); b = n == 0xFFFF ? null : r.Take(n); }
-                    bool bin = t is 0xA5 or 0xAD;
-                    var ct = bin ? (max == 0xFFFF ? ColType.VarBinMax : new ColType(0xA5, max)) : (max == 0xFFFF ? ColType.NVarMax : new ColType(0xE7, 8000));
-                    return (ct, b == null ? null : bin ? b : t is 0xE7 or 0xEF ? Encoding.Unicode.GetString(b) : Latin.GetString(b));
-                }
-            case 0x22 or 0x23 or 0x63:
-                {
-                    r.I32();
-                    if (t != 0x22) r.Take(5);
-                    int n = r.I32();
-                    byte[] b = n == -1 ? null : r.Take(n);
-                    return (t == 0x22 ? ColType.VarBinMax : ColType.NVarMax, b == null ? null : t == 0x22 ? b : t == 0x63 ? Encoding.Unicode.GetString(b) : Latin.GetString(b));
-                }
-            case 0xF1:
-                {
-                    if (r.U8() != 0) { r.BVar(); r.BVar(); r.Take(r.U16() * 2); }
-                    var b = r.Plp();
-                    return (ColType.NVarMax, b == null ? null : Encoding.Unicode.GetString(b));
+                    return b == null ? null : Encoding.Unicode.GetString(b);
                 }
         }
         throw new NotSupportedException($"parameter type 0x{t:X2}");
@@ -640,19 +543,15 @@ sealed class Session
 
     static object Fixed(byte t, byte[] b, byte scale)
     {
-        var day0 = new DateTime(1900, 1, 1);
         switch (t)
         {
             case 0x26: return b.Length switch { 1 => b[0], 2 => BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => BitConverter.ToInt64(b) };
             case 0x68: return b[0] != 0;
-            case 0x6D: return b.Length == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b);
-            case 0x24: return new Guid(b);
-            case 0x3C or 0x7A or 0x6E:
-                return (b.Length == 4 ? BitConverter.ToInt32(b) : ((long)BitConverter.ToInt32(b, 0) << 32) | BitConverter.ToUInt32(b, 4)) / 10000m;
-            case 0x3D or 0x3A or 0x6F:
+            case 0x6F:
+                var day0 = new DateTime(1900, 1, 1);
                 if (b.Length == 4) return day0.AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2));
                 return day0.AddDays(BitConverter.ToInt32(b)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b, 4) * 10 / 3.0));
-            case 0x6A or 0x6C:
+            default:
                 {
                     var mag = new BigInteger(b.AsSpan(1), isUnsigned: true);
                     decimal d = mag < (BigInteger.One << 96) && scale <= 28
@@ -661,41 +560,5 @@ sealed class Session
                     return b[0] == 1 ? d : -d;
                 }
         }
-        // date / time / datetime2 / datetimeoffset: time (scale) then days since 0001-01-01
-        int tl = t == 0x28 ? 0 : scale <= 2 ? 3 : scale <= 4 ? 4 : 5;
-        long units = 0;
-        for (int i = tl - 1; i >= 0; i--) units = (units << 8) | b[i];
-        var time = TimeSpan.FromTicks(units * (long)Math.Pow(10, 7 - scale));
-        if (t == 0x29) return time;
-        var date = new DateTime(1, 1, 1).AddDays(b[tl] | (b[tl + 1] << 8) | (b[tl + 2] << 16)) + time;
-        return t == 0x2B ? date.AddMinutes(BitConverter.ToInt16(b, tl + 3)) : date;
-    }
-
-    // ---------------------------------------------------------------- transactions (packet type 0x0E)
-    void TransMgr(byte[] data)
-    {
-        var r = new Reader(data, Headers(data));
-        int req = r.U16();
-        if (req == 5) Begin(r);
-        else if (req is 7 or 8)
-        {
-            var old = BitConverter.GetBytes(txId);
-            try { if (req == 7) tx?.Commit(); else tx?.Rollback(); }
-            catch (MySqlException e) { Error(Number(e.Number), e.Message); }
-            tx?.Dispose(); tx = null;
-            EnvChange((byte)(req == 7 ? 9 : 10), Array.Empty<byte>(), old);
-            if (!r.End) { r.BVar(); if (!r.End && (r.U8() & 1) != 0) Begin(r); }
-        }
-        Done(0xFD, 0, 0, 0);
-    }
-
-    void Begin(Reader r)
-    {
-        int iso = r.End ? 0 : r.U8();
-        var level = iso switch { 1 => IsolationLevel.ReadUncommitted, 3 => IsolationLevel.RepeatableRead, 4 => IsolationLevel.Serializable, 5 => IsolationLevel.Snapshot, _ => IsolationLevel.ReadCommitted };
-        if (db.State != ConnectionState.Open) db.Open();
-        tx ??= db.BeginTransaction(level);
-        txId++;
-        EnvChange(8, BitConverter.GetBytes(txId), Array.Empty<byte>());
     }
 }

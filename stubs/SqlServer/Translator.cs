@@ -145,7 +145,7 @@ public static class Translator
     // ---------------------------------------------------------------- statements
     static readonly HashSet<string> Starts = new(StringComparer.OrdinalIgnoreCase) {
         "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "EXEC", "EXECUTE", "DECLARE", "CREATE", "DROP", "ALTER",
-        "TRUNCATE", "PRINT", "IF", "WHILE", "RETURN", "BEGIN", "COMMIT", "ROLLBACK", "USE", "ELSE", "END" };
+        "TRUNCATE", "IF", "WHILE", "RETURN", "BEGIN", "ELSE", "END" };
 
     // Does word t[i] start a new statement, the current one starting at s?
     static bool IsStart(List<Tok> t, int i, int s, bool seenValues, bool seenSelect, bool seenSet)
@@ -175,18 +175,12 @@ public static class Translator
         while (i < t.Count && t[i].Op(";")) i++;
         if (i >= t.Count) return null;
         string nx = i + 1 < t.Count ? t[i + 1].Up : "";
-        if (t[i].Is("BEGIN") && nx == "CATCH") // the CATCH part is dropped
-        {
-            while (i + 1 < t.Count && !(t[i].Is("END") && t[i + 1].Is("CATCH"))) i++;
-            i += 2;
-            return null;
-        }
-        if (t[i].Is("BEGIN") && !nx.StartsWith("TRAN"))
+        if (t[i].Is("BEGIN"))
         {
             var b = new Node { Kind = 'B' };
-            i += nx == "TRY" ? 2 : 1;
+            i++;
             while (i < t.Count && !t[i].Is("END")) { var n = Parse(t, ref i); if (n != null) b.Kids.Add(n); }
-            i += nx == "TRY" ? 2 : 1;
+            i++;
             return b;
         }
         if (t[i].Is("IF") || t[i].Is("WHILE"))
@@ -205,7 +199,7 @@ public static class Translator
             if (n.Kind == 'I' && i < t.Count && t[i].Is("ELSE")) { i++; n.Else = Parse(t, ref i); }
             return n;
         }
-        if (t[i].Is("END") || t[i].Is("ELSE")) { i++; return null; } // stray (END TRY etc.)
+        if (t[i].Is("END") || t[i].Is("ELSE")) { i++; return null; } // stray
         int st = i, depth = 0, cs = 0;
         bool values = false, select = false, set = false;
         for (; i < t.Count; i++)
@@ -270,15 +264,12 @@ public static class Translator
         switch (v)
         {
             case "SET":
-                if (s.Count >= 2 && s[1].K == 'w' && !s[1].Is("TRANSACTION"))
+                if (s.Count >= 2 && s[1].K == 'w')
                     return new() { new Stmt(s[1].Up + " " + (s.Count > 2 ? s[^1].Up : ""), "OPTION") };
                 break;
             case "DECLARE": return Declare(s, c);
             case "EXEC": case "EXECUTE": return Exec(s, c);
-            case "PRINT": return r;
             case "RETURN": if (c.InProc) r.Add(new Stmt("LEAVE sp", "RETURN")); return r;
-            case "BEGIN": return new() { new Stmt("START TRANSACTION", "BEGIN") };
-            case "COMMIT": case "ROLLBACK": return new() { new Stmt(v, v) };
             case "SELECT":
                 if (c.InProc && s.Count > 2 && s[1].K == 'v' && s[2].Op("=")) s = SelectInto(s);
                 break;
@@ -286,8 +277,7 @@ public static class Translator
                 if (s.Count > 1 && !s.Exists(x => x.Is("FROM"))) s.Insert(1, W("FROM"));
                 break;
             case "CREATE": case "ALTER":
-                if (v == "ALTER" && s.Count > 3 && (s[3].Is("CHECK") || s[3].Is("NOCHECK"))) return r;
-                if (s.Count > 1 && (s[1].Is("TABLE") || s[1].Is("INDEX") || s[1].Is("UNIQUE") || s[1].Is("CLUSTERED") || s[1].Is("NONCLUSTERED"))) s = Ddl(s);
+                if (s.Count > 1 && s[1].Is("TABLE")) s = Ddl(s);
                 break;
         }
         r.Add(new Stmt(Expr(s, c), v));
@@ -314,13 +304,11 @@ public static class Translator
         return r;
     }
 
-    // EXEC [@rc =] proc args  ->  CALL proc(args); constants given for OUTPUT parameters go through user variables
+    // EXEC proc args  ->  CALL proc(args), named arguments put in the procedure's order
     static List<Stmt> Exec(List<Tok> s, Ctx c)
     {
         int i = 1;
         var r = new List<Stmt>();
-        if (i < s.Count && s[i].Op("(")) { r.Add(new Stmt("EXECUTE IMMEDIATE " + Expr(s.GetRange(1, s.Count - 1), c), "CALL")); return r; }
-        if (i + 1 < s.Count && s[i].K == 'v' && s[i + 1].Op("=")) i += 2;
         int ns = i;
         while (i < s.Count && (s[i].K is 'w' or 'q' || s[i].Op("."))) i++;
         string name = Emit(s, ns, i, c);
@@ -329,21 +317,12 @@ public static class Translator
         foreach (var (a, b0) in Split(s, i, s.Count))
         {
             int b = b0;
-            if (b - 1 > a && (s[b - 1].Is("OUTPUT") || s[b - 1].Is("OUT"))) b--;
             if (b - a > 2 && s[a].K == 'v' && s[a + 1].Op("=")) named[s[a].T[1..]] = Expr(s.GetRange(a + 2, b - a - 2), c);
             else pos.Add(Expr(s.GetRange(a, b - a), c));
         }
         var order = c.Lookup?.Invoke(name.Replace("`", "")) ?? new();
         if (order.Count == 0) pos.AddRange(named.Values);
-        for (int k = 0; k < order.Count; k++)
-        {
-            if (k >= pos.Count) pos.Add(named.TryGetValue(order[k].name, out var x) ? x : "NULL");
-            if (order[k].mode != "IN" && !pos[k].StartsWith('@') && !(c.InProc && pos[k].StartsWith("p_")))
-            {
-                r.Add(new Stmt($"SET @__{order[k].name} = {pos[k]}", "SET"));
-                pos[k] = "@__" + order[k].name;
-            }
-        }
+        for (int k = pos.Count; k < order.Count; k++) pos.Add(named.TryGetValue(order[k].name, out var x) ? x : "NULL");
         r.Add(new Stmt("CALL " + name + "(" + string.Join(", ", pos) + ")", "CALL"));
         return r;
     }
@@ -411,18 +390,13 @@ public static class Translator
     }
 
     // ---------------------------------------------------------------- token passes
-    static readonly HashSet<string> Hints = new(StringComparer.OrdinalIgnoreCase) { "NOLOCK", "ROWLOCK", "UPDLOCK", "READPAST", "HOLDLOCK", "READUNCOMMITTED", "TABLOCK", "PAGLOCK", "XLOCK" };
-
-    // drops dbo. prefixes and table hints
+    // drops dbo. prefixes
     static List<Tok> Clean(List<Tok> t)
     {
         var o = new List<Tok>();
         for (int i = 0; i < t.Count; i++)
         {
             if (t[i].K is 'w' or 'q' && t[i].T.Equals("dbo", StringComparison.OrdinalIgnoreCase) && i + 1 < t.Count && t[i + 1].Op(".")) { i++; continue; }
-            if (t[i].Op(".") && i + 1 < t.Count && t[i + 1].Op(".")) continue; // db..table
-            int p = t[i].Is("WITH") && i + 1 < t.Count && t[i + 1].Op("(") ? i + 1 : t[i].Op("(") ? i : -1;
-            if (p >= 0 && p + 1 < t.Count && Hints.Contains(t[p + 1].T)) { i = Match(t, p); continue; }
             o.Add(t[i]);
         }
         return o;
@@ -434,12 +408,10 @@ public static class Translator
         t = new List<Tok>(t);
         for (int i = 1; i < t.Count; i++)
         {
-            if (!t[i].Is("TOP") || !(t[i - 1].Is("SELECT") || t[i - 1].Is("DISTINCT") || t[i - 1].Is("ALL") || t[i - 1].Is("DELETE") || t[i - 1].Is("UPDATE"))) continue;
+            if (!t[i].Is("TOP") || !(t[i - 1].Is("SELECT") || t[i - 1].Is("DISTINCT"))) continue;
             List<Tok> n;
             if (i + 1 < t.Count && t[i + 1].Op("(")) { int m = Match(t, i + 1); n = t.GetRange(i + 2, m - i - 2); t.RemoveRange(i, m - i + 1); }
             else { n = t.GetRange(i + 1, 1); t.RemoveRange(i, 2); }
-            if (i < t.Count && t[i].Is("PERCENT")) t.RemoveAt(i);
-            if (i + 1 < t.Count && t[i].Is("WITH") && t[i + 1].Is("TIES")) t.RemoveRange(i, 2);
             int d = 0, e = i;
             for (; e < t.Count; e++)
             {
@@ -507,9 +479,7 @@ public static class Translator
     }
 
     // ---------------------------------------------------------------- DDL
-    static readonly HashSet<string> Types = new(StringComparer.OrdinalIgnoreCase) {
-        "NVARCHAR", "VARCHAR", "NCHAR", "NTEXT", "TEXT", "XML", "IMAGE", "VARBINARY", "BIT", "TINYINT", "MONEY", "SMALLMONEY",
-        "UNIQUEIDENTIFIER", "DATETIME", "DATETIME2", "DATETIMEOFFSET", "SMALLDATETIME", "FLOAT", "REAL", "NUMERIC", "DECIMAL", "SYSNAME" };
+    static readonly HashSet<string> Types = new(StringComparer.OrdinalIgnoreCase) { "NVARCHAR", "VARCHAR", "BIT", "DATETIME", "NUMERIC", "DECIMAL" };
 
     static string MapType(List<Tok> ty)
     {
@@ -523,22 +493,9 @@ public static class Translator
         return n switch
         {
             "NVARCHAR" or "VARCHAR" => max ? "LONGTEXT" : len > 1000 ? "TEXT" : "VARCHAR" + (args == "" ? "(255)" : args),
-            "NCHAR" => "CHAR" + args,
-            "NTEXT" or "TEXT" or "XML" => "LONGTEXT",
-            "IMAGE" => "LONGBLOB",
-            "VARBINARY" => max ? "LONGBLOB" : "VARBINARY" + (args == "" ? "(255)" : args),
             "BIT" => "TINYINT(1)",
-            "TINYINT" => "TINYINT UNSIGNED",
-            "MONEY" => "DECIMAL(19,4)",
-            "SMALLMONEY" => "DECIMAL(10,4)",
-            "UNIQUEIDENTIFIER" => "CHAR(36)",
-            "DATETIME2" or "DATETIMEOFFSET" => "DATETIME(6)",
-            "SMALLDATETIME" => "DATETIME",
             "DATETIME" => "DATETIME(3)",
-            "FLOAT" => len > 0 && len <= 24 ? "FLOAT" : "DOUBLE",
-            "REAL" => "FLOAT",
             "NUMERIC" or "DECIMAL" => "DECIMAL" + (args == "" ? "(18,0)" : args),
-            "SYSNAME" => "VARCHAR(128)",
             _ => string.Join(" ", ty.Select(x => x.T)).Replace(" ( ", "(").Replace(" )", ")").Replace(" , ", ","),
         };
     }
@@ -548,27 +505,11 @@ public static class Translator
     {
         bool pk = false;
         for (int i = 0; i + 1 < t.Count; i++) pk |= t[i].Is("PRIMARY") && t[i + 1].Is("KEY");
-        bool alterTable = t[0].Is("ALTER") && t.Count > 1 && t[1].Is("TABLE");
-        // ALTER TABLE t ADD [CONSTRAINT n] DEFAULT x FOR col -> ALTER TABLE t ALTER col SET DEFAULT x
-        int def = t.FindIndex(x => x.Is("DEFAULT")), fr = t.FindLastIndex(x => x.Is("FOR")), add = t.FindIndex(x => x.Is("ADD"));
-        if (alterTable && add > 0 && def > add && fr > def && fr + 1 < t.Count)
-        {
-            var r = t.GetRange(0, add);
-            r.Add(W("ALTER")); r.Add(t[fr + 1]); r.Add(W("SET")); r.Add(W("DEFAULT"));
-            r.AddRange(t.GetRange(def + 1, fr - def - 1));
-            return r;
-        }
         var o = new List<Tok>();
         for (int i = 0; i < t.Count; i++)
         {
             var k = t[i];
             string nx = i + 1 < t.Count ? t[i + 1].Up : "";
-            if (k.Is("CLUSTERED") || k.Is("NONCLUSTERED") || k.Is("ROWGUIDCOL")) continue;
-            if (k.Is("NOT") && nx == "FOR") { i += 2; continue; }
-            if ((k.Is("ON") && nx == "PRIMARY" && !(i + 2 < t.Count && t[i + 2].Is("KEY"))) || k.Is("TEXTIMAGE_ON") || k.Is("COLLATE")) { i++; continue; }
-            if ((k.Is("WITH") || k.Is("INCLUDE")) && nx == "(") { i = Match(t, i + 1); continue; }
-            if (k.Is("WITH") && nx is "CHECK" or "NOCHECK") { i++; continue; }
-            if (alterTable && k.Is("ALTER") && nx == "COLUMN" && i > 0) { o.Add(W("MODIFY")); continue; }
             if (k.Is("IDENTITY"))
             {
                 if (nx == "(") i = Match(t, i + 1);
@@ -577,7 +518,7 @@ public static class Translator
                 continue;
             }
             if (k.K is 'w' or 'q' && o.Count >= 2 && o[^1].K is 'w' or 'q'
-                && (o[^2].Op("(") || o[^2].Op(",") || o[^2].Is("ADD") || o[^2].Is("COLUMN")))
+                && (o[^2].Op("(") || o[^2].Op(",")))
             {
                 // a column type, maybe [bracketed]
                 if (!Types.Contains(k.T)) { o.Add(k.K == 'q' && !k.T.Contains(' ') ? W(k.T) : k); continue; }
@@ -632,13 +573,6 @@ public static class Translator
 
     static string Var(string v, Ctx c)
     {
-        switch (v.ToUpperInvariant())
-        {
-            case "@@IDENTITY": return Ident;
-            case "@@ROWCOUNT": return "ROW_COUNT()";
-            case "@@ERROR": case "@@TRANCOUNT": return "0";
-            case "@@VERSION": return "VERSION()";
-        }
         return c.InProc && !v.StartsWith("@@") ? "p_" + v[1..] : v;
     }
 
@@ -655,104 +589,23 @@ public static class Translator
         _ => "DAY",
     };
 
-    static string DateStyle(int style) => style switch
-    {
-        103 => "%d/%m/%Y", 3 => "%d/%m/%y", 101 => "%m/%d/%Y", 1 => "%m/%d/%y", 104 => "%d.%m.%Y", 105 => "%d-%m-%Y",
-        108 or 8 or 24 => "%H:%i:%s", 112 => "%Y%m%d", 120 or 20 => "%Y-%m-%d %H:%i:%s", 121 or 21 => "%Y-%m-%d %H:%i:%s.%f",
-        126 or 127 => "%Y-%m-%dT%H:%i:%s", 23 => "%Y-%m-%d", 102 => "%Y.%m.%d", 106 => "%d %b %Y", _ => null,
-    };
-
-    static string CastType(List<Tok> ty)
-    {
-        string n = ty.Count > 0 ? ty[0].Up : "CHAR";
-        var len = ty.Count > 2 && ty[1].Op("(") && ty[2].K == 'n' ? "(" + ty[2].T + ")" : "";
-        return n switch
-        {
-            "VARCHAR" or "NVARCHAR" or "CHAR" or "NCHAR" or "TEXT" or "NTEXT" or "SYSNAME" or "XML" => "CHAR" + len,
-            "INT" or "INTEGER" or "SMALLINT" or "TINYINT" or "BIGINT" or "BIT" => "SIGNED",
-            "DATETIME" or "DATETIME2" or "SMALLDATETIME" or "DATETIMEOFFSET" => "DATETIME",
-            "DATE" => "DATE",
-            "TIME" => "TIME",
-            "FLOAT" or "REAL" => "DOUBLE",
-            "MONEY" or "SMALLMONEY" => "DECIMAL(19,4)",
-            "DECIMAL" or "NUMERIC" => MapType(ty),
-            "VARBINARY" or "BINARY" or "IMAGE" => "BINARY",
-            "UNIQUEIDENTIFIER" => "CHAR(36)",
-            _ => MapType(ty),
-        };
-    }
-
     // Rewrites function calls; a..b is the inside of the parentheses. null = leave as is.
     static string Func(string name, List<Tok> t, int a, int b, Ctx c)
     {
         var args = Split(t, a, b);
         string E(int k) => Emit(t, args[k].s, args[k].e, c);
         string All() => string.Join(", ", args.Select((_, k) => E(k)));
-        List<Tok> R(int k) => t.GetRange(args[k].s, args[k].e - args[k].s);
         switch (name)
         {
             case "GETDATE": return "NOW()";
-            case "GETUTCDATE": return "UTC_TIMESTAMP()";
-            case "SYSDATETIME": return "NOW(6)";
-            case "NEWID": return "UUID()";
-            case "SCOPE_IDENTITY": case "IDENT_CURRENT": return Ident;
+            case "SCOPE_IDENTITY": return Ident;
             case "ISNULL" when args.Count == 2: return "IFNULL(" + All() + ")";
             case "LEN" when args.Count == 1: return "CHAR_LENGTH(RTRIM(" + E(0) + "))";
-            case "DATALENGTH": return "LENGTH(" + All() + ")";
-            case "CHARINDEX": return "LOCATE(" + All() + ")";
-            case "IIF": return "IF(" + All() + ")";
-            case "REPLICATE": return "REPEAT(" + All() + ")";
             case "DATEADD" when args.Count == 3:
                 {
                     string u = Unit(t[args[0].s].T), n = E(1);
                     if (u == "MILLISECOND") { u = "MICROSECOND"; n = "(" + n + ") * 1000"; }
                     return "DATE_ADD(" + E(2) + ", INTERVAL (" + n + ") " + u + ")";
-                }
-            case "DATEDIFF" when args.Count == 3:
-                {
-                    string u = Unit(t[args[0].s].T), x = E(1), y = E(2);
-                    return u switch
-                    {
-                        "DAY" => "DATEDIFF(" + y + ", " + x + ")",
-                        "YEAR" => "(YEAR(" + y + ") - YEAR(" + x + "))",
-                        "MONTH" => "PERIOD_DIFF(DATE_FORMAT(" + y + ", '%Y%m'), DATE_FORMAT(" + x + ", '%Y%m'))",
-                        "MILLISECOND" => "(TIMESTAMPDIFF(MICROSECOND, " + x + ", " + y + ") DIV 1000)",
-                        _ => "TIMESTAMPDIFF(" + u + ", " + x + ", " + y + ")",
-                    };
-                }
-            case "DATEPART" when args.Count == 2:
-                {
-                    string u = t[args[0].s].Up;
-                    if (u is "WEEKDAY" or "DW" or "W") return "DAYOFWEEK(" + E(1) + ")";
-                    if (u is "DAYOFYEAR" or "DY" or "Y") return "DAYOFYEAR(" + E(1) + ")";
-                    string m = Unit(u);
-                    return m == "MILLISECOND" ? "(MICROSECOND(" + E(1) + ") DIV 1000)" : "EXTRACT(" + m + " FROM " + E(1) + ")";
-                }
-            case "CONVERT" when args.Count >= 2 && t[args[0].s].K == 'w':
-                {
-                    string ct = CastType(R(0));
-                    string fmt = args.Count > 2 && int.TryParse(t[args[2].s].T, out var st) ? DateStyle(st) : null;
-                    if (fmt != null && ct.StartsWith("CHAR")) return "DATE_FORMAT(" + E(1) + ", '" + fmt + "')";
-                    if (fmt != null && ct.StartsWith("DATE")) return "STR_TO_DATE(" + E(1) + ", '" + fmt + "')";
-                    return "CAST(" + E(1) + " AS " + ct + ")";
-                }
-            case "CAST":
-                {
-                    int d = 0, asAt = -1;
-                    for (int j = a; j < b; j++)
-                    {
-                        if (t[j].Op("(")) d++; else if (t[j].Op(")")) d--;
-                        else if (d == 0 && t[j].Is("AS")) asAt = j;
-                    }
-                    if (asAt < 0) return null;
-                    return "CAST(" + Emit(t, a, asAt, c) + " AS " + CastType(t.GetRange(asAt + 1, b - asAt - 1)) + ")";
-                }
-            case "OBJECT_ID" when args.Count >= 1 && t[args[0].s].K == 's':
-                {
-                    string n = t[args[0].s].T.Replace("[", "").Replace("]", "");
-                    n = n[(n.LastIndexOf('.') + 1)..].Replace("'", "''");
-                    return "(SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = '" + n
-                        + "' UNION SELECT 1 FROM information_schema.ROUTINES WHERE ROUTINE_SCHEMA = DATABASE() AND ROUTINE_NAME = '" + n + "' LIMIT 1)";
                 }
         }
         return null;
