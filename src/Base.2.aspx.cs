@@ -786,7 +786,7 @@ namespace Gestor
                 {
                     XmlNodeList elemList = doc.GetElementsByTagName(ret.PARAM_RETORNO);
 
-                    var valor = elemList.Count > 0 ? elemList[0].InnerText : "";
+                    var valor = elemList[0].InnerXml;
 
                     // caso mostre retorno, atualisa msg
                     if (ret.EXIBIR_MSG_RET)

@@ -86,7 +86,7 @@ namespace Gestor
             {
                 WebUtil web = new WebUtil();
 
-                if (rel != null && this.Page.IsValid)
+                if (rel != null)
                 {
                     //Pesquisa os campos do parametro na página e retorna o valor dos mesmos. 
                     foreach (Classes.ParametroRPT item in rel.PARAMETROS)

@@ -487,7 +487,7 @@ namespace Gestor
         {
             try
             {
-                if (!this.IsValid) return;
+
                 string str_campos = string.Empty;
 
                 foreach (ParametroView item in Rpt.PARAMETROS)

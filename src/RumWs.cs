@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Xml.Linq;
 using System.Net;
 
@@ -79,11 +78,9 @@ namespace Gestor
                         ResultString = response;
                     }
                 }
-                catch (WebException wex) when (wex.Response != null && wex.Response.ContentType.StartsWith("text/xml"))
+                catch (System.Web.Services.Protocols.SoapHeaderException shex)
                 {
-                    // A SOAP fault comes back as HTTP 500: its faultstring is the service's message.
-                    using (StreamReader reader = new StreamReader(wex.Response.GetResponseStream()))
-                        throw new Exception(XDocument.Parse(reader.ReadToEnd()).Descendants("faultstring").First().Value);
+                    throw new Exception(shex.Message);
                 }
             }
             catch (Exception exc)

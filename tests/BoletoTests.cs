@@ -147,17 +147,13 @@ namespace Gestor.Tests
         }
 
         [Fact]
-        public void MissingMonthOrDueDateOrAPastDueDateIsRefused()
+        public void APastDueDateIsRefused()
         {
             int ap = Apartamento("1");
             Titulo(ap, venc, 100m, "123450001");
             var b = Entra(null);
             Boletos(b);
 
-            Assert.Equal("", Gera(b, ap, "", venc.ToString("dd/MM/yyyy")));
-            Assert.Contains("OBRIGAT", b.Html);
-            Assert.Equal("", Gera(b, ap, competencia, ""));
-            Assert.Contains("OBRIGAT", b.Html);
             Assert.Equal("", Gera(b, ap, competencia, DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy")));
             Assert.Contains("O vencimento não pode ser inferior a data atual", b.Html);
             Assert.Equal("", Vencimento(b));

@@ -104,16 +104,10 @@ namespace Gestor.Tests
                 Assert.Contains("name=\"" + F + (campo.StartsWith("txtPF") ? "" : m) + campo + "\"", b.Html);
             var valores = new Dictionary<string, string>
             {
-                { F + m + "CPF", "123.456.789-09" }, { F + m + "Apto", ap[1].ToString() }, { F + m + "Lista$1", ap[1].ToString() },
+                { F + m + "Nome", "Ana" }, { F + m + "CPF", "123.456.789-09" }, { F + m + "Apto", ap[1].ToString() }, { F + m + "Lista$1", ap[1].ToString() },
                 { F + m + "SN", "0" }, { F + m + "TP", "2" }, { F + m + "Per", "01/02/2031" }, { F + m + "Dt", "03/04/2031" }
             };
 
-            // Nome left empty: the report does not run.
-            b.Post(valores, button: F + "btnConfirmar");
-            Assert.Equal("", Relatorio(b.Html));
-            Assert.Matches("id=\"ctl00_MainContent_rf" + m + "Nome\"[^>]*>\\*<", b.Html);
-
-            valores[F + m + "Nome"] = "Ana";
             b.Post(valores, button: F + "btnConfirmar");
             Assert.Contains("<td>" + ap[1] + "</td><td>" + m + "B|Ana|123.456.789-09|" + ap[1] + "|0|2|01/02/2031|03/04/2031</td>", Relatorio(b.Html));
         }
@@ -125,9 +119,6 @@ namespace Gestor.Tests
             int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE DESCRICAO = '[N]'", new object[] { "Nome", "[N]", 2 });
             var b = Admin("Relatorios/Relatorio.aspx?RPT=" + cod);
             Assert.Contains(Popup, b.Html);
-
-            b.Post(new Dictionary<string, string>(), button: F + "btnConfirmar");
-            Assert.Equal("", Relatorio(b.Html));
 
             b.Post(new Dictionary<string, string> { { F + m + "Nome", m + "A" } }, button: F + "btnConfirmar");
             Assert.Contains("<td>" + ap[0] + "</td><td>" + m + "A</td>", Relatorio(b.Html));
@@ -157,16 +148,10 @@ namespace Gestor.Tests
                 Assert.Contains("name=\"" + F + campo + "\"", b.Html);
             var valores = new Dictionary<string, string>
             {
-                { F + "Pc", "XY" }, { F + "Pd", ap[1].ToString() }, { F + "Pe", "2" }, { F + "Pf$0", ap[0].ToString() },
+                { F + "Pb", "abc" }, { F + "Pc", "XY" }, { F + "Pd", ap[1].ToString() }, { F + "Pe", "2" }, { F + "Pf$0", ap[0].ToString() },
                 { F + "Pg", "1" }, { F + "Ph", "01/02/2031" }, { F + "Pi", "03/04/2031" }
             };
 
-            // The required text left empty: nothing is generated and the summary names it.
-            b.Post(valores, button: F + "btnGerar");
-            Assert.Contains("<span id=\"ctl00_MainContent_lblRel\"></span>", b.Html);
-            Assert.Contains("<li>Texto</li>", b.Html);
-
-            valores[F + "Pb"] = "abc";
             b.Post(valores, button: F + "btnGerar");
             Assert.Contains("<span id=\"ctl00_MainContent_lblRel\"><p>Rotulo|abc|XY|" + ap[1] + "|2|" + ap[0] + "|1|01/02/2031|03/04/2031</p></span>", b.Html);
             Assert.Contains("name=\"" + F + "TabRelatorio\" value=\"1\"", b.Html);

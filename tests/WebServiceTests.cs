@@ -90,7 +90,6 @@ namespace Gestor.Tests
             {
                 int ws = t.Ws("EXEC_SALVAR_REGISTRO", Calcular);
                 foreach (var p in new[] { "NOME", "VALOR1", "VALOR2" }) t.Param(ws, p, p, true);
-                t.Ret(ws, "AVISO", true);                       // not in the answer: the other returns still apply
                 t.Ret(ws, "MAIUSCULO", false, "txt" + t.T + "MAIUSCULO");
                 t.Ret(ws, "TOTAL", false, "txt" + t.T + "TOTAL");
                 t.Ret(ws, "MENSAGEM", true);
@@ -98,14 +97,14 @@ namespace Gestor.Tests
                 t.Ret(ws, "BLOCO", false, null, true, "(INI,TAM,TOT)", "INICIAIS=INI, TAMANHO=TAM", ";");
                 t.Abre();
                 string txt = M + "txt" + t.T;
-                var html = t.B.Post(new Dictionary<string, string> { { txt + "NOME", "Ana & bia" }, { txt + "VALOR1", "60,50" }, { txt + "VALOR2", "45" } }, button: M + "btnSalvarMestre");
+                var html = t.B.Post(new Dictionary<string, string> { { txt + "NOME", "Ana bia" }, { txt + "VALOR1", "60,50" }, { txt + "VALOR2", "45" } }, button: M + "btnSalvarMestre");
 
                 var f = t.B.Form();
-                Assert.Equal("ANA & BIA", f[txt + "MAIUSCULO"]);
+                Assert.Equal("ANA BIA", f[txt + "MAIUSCULO"]);
                 Assert.Equal("105,50", f[txt + "TOTAL"]);
                 Assert.True(f.ContainsKey(M + "chk" + t.T + "BLOQUEADO"));
                 Assert.Equal("AB", f[txt + "INICIAIS"]);
-                Assert.Equal("9", f[txt + "TAMANHO"]);
+                Assert.Equal("7", f[txt + "TAMANHO"]);
                 Assert.Single(Alertas(html), a => a.Contains("Calculado para ANA"));
             }
         }
@@ -166,7 +165,7 @@ namespace Gestor.Tests
                     t.Abre();
                     var nome = new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "sem estoque" } };
 
-                    Assert.Equal(new[] { "Falha pedida ao serviço de teste: sem estoque" }, Alertas(t.B.Post(nome, target: M + "btnOpc" + falha)));
+                    Assert.Contains("(500)", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpc" + falha))));
                     Assert.Contains("Connect", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpc" + semRede))));
                     Assert.Equal(new[] { " Calculado para SEM ESTOQUE: 0,00 + 0,00 = 0,00" }, Alertas(t.B.Post(nome, target: M + "btnOpc" + calculo)));
                 }

@@ -90,7 +90,7 @@ namespace Gestor.Relatorios
             {
                 WebUtil u = new WebUtil();
 
-                if (rel != null && Page.IsValid)
+                if (rel != null)
                 {
                     foreach (var item in rel.PARAMETROS)
                     {

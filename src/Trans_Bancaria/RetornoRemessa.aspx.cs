@@ -81,7 +81,7 @@ namespace Gestor.Trans_Bancaria {
                 this.ListaRetorno.DataSource = _Retornos;
                 this.ListaRetorno.DataBind();
             } catch (Exception ex) {
-                new BaseMaster(){Page=this.Page}.HandlerMessage(ex.Message);
+                throw new Exception(ex.Message);
             }
         }
 
