@@ -72,14 +72,6 @@ namespace AjaxControlToolkit
             Act.Startup(this, "lib", "");
         }
 
-        protected override void AddAttributesToRender(HtmlTextWriter writer)
-        {
-            // The accordion script sets each header's class from these (no header classes here).
-            writer.AddAttribute("data-hc", "");
-            writer.AddAttribute("data-hsc", "");
-            base.AddAttributesToRender(writer);
-        }
-
         // Runs after the view state is saved, so the classes and styles set here are not kept.
         protected override void RenderContents(HtmlTextWriter writer)
         {

@@ -21,8 +21,8 @@ A.show=function(x){A.modal(x,1);};A.hide=function(x){A.modal(x,0);};
 A.tab=function(c,i){var h=$(c+'_ClientState'),k,l;if(!h||h.value==i)return false;h.value=i;
 l=$(c+'_header').children;for(k=0;k<l.length;k++)l[k].className=l[k].getAttribute('data-i')==i?'ajax__tab_active':'ajax__tab';
 l=$(c+'_body').children;for(k=0;k<l.length;k++)l[k].style.display=l[k].getAttribute('data-i')==i?'':'none';return true;};
-A.acc=function(c,i){var a=$(c),h=$(c+'_ClientState'),hc=a.getAttribute('data-hc'),hs=a.getAttribute('data-hsc'),l=a.children,k,j;h.value=i;
-for(k=0;k<l.length;k++){j=l[k].getAttribute('data-i');if(j===null)continue;l[k].children[0].className=j==i?hs:hc;l[k].children[1].style.display=j==i?'':'none';}};
+A.acc=function(c,i){var h=$(c+'_ClientState'),l=$(c).children,k,j;h.value=i;
+for(k=0;k<l.length;k++){j=l[k].getAttribute('data-i');if(j===null)continue;l[k].children[1].style.display=j==i?'':'none';}};
 A.col=function(h,t,v){var s=$(h),e=$(t);if(!s||!e)return;if(v===undefined)v=s.value!='true';s.value=v?'true':'false';e.style.display=v?'none':'';};
 A.up=function(el,u){var f=el.form,n='act_upload_frame',fr=$(n),t,en;if(!f)return;
 if(!fr){fr=d.createElement('iframe');fr.name=fr.id=n;fr.style.display='none';d.body.appendChild(fr);}

@@ -24,7 +24,7 @@ public static class Translator
 {
     const string Ident = "CAST(LAST_INSERT_ID() AS DECIMAL(38,0))";
 
-    class Node { public char Kind; public List<Tok> Toks; public List<Node> Kids = new(); public Node Then, Else; }
+    class Node { public char Kind; public List<Tok> Toks; public List<Node> Kids = new(); }
 
     public static List<Stmt> Translate(string sql, Ctx c = null)
     {
@@ -61,13 +61,7 @@ public static class Translator
             if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
             {
                 int st = i;
-                if (c == '0' && i + 1 < n && (s[i + 1] == 'x' || s[i + 1] == 'X')) { i += 2; while (i < n && Uri.IsHexDigit(s[i])) i++; }
-                else
-                {
-                    while (i < n && (char.IsDigit(s[i]) || s[i] == '.')) i++;
-                    if (i + 1 < n && (s[i] == 'e' || s[i] == 'E') && (char.IsDigit(s[i + 1]) || (i + 2 < n && (s[i + 1] == '-' || s[i + 1] == '+') && char.IsDigit(s[i + 2]))))
-                    { i += 2; while (i < n && char.IsDigit(s[i])) i++; }
-                }
+                while (i < n && (char.IsDigit(s[i]) || s[i] == '.')) i++;
                 l.Add(new Tok('n', (c == '.' ? "0" : "") + s[st..i]));
                 continue;
             }
@@ -79,7 +73,7 @@ public static class Translator
                 continue;
             }
             string two = i + 1 < n ? s.Substring(i, 2) : "";
-            if (two is "<=" or ">=" or "<>" or "!=" or "!<" or "!>") { l.Add(new Tok('o', two == "!<" ? ">=" : two == "!>" ? "<=" : two)); i += 2; continue; }
+            if (two is "<=" or ">=" or "<>" or "!=") { l.Add(new Tok('o', two)); i += 2; continue; }
             l.Add(new Tok('o', c.ToString()));
             i++;
         }
@@ -144,8 +138,8 @@ public static class Translator
 
     // ---------------------------------------------------------------- statements
     static readonly HashSet<string> Starts = new(StringComparer.OrdinalIgnoreCase) {
-        "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "EXEC", "EXECUTE", "DECLARE", "CREATE", "DROP", "ALTER",
-        "TRUNCATE", "IF", "WHILE", "RETURN", "BEGIN", "ELSE", "END" };
+        "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER",
+        "TRUNCATE", "BEGIN", "END" };
 
     // Does word t[i] start a new statement, the current one starting at s?
     static bool IsStart(List<Tok> t, int i, int s, bool seenValues, bool seenSelect, bool seenSet)
@@ -163,8 +157,6 @@ public static class Translator
                 return !((first == "UPDATE" && !seenSet) || prev is "DELETE" or "UPDATE" || first == "ALTER");
             case "DROP": case "ALTER":
                 return first != "ALTER";
-            case "IF":
-                return !(prev is "TABLE" or "PROCEDURE" or "PROC" or "VIEW" or "INDEX" or "FUNCTION" or "TRIGGER" or "DATABASE");
             default:
                 return true;
         }
@@ -183,23 +175,7 @@ public static class Translator
             i++;
             return b;
         }
-        if (t[i].Is("IF") || t[i].Is("WHILE"))
-        {
-            var n = new Node { Kind = t[i].Is("IF") ? 'I' : 'W' };
-            int s = ++i, d = 0;
-            for (; i < t.Count; i++)
-            {
-                if (t[i].Op("(")) d++;
-                else if (t[i].Op(")")) d--;
-                else if (d == 0 && IsStart(t, i, s - 1, false, false, false)) break;
-            }
-            n.Toks = t.GetRange(s, i - s);
-            n.Then = Parse(t, ref i);
-            while (i < t.Count && t[i].Op(";")) i++;
-            if (n.Kind == 'I' && i < t.Count && t[i].Is("ELSE")) { i++; n.Else = Parse(t, ref i); }
-            return n;
-        }
-        if (t[i].Is("END") || t[i].Is("ELSE")) { i++; return null; } // stray
+        if (t[i].Is("END")) { i++; return null; } // stray
         int st = i, depth = 0, cs = 0;
         bool values = false, select = false, set = false;
         for (; i < t.Count; i++)
@@ -225,34 +201,19 @@ public static class Translator
     {
         if (n == null) return;
         if (n.Kind == 'S') res.AddRange(Simple(n.Toks, c));
-        else if (n.Kind == 'B') foreach (var k in n.Kids) Flatten(k, c, res);
-        else res.Add(new Stmt(EmitNode(n, c, null), "IF"));
+        else foreach (var k in n.Kids) Flatten(k, c, res);
     }
 
-    static string Body(IEnumerable<Node> nodes, Ctx c, List<string> decls)
+    static string Body(IEnumerable<Node> nodes, Ctx c)
     {
-        var parts = nodes.Where(x => x != null).Select(x => EmitNode(x, c, decls)).Where(x => x != "").ToList();
+        var parts = nodes.Where(x => x != null).Select(x => EmitNode(x, c)).Where(x => x != "").ToList();
         return parts.Count == 0 ? "DO 0" : string.Join("; ", parts);
     }
 
-    static string EmitNode(Node n, Ctx c, List<string> decls)
+    static string EmitNode(Node n, Ctx c)
     {
-        switch (n.Kind)
-        {
-            case 'S':
-                var parts = new List<string>();
-                foreach (var s in Simple(n.Toks, c))
-                {
-                    if (s.Verb == "OPTION") continue;
-                    if (s.Verb == "DECLARE" && decls != null) decls.Add(s.Sql); else parts.Add(s.Sql);
-                }
-                return string.Join("; ", parts);
-            case 'B': return Body(n.Kids, c, decls);
-            case 'W': return "WHILE " + Expr(n.Toks, c) + " DO " + Body(new[] { n.Then }, c, decls) + "; END WHILE";
-            default:
-                return "IF " + Expr(n.Toks, c) + " THEN " + Body(new[] { n.Then }, c, decls) + "; "
-                    + (n.Else != null ? "ELSE " + Body(new[] { n.Else }, c, decls) + "; " : "") + "END IF";
-        }
+        if (n.Kind == 'B') return Body(n.Kids, c);
+        return string.Join("; ", Simple(n.Toks, c).Where(s => s.Verb != "OPTION").Select(s => s.Sql));
     }
 
     static List<Stmt> Simple(List<Tok> s, Ctx c)
@@ -267,12 +228,7 @@ public static class Translator
                 if (s.Count >= 2 && s[1].K == 'w')
                     return new() { new Stmt(s[1].Up + " " + (s.Count > 2 ? s[^1].Up : ""), "OPTION") };
                 break;
-            case "DECLARE": return Declare(s, c);
             case "EXEC": case "EXECUTE": return Exec(s, c);
-            case "RETURN": if (c.InProc) r.Add(new Stmt("LEAVE sp", "RETURN")); return r;
-            case "SELECT":
-                if (c.InProc && s.Count > 2 && s[1].K == 'v' && s[2].Op("=")) s = SelectInto(s);
-                break;
             case "DELETE":
                 if (s.Count > 1 && !s.Exists(x => x.Is("FROM"))) s.Insert(1, W("FROM"));
                 break;
@@ -281,26 +237,6 @@ public static class Translator
                 break;
         }
         r.Add(new Stmt(Expr(s, c), v));
-        return r;
-    }
-
-    // DECLARE @a INT = 1, @b NVARCHAR(10): user variables in a batch, local variables in a procedure
-    static List<Stmt> Declare(List<Tok> s, Ctx c)
-    {
-        var sets = new List<string>();
-        var r = new List<Stmt>();
-        foreach (var (a, b) in Split(s, 1, s.Count))
-        {
-            if (s[a].K != 'v') continue;
-            int eq = a + 1;
-            while (eq < b && !s[eq].Op("=")) eq++;
-            string val = eq < b ? Expr(s.GetRange(eq + 1, b - eq - 1), c) : null;
-            int ts = a + 1 < b && s[a + 1].Is("AS") ? a + 2 : a + 1;
-            if (c.InProc)
-                r.Add(new Stmt("DECLARE p_" + s[a].T[1..] + " " + MapType(s.GetRange(ts, eq - ts)) + (val != null ? " DEFAULT " + val : ""), "DECLARE"));
-            else sets.Add(s[a].T + " = " + (val ?? "NULL"));
-        }
-        if (sets.Count > 0) r.Add(new Stmt("SET " + string.Join(", ", sets), "SET"));
         return r;
     }
 
@@ -327,29 +263,7 @@ public static class Translator
         return r;
     }
 
-    // SELECT @a = x, @b = y FROM ...  ->  SELECT x, y INTO p_a, p_b FROM ...
-    static List<Tok> SelectInto(List<Tok> s)
-    {
-        int f = 1, d = 0;
-        for (; f < s.Count; f++)
-        {
-            if (s[f].Op("(")) d++; else if (s[f].Op(")")) d--;
-            else if (d == 0 && s[f].Is("FROM")) break;
-        }
-        var exprs = new List<Tok> { W("SELECT") };
-        var vars = new List<Tok> { W("INTO") };
-        foreach (var (a, b) in Split(s, 1, f))
-        {
-            if (exprs.Count > 1) { exprs.Add(O(",")); vars.Add(O(",")); }
-            vars.Add(s[a]);
-            exprs.AddRange(s.GetRange(a + 2, b - a - 2));
-        }
-        exprs.AddRange(vars);
-        exprs.AddRange(s.GetRange(f, s.Count - f));
-        return exprs;
-    }
-
-    // CREATE [OR ALTER] PROCEDURE name @p TYPE [= d] [OUTPUT], ... AS body
+    // CREATE [OR ALTER] PROCEDURE name @p TYPE [= d], ... AS body
     static Stmt Proc(List<Tok> t, Ctx c0)
     {
         var c = new Ctx { InProc = true, Lookup = c0.Lookup };
@@ -374,19 +288,14 @@ public static class Translator
         {
             if (t[a].K != 'v') continue;
             int ts = a + 1 < b && t[a + 1].Is("AS") ? a + 2 : a + 1, te = ts;
-            bool output = false;
-            while (te < b && !t[te].Op("=") && !t[te].Is("OUT") && !t[te].Is("OUTPUT") && !t[te].Is("READONLY")) te++;
-            for (int k = te; k < b; k++) output |= t[k].Is("OUT") || t[k].Is("OUTPUT");
-            ps2.Add((output ? "INOUT" : "IN") + " p_" + t[a].T[1..] + " " + MapType(t.GetRange(ts, te - ts)));
+            while (te < b && !t[te].Op("=")) te++;
+            ps2.Add("IN p_" + t[a].T[1..] + " " + MapType(t.GetRange(ts, te - ts)));
         }
         while (i < t.Count && !t[i].Is("AS")) i++;
         i++;
         var nodes = new List<Node>();
         while (i < t.Count) { var n = Parse(t, ref i); if (n != null) nodes.Add(n); }
-        var decls = new List<string>();
-        string body = Body(nodes, c, decls);
-        string all = string.Join("; ", decls.Append(body));
-        return new Stmt((replace ? "CREATE OR REPLACE" : "CREATE") + " PROCEDURE " + name + "(" + string.Join(", ", ps2) + ") sp: BEGIN " + all + "; END", "CREATE");
+        return new Stmt((replace ? "CREATE OR REPLACE" : "CREATE") + " PROCEDURE " + name + "(" + string.Join(", ", ps2) + ") BEGIN " + Body(nodes, c) + "; END", "CREATE");
     }
 
     // ---------------------------------------------------------------- token passes
@@ -585,7 +494,6 @@ public static class Translator
         "HOUR" or "HH" => "HOUR",
         "MINUTE" or "MI" or "N" => "MINUTE",
         "SECOND" or "SS" or "S" => "SECOND",
-        "MILLISECOND" or "MS" => "MILLISECOND",
         _ => "DAY",
     };
 
@@ -603,9 +511,7 @@ public static class Translator
             case "LEN" when args.Count == 1: return "CHAR_LENGTH(RTRIM(" + E(0) + "))";
             case "DATEADD" when args.Count == 3:
                 {
-                    string u = Unit(t[args[0].s].T), n = E(1);
-                    if (u == "MILLISECOND") { u = "MICROSECOND"; n = "(" + n + ") * 1000"; }
-                    return "DATE_ADD(" + E(2) + ", INTERVAL (" + n + ") " + u + ")";
+                    return "DATE_ADD(" + E(2) + ", INTERVAL (" + E(1) + ") " + Unit(t[args[0].s].T) + ")";
                 }
         }
         return null;
