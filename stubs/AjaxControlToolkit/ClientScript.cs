@@ -12,10 +12,12 @@ namespace AjaxControlToolkit
 var A={c:{},m:{},o:{}},d=document;function $(i){return d.getElementById(i);}
 A.on=function(i,f){if(i)A.c[i]=f;};
 d.addEventListener('click',function(e){for(var n=e.target;n&&n!==d;n=n.parentNode){var f=n.id&&A.c[n.id];if(f){if(f(n)){e.preventDefault();e.stopPropagation();}return;}}},true);
-A.reg=function(x,p,bg,sh){A.m[x]=[p,bg,sh];if(A.o[x])A.modal(x,1);};
+A.reg=function(x,p,bg,sh){A.m[x]=[p,bg,sh];if(!A.h&&window.Sys&&Sys.WebForms){A.h=1;Sys.WebForms.PageRequestManager.getInstance().add_beginRequest(A.keep);}if(A.o[x])A.modal(x,1);};
+A.keep=function(r,a){var u=a.get_postBackElement(),ids=r._updatePanelClientIDs,k,el;while(u&&u!==d&&ids.indexOf(u.id)<0)u=u.parentNode;
+for(k in A.o){el=A.m[k]&&$(A.m[k][0]);if(!el||!u||u===d||u===el||!el.contains(u))A.o[k]=0;}};
 A.modal=function(x,on){var m=A.m[x],el=m&&$(m[0]);A.o[x]=on;if(!el)return;var o=$(m[0]+'_actbg'),s=el.style;
 if(on){if(!o){o=d.createElement('div');o.id=m[0]+'_actbg';o.className=m[1];o.style.cssText='position:fixed;left:0;top:0;width:100%;height:100%;z-index:10000'+(m[1]?'':';background:rgba(0,0,0,.5)');el.parentNode.insertBefore(o,el);}
-s.display='block';s.position='fixed';s.left='50%';s.top='50%';s.transform='translate(-50%,-50%)';s.zIndex=10001;s.maxHeight='95vh';s.overflow='auto';if(m[2])s.boxShadow='5px 5px 10px #555';}
+s.display='block';s.position='fixed';s.inset='0';s.margin='auto';s.width=s.width||'fit-content';s.height=s.height||'fit-content';s.zIndex=10001;s.maxHeight='95vh';s.overflow='auto';if(m[2])s.boxShadow='5px 5px 10px #555';}
 else{s.display='none';if(o)o.parentNode.removeChild(o);}};
 A.show=function(x){A.modal(x,1);};A.hide=function(x){A.modal(x,0);};
 A.tab=function(c,i){var h=$(c+'_ClientState'),k,l;if(!h||h.value==i)return false;h.value=i;
