@@ -26,7 +26,8 @@ public partial class Mail : Gestor.Base
         {
             Email mail = new Email().Get_allEmails(connectionString, "").First();
 
-            mail.EnviarEmail(txtDestinatario.Text, "", this.txtAssunto.Text, this.txtMensagem.Text, this.txtCopia.Text);
+            // Mono writes the message box's text after the markup's indentation tabs, which the browser posts back.
+            mail.EnviarEmail(txtDestinatario.Text, "", this.txtAssunto.Text, this.txtMensagem.Text.TrimStart('\t'), this.txtCopia.Text);
 
             _basemaster.HandlerMessage("Email enviado com sucesso");
         }
