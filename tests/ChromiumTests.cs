@@ -57,7 +57,7 @@ namespace Gestor.Tests
         }
 
         [Fact]
-        public void UsuariosSelecionarOpensTheRecordAndInserirItemShowsItsPopup()
+        public void UsuariosSelecionarOpensTheRecordAndInserirItemShowsItsPopupThatClosesOnceTheItemIsSaved()
         {
             Admin();
             d.FindElement(By.LinkText("Usuários")).Click();
@@ -70,6 +70,24 @@ namespace Gestor.Tests
             d.FindElements(By.CssSelector("input[value='Inserir Item']")).First(e => e.Displayed).Click();
             Assert.Empty(Pronto());
             Assert.True(Id("pnlDadosDetalhes").Displayed);
+
+            Id("ddlZCONTROLE_ACESSOCOD_TELA").FindElement(By.XPath("option[.='CLIENTES_BARBEARIA']")).Click();
+            Id("btnSalvarDetalhe").Click();
+            try
+            {
+                IAlert aviso = null;
+                for (int i = 0; i < 50 && aviso == null; i++)
+                    try { aviso = d.SwitchTo().Alert(); } catch (NoAlertPresentException) { Thread.Sleep(200); }
+                Assert.Equal("Informação salva com sucesso!", aviso.Text);
+                aviso.Accept();
+                Assert.Empty(Pronto());
+                Assert.False(d.FindElement(By.CssSelector("[id$='pnlDadosDetalhes']")).Displayed);
+                Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ZCONTROLE_ACESSO WHERE COD_USUARIO = 1 AND COD_TELA = 112")));
+            }
+            finally
+            {
+                Sql("DELETE FROM ZCONTROLE_ACESSO WHERE COD_USUARIO = 1 AND COD_TELA = 112");
+            }
         }
 
         [Fact]
