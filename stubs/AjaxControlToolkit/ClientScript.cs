@@ -31,7 +31,7 @@ if(!fr){fr=d.createElement('iframe');fr.name=fr.id=n;fr.style.display='none';d.b
 t=f.target;en=f.enctype;el.name=u;if(f.__EVENTTARGET){f.__EVENTTARGET.value='';f.__EVENTARGUMENT.value='';}
 f.target=n;f.enctype=f.encoding='multipart/form-data';el.style.backgroundColor='#ffd';fr.onload=function(){el.style.backgroundColor='#dfd';};
 f.submit();f.target=t;f.enctype=f.encoding=en;el.removeAttribute('name');};
-A.mask=function(i,m,p,clr,flt){var t=$(i),sl=[],k,ch;if(!t||t._am)return;t._am=1;
+A.mask=function(i,m,p,flt){var t=$(i),sl=[],k,ch;if(!t||t._am)return;t._am=1;
 for(k=0;k<m.length;k++){ch=m.charAt(k);if(ch=='\\')sl.push([0,m.charAt(++k)]);else sl.push(['9LCAN?$'.indexOf(ch)>=0?1:0,ch]);}
 function lt(c){return c.toLowerCase()!=c.toUpperCase();}
 function fits(y,c){var f=flt.indexOf(c)>=0,g=/\d/.test(c);return y=='9'?g:y=='L'?lt(c):y=='$'?lt(c)||c==' ':y=='C'?f:y=='A'?lt(c)||f:y=='N'?g||f:true;}

@@ -146,7 +146,7 @@ namespace AjaxControlToolkit
             var box = Act.Find(this, TargetControlID) as TextBox;
             if (box == null) return;
             Act.Startup(this, "mee:" + UniqueID, "Act.mask(" + Act.Str(box.ClientID) + "," + Act.Str(Mask) + "," +
-                Act.Str(PromptCharacter ?? "") + "," + (ClearMaskOnLostFocus ? "1" : "0") + "," + Act.Str(Filtered) + ");");
+                Act.Str(PromptCharacter ?? "") + "," + Act.Str(Filtered) + ");");
         }
     }
 

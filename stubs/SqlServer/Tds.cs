@@ -494,17 +494,17 @@ sealed class Session
         doneTok = 0xFD;
     }
 
-    public static List<(string name, string mode)> ProcParams(MySqlConnection db, string proc)
+    public static List<string> ProcParams(MySqlConnection db, string proc)
     {
-        var res = new List<(string, string)>();
-        using var c = new MySqlCommand("SELECT PARAMETER_NAME, PARAMETER_MODE FROM information_schema.PARAMETERS WHERE SPECIFIC_SCHEMA = DATABASE() "
+        var res = new List<string>();
+        using var c = new MySqlCommand("SELECT PARAMETER_NAME FROM information_schema.PARAMETERS WHERE SPECIFIC_SCHEMA = DATABASE() "
             + "AND SPECIFIC_NAME = @n AND ROUTINE_TYPE = 'PROCEDURE' AND PARAMETER_NAME IS NOT NULL ORDER BY ORDINAL_POSITION", db);
         c.Parameters.AddWithValue("@n", proc[(proc.LastIndexOf('.') + 1)..]);
         using var r = c.ExecuteReader();
         while (r.Read())
         {
             string n = r.GetString(0);
-            res.Add((n.StartsWith("p_") ? n[2..] : n, r.GetString(1)));
+            res.Add(n.StartsWith("p_") ? n[2..] : n);
         }
         return res;
     }

@@ -17,7 +17,7 @@ public record Stmt(string Sql, string Verb);
 public class Ctx
 {
     public bool InProc;
-    public Func<string, List<(string name, string mode)>> Lookup; // procedure -> parameters in order (without p_)
+    public Func<string, List<string>> Lookup; // procedure -> parameters in order (without p_)
 }
 
 public static class Translator
@@ -258,7 +258,7 @@ public static class Translator
         }
         var order = c.Lookup?.Invoke(name.Replace("`", "")) ?? new();
         if (order.Count == 0) pos.AddRange(named.Values);
-        for (int k = pos.Count; k < order.Count; k++) pos.Add(named.TryGetValue(order[k].name, out var x) ? x : "NULL");
+        for (int k = pos.Count; k < order.Count; k++) pos.Add(named.TryGetValue(order[k], out var x) ? x : "NULL");
         r.Add(new Stmt("CALL " + name + "(" + string.Join(", ", pos) + ")", "CALL"));
         return r;
     }
