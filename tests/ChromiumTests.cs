@@ -104,6 +104,32 @@ namespace Gestor.Tests
         }
 
         [Fact]
+        public void PesquisarInPesquisaAvancadaBringsBackTheResultListAndItsToolbar()
+        {
+            string titulo = Unico("Aviso");
+            int cod = Insere("INSERT INTO AVISOS (TITULO, DATA_EVENTO) VALUES (@t, GETDATE())", "@t", titulo);
+            try
+            {
+                Admin();
+                d.Navigate().GoToUrl(Url + "CadastroMestreA.aspx?tela=" + Sql("SELECT COD FROM ZTELA WHERE NOME = N'Avisos'"));
+                Pronto();
+                Id("btnFiltro").Click();
+                Assert.Empty(Pronto());
+
+                Id("txtPAVISOSTITULO").SendKeys(titulo);
+                Id("btnPesquisa").Click();
+
+                Assert.Empty(Pronto());
+                Assert.True(Id("btnNovoMestre").Displayed);
+                Assert.NotEmpty(d.FindElements(By.XPath("//td[.='" + titulo + "']")));
+            }
+            finally
+            {
+                Sql("DELETE FROM AVISOS WHERE COD = @c", "@c", cod);
+            }
+        }
+
+        [Fact]
         public void EsqueciMinhaSenhaOpensItsPopupForAVisitor()
         {
             d.Navigate().GoToUrl(Url);
