@@ -1,5 +1,6 @@
 using Gestor.Classes;
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Linq;
@@ -16,12 +17,17 @@ namespace Gestor
         private string connectionString = ConfigurationManager.ConnectionStrings["BDGESTOR"].ToString();
         protected void Page_Load(object sender, EventArgs e)
         {
-            int cod = string.IsNullOrEmpty(Request["RPT"]) ? 0 : int.Parse(Request["RPT"]);
+            int cod;
+            int.TryParse(Request["RPT"], out cod);
 
             if (cod > 0)
             {
                 Classes.RelatorioRPT rel = new Classes.RelatorioRPT().Get_RelatorioRPT(connectionString, string.Format("COD ={0}", cod)).FirstOrDefault();
                 Session["Relatorio"] = rel;
+                if (rel == null)
+                {
+                    return;
+                }
                 this.lbltitulo.Text += rel.DESCRICAO;
 
                 if (rel.PARAMETROS.Count > 0)
@@ -88,6 +94,7 @@ namespace Gestor
 
                 if (rel != null)
                 {
+                    List<object> valores = new List<object>();
                     //Pesquisa os campos do parametro na página e retorna o valor dos mesmos. 
                     foreach (Classes.ParametroRPT item in rel.PARAMETROS)
                     {
@@ -99,10 +106,14 @@ namespace Gestor
 
                         valor = ctr.GetType().GetProperty("Text").GetValue(ctr, null).ToString();
 
-                        rel.VISAOBD = rel.VISAOBD.Replace(item.PARAMETRO, valor.Replace("'", "''"));
+                        // Fora de aspas a marca vira parâmetro do SQL; dentro de um texto entre aspas recebe o valor com as aspas dobradas.
+                        string[] trechos = rel.VISAOBD.Split('\'');
+                        for (int i = 0; i < trechos.Length; i += 2) trechos[i] = trechos[i].Replace(item.PARAMETRO, "@P" + rel.PARAMETROS.IndexOf(item));
+                        valores.AddRange(new object[] { "@P" + rel.PARAMETROS.IndexOf(item), valor });
+                        rel.VISAOBD = string.Join("'", trechos).Replace(item.PARAMETRO, valor.Replace("'", "''"));
                     }
 
-                    DataSet ds = rel.GetDados(connectionString, rel.VISAOBD);
+                    DataSet ds = rel.GetDados(connectionString, rel.VISAOBD, valores.ToArray());
 
                     Microsoft.Reporting.WebForms.ReportDataSource reportDataSource = new
                     Microsoft.Reporting.WebForms.ReportDataSource();

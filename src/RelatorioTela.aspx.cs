@@ -38,11 +38,12 @@ namespace Gestor
             USUARIOINFO = (Usuario)Session["UsuarioInfo"];
             if (!this.IsPostBack)
             {
-                int cod = string.IsNullOrEmpty(Request["RPT"]) ? 0 : int.Parse(Request["RPT"]);
+                int cod;
+                int.TryParse(Request["RPT"], out cod);
+                Rpt = cod > 0 ? new RelatorioHtml().GetRelatorios(connectionString, string.Format("R.COD ={0}", cod)).FirstOrDefault() : null;
 
-                if (cod > 0)
+                if (Rpt != null)
                 {
-                    Rpt = new RelatorioHtml().GetRelatorios(connectionString, string.Format("R.COD ={0}", cod)).FirstOrDefault();
                     this.Title = Rpt.NOME;
 
                     Rpt.PARAMETROS = new ParametroView().GetParametros(connectionString, string.Format("VISAO={0}", Rpt.VIEW_BD));
@@ -86,7 +87,7 @@ namespace Gestor
             else
             {
                 Rpt = (RelatorioHtml)Session["Rpt"];
-                if (Rpt.PARAMETROS.Count > 0)
+                if (Rpt != null && Rpt.PARAMETROS.Count > 0)
                 {
 
                     //Busca os parametros defindos em BD.
@@ -283,11 +284,11 @@ namespace Gestor
                                 {
                                     //campos do tipo DDL, mas serão definidos por dados informados pelo usuario
                                     // no cadastro: Ex: 1=OPCAO 1;2=OPCAO 2
-                                    List<string> lista = item.VALORES.Split(';').ToList();
+                                    List<string> lista = item.VALORES.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                                     foreach (string itempar in lista)
                                     {
                                         string[] valores = itempar.Split('=');
-                                        ddlCampo.Items.Add(new ListItem(valores[1], valores[0]));
+                                        ddlCampo.Items.Add(new ListItem(valores.Length > 1 ? valores[1] : valores[0], valores[0]));
                                     }
                                 }
 
@@ -335,11 +336,11 @@ namespace Gestor
 
                                 if (item.OBRIGATORIO)
                                 {
-                                    RequiredFieldValidator rf = new RequiredFieldValidator();
+                                    // Uma lista de marcar não tem valor para o RequiredFieldValidator: o servidor confere se algum item foi marcado.
+                                    CustomValidator rf = new CustomValidator();
                                     rf.ID = string.Format("rf{0}", item.PARAMETRO);
-                                    rf.ControlToValidate = ckbListCampo.ID;
+                                    rf.ServerValidate += (s, a) => a.IsValid = ckbListCampo.SelectedIndex >= 0;
                                     rf.ErrorMessage = item.NOME_TELA;
-                                    rf.InitialValue = "";
                                     rf.Text = "*OBRIGATÓRIO";
                                     rf.ValidationGroup = grupo;
                                     rf.CssClass = "obrigatorio";
@@ -487,7 +488,7 @@ namespace Gestor
         {
             try
             {
-
+                if (!this.IsValid) return;
                 string str_campos = string.Empty;
 
                 foreach (ParametroView item in Rpt.PARAMETROS)

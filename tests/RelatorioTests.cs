@@ -130,6 +130,44 @@ namespace Gestor.Tests
         }
 
         [Fact]
+        public void RdlcParameterOutsideQuotesIsMatchedAsTheTypedValueOnBothReportPages()
+        {
+            int ap = Insere("INSERT INTO APARTAMENTOS (DESCRICAO) VALUES (@d)", "@d", m + " O'Brien");
+            int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE DESCRICAO = [N]", new object[] { "Nome", "[N]", 2 });
+            foreach (var pagina in new[] { "relatorio.aspx?rpt=", "Relatorios/Relatorio.aspx?RPT=" })
+            {
+                var b = Admin(pagina + cod);
+                b.Post(new Dictionary<string, string> { { F + m + "Nome", m + " O'Brien" } }, button: F + "btnConfirmar");
+                Assert.Contains("<td>" + ap + "</td><td>" + m + " O'Brien</td>", Relatorio(b.Html));
+            }
+        }
+
+        [Fact]
+        public void ReportPagesOpenedWithAnUnknownReportCodeShowNoReport()
+        {
+            var b = Admin("relatorio.aspx?rpt=" + int.MaxValue);
+            Assert.EndsWith("/relatorio.aspx", b.Address.AbsolutePath);
+            Assert.Equal("", Relatorio(b.Html));
+            b.Get("RelatorioTela.aspx?rpt=" + int.MaxValue + "&t=1");
+            Assert.Contains("NÃO FORAM ENCONTRADOS DADOS", b.Html);
+        }
+
+        [Fact]
+        public void HtmlReportWithARequiredCheckListRunsOnlyWithAnItemChecked()
+        {
+            int[] ap = Apartamentos();
+            Sql("CREATE PROCEDURE P_" + m + " @f NVARCHAR(100) AS SELECT CONCAT('Marcado ', @f) AS V");
+            int cod = Html("<p>{V}</p>", "P_" + m, 0, new object[] { "f", "Lista", 5, 1 });
+            var b = Admin("RelatorioTela.aspx?rpt=" + cod + "&t=1");
+            Assert.Contains("name=\"" + F + "Pf$1\"", b.Html);
+
+            b.Post(new Dictionary<string, string>(), button: F + "btnGerar");
+            Assert.DoesNotContain("<p>Marcado", b.Html);
+            b.Post(new Dictionary<string, string> { { F + "Pf$1", ap[1].ToString() } }, button: F + "btnGerar");
+            Assert.Contains("<p>Marcado " + ap[1] + "</p>", b.Html);
+        }
+
+        [Fact]
         public void HtmlReportAsksEachKindOfParameterAndFillsItsTemplate()
         {
             int[] ap = Apartamentos();

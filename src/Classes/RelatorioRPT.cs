@@ -14,7 +14,7 @@ namespace Gestor.Classes
         public string DESCRICAO { get; set; } = "";
         /// <summary>Arquivo .rdlc em ~/Arquivos/.</summary>
         public string ARQUIVORPT { get; set; } = "";
-        /// <summary>SQL do relatório; contém os PARAMETRO dos parâmetros, trocados pela página.</summary>
+        /// <summary>SQL do relatório; contém os PARAMETRO dos parâmetros, trocados pela página (fora de aspas, por parâmetros do SQL).</summary>
         public string VISAOBD { get; set; } = "";
         public List<ParametroRPT> PARAMETROS { get; set; } = new List<ParametroRPT>();
 
@@ -53,11 +53,11 @@ namespace Gestor.Classes
             return lista;
         }
 
-        /// <summary>Roda o SQL do relatório (parâmetros já trocados pela página).</summary>
-        public DataSet GetDados(string connectionString, string sql)
+        /// <summary>Roda o SQL do relatório (marcas já trocadas pela página) com os parâmetros dados em pares nome, valor.</summary>
+        public DataSet GetDados(string connectionString, string sql, params object[] parametros)
         {
             DataSet ds = new DataSet("DataSet1");
-            ds.Tables.Add(SqlMeta.Tabela(connectionString, sql));
+            ds.Tables.Add(SqlMeta.Tabela(connectionString, sql, parametros));
             return ds;
         }
     }

@@ -24,7 +24,8 @@ namespace Gestor.Relatorios
           
         protected void Page_Load(object sender, EventArgs e)
         {
-            int codigoRep = String.IsNullOrEmpty(Request["RPT"]) ? 0 : int.Parse(Request["RPT"]);
+            int codigoRep;
+            int.TryParse(Request["RPT"], out codigoRep);
 
             if (codigoRep > 0 )
             {
@@ -92,17 +93,22 @@ namespace Gestor.Relatorios
 
                 if (rel != null)
                 {
+                    List<object> valores = new List<object>();
                     foreach (var item in rel.PARAMETROS)
                     {
                         string strValor;
                         string nome = u.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
                         object ctrValor = new Base().FindCtr(pnlContent.Controls, nome, new object(), false);
                         strValor = ctrValor.GetType().GetProperty("Text").GetValue(ctrValor, null).ToString();
+                        // Fora de aspas a marca vira parâmetro do SQL; dentro de um texto entre aspas recebe o valor com as aspas dobradas.
+                        string[] trechos = rel.VISAOBD.Split('\'');
+                        for (int i = 0; i < trechos.Length; i += 2) trechos[i] = trechos[i].Replace(item.PARAMETRO, "@P" + rel.PARAMETROS.IndexOf(item));
+                        valores.AddRange(new object[] { "@P" + rel.PARAMETROS.IndexOf(item), strValor });
                         strValor = strValor.Replace("'", "''");
-                        rel.VISAOBD = rel.VISAOBD.Replace(item.PARAMETRO, strValor);
+                        rel.VISAOBD = string.Join("'", trechos).Replace(item.PARAMETRO, strValor);
                     }
 
-                    DataSet ds = rel.GetDados(connectionString, rel.VISAOBD);
+                    DataSet ds = rel.GetDados(connectionString, rel.VISAOBD, valores.ToArray());
                     ReportDataSource rd = new ReportDataSource();
 
                     rd.Name = "DataSet1";
