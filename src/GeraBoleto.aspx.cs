@@ -64,7 +64,7 @@ namespace Gestor
                         }
                         // Non-ADMIN users see only apartments where they are resident or owner, or
                         // every apartment when their code is in the exclusive-access list.
-                        sql_filtro = String.Format(" APARTAMENTOS.COD_USER={0} OR APARTAMENTOS.COD_USER_PROP={0} OR ({0} IN ({1})) ", USUARIOINFO.COD, AcessosExclusivos);
+                        sql_filtro = String.Format(" APARTAMENTOS.COD_USER={0} OR APARTAMENTOS.COD_USER_PROP={0} OR ({0} IN ({1})) ", USUARIOINFO.COD, String.IsNullOrWhiteSpace(AcessosExclusivos) ? "NULL" : AcessosExclusivos);
 
 
                     }

@@ -111,6 +111,11 @@ namespace Gestor.Tests
             Assert.Subset(new HashSet<string>(Apartamentos(s)), new HashSet<string> { "", meu.ToString(), dele.ToString(), outro.ToString() });
             s.Post(new Dictionary<string, string> { { P + "chkTaxa", "on" } }, target: P + "chkTaxa");
             Assert.Contains(P + "txtValor", s.Html);
+
+            // With nobody on the exclusive-access list the resident still sees their own apartments.
+            Menu("~/GeraBoleto.aspx", "");
+            Boletos(b);
+            Assert.Equal(new[] { meu.ToString(), dele.ToString() }, Apartamentos(b));
         }
 
         [Fact]
@@ -287,6 +292,8 @@ namespace Gestor.Tests
 
             var b = Entra("R");
             b.Menu("Condominio", "Retorno bancário");
+            b.Post(new Dictionary<string, string>(), button: P + "btnConcluido");
+            Assert.Contains("alert('Nenhum arquivo enviado!')", b.Html);
             b.Upload(P + "UpFile", "retorno.ret", Retorno(conhecido, desconhecido));
             b.Post(new Dictionary<string, string>(), button: P + "btnConcluido");
 
@@ -306,6 +313,12 @@ namespace Gestor.Tests
 
             b.Get("GeraBoleto.aspx");
             Assert.EndsWith("/Default.aspx", b.Address.AbsolutePath);
+            b.Get("Trans_Bancaria/RetornoRemessa.aspx");
+            Assert.EndsWith("/Default.aspx", b.Address.AbsolutePath);
+
+            // Signed in still, but the session timed out: the first page of the new one is Home.aspx.
+            b.PerdeSessao();
+            b.Get("Trans_Bancaria/RetornoRemessa.aspx");
             b.Get("Trans_Bancaria/RetornoRemessa.aspx");
             Assert.EndsWith("/Default.aspx", b.Address.AbsolutePath);
         }

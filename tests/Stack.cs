@@ -132,6 +132,13 @@ namespace Gestor.Tests
             });
         }
 
+        /// <summary>Drops the session cookie and keeps the sign-in, as when the session times out before the sign-in does.</summary>
+        public void PerdeSessao()
+        {
+            foreach (Cookie c in cookies.GetCookies(new Uri(Stack.Url)))
+                if (c.Name == "ASP.NET_SessionId") c.Expired = true;
+        }
+
         /// <summary>Follows the link named item in the side menu named menu (its pane or tab), as a click on it does.</summary>
         public string Menu(string menu, string item)
         {

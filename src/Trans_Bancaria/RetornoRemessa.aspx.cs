@@ -42,6 +42,7 @@ namespace Gestor.Trans_Bancaria {
                 }
             } catch (Exception ex) {
                 new BaseMaster(){Page=this.Page}.HandlerMessage(ex.Message);
+                this.Response.Redirect("~/Default.aspx");
             }
         }
 
@@ -49,6 +50,9 @@ namespace Gestor.Trans_Bancaria {
             try {
                 string NomeNoAspx = "arquivo001";
                 AsyncFileUpload _Up = (AsyncFileUpload)Session[string.Format("file{0}", NomeNoAspx)];
+                if (_Up == null) {
+                    throw new Exception("Nenhum arquivo enviado!");
+                }
                 Base _Principal = (Base)Page;
                 Stream fileStream = new MemoryStream(_Up.FileBytes);
                 ArquivoRetornoCNAB240 cnab240 = new ArquivoRetornoCNAB240();
@@ -81,7 +85,7 @@ namespace Gestor.Trans_Bancaria {
                 this.ListaRetorno.DataSource = _Retornos;
                 this.ListaRetorno.DataBind();
             } catch (Exception ex) {
-                throw new Exception(ex.Message);
+                new BaseMaster(){Page=this.Page}.HandlerMessage(ex.Message);
             }
         }
 
