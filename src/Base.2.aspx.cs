@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Xml;
 using System.Linq;
 using System.Data;
+using System.Data.SqlClient;
 using System.Security;
 using System.Web.Script.Serialization;
 
@@ -118,7 +119,7 @@ namespace Gestor
                 if (btn.Attributes["TP"].Equals("LOCAL"))
                 {
                     var txt = (TextBox)FindCtr(this.Controls, btn.ID.Replace("dow", "txt"), new TextBox(), false);
-                    parameterList = String.Format("/Export.aspx?dow=1&tp={0}&fl={1}", btn.Attributes["TP"], txt.Text);
+                    parameterList = String.Format("/Export.aspx?dow=1&tp={0}&fl={1}", btn.Attributes["TP"], HttpUtility.UrlEncode(txt.Text));
                 }
                 else
                 {
@@ -175,6 +176,7 @@ namespace Gestor
 
                 foreach (var evt in eventos)
                 {
+                    campoInTela = false;
                     var listParam = evt.PARAM_CONSULTA.Replace("(", "").Replace(")", "").Split(',');
                     foreach (var param in listParam)
                     {
@@ -217,19 +219,13 @@ namespace Gestor
                                     if (campo.DBTIPO == (int)System.Data.DbType.Currency
                                         || campo.DBTIPO == (int)System.Data.DbType.Decimal)
                                         valor = valor.Replace(".", "").Replace(",", ".");
-
-                                    // caso seja vazio o campo, passa para a procedure '' 
-                                    if (string.IsNullOrEmpty(valor)) valor = "''";
                                     break;
 
                                 // caso seja textboxs moeda
                                 case 10:
                                     campoID = String.Format("txt{0}{1}", tabCampo, nomeCampoParam.ToUpper());
                                     var txt2 = (TextBox)FindCtr(pnlContent.Controls, campoID, new TextBox(), false);
-                                    valor = String.Format("'{0}'", !txt2.Text.Contains('$') ? txt2.Text.Replace("'", "''") : "0");
-
-                                    // caso seja vazio o campo, passa para a procedure '' 
-                                    if (string.IsNullOrEmpty(valor)) valor = "''";
+                                    valor = !txt2.Text.Contains('$') ? txt2.Text.Replace("'", "''") : "0";
                                     break;
 
                                 // caso seja dropdownlist
@@ -238,12 +234,10 @@ namespace Gestor
                                     var ddl = (DropDownList)FindCtr(pnlContent.Controls, campoID, new DropDownList(), false);
                                     valor = ddl.SelectedValue.Replace("'", "''");
 
-                                    // caso seja vazio o campo, passa para a procedure '' 
-                                    if (string.IsNullOrEmpty(valor)) valor = "''";
-
                                     break;
                             }
 
+                            // entre aspas: vazio passa para a procedure '' 
                             evt.PARAM_CONSULTA = evt.PARAM_CONSULTA.Replace(param, String.Format("'{0}'", valor));
                         }
 
@@ -424,7 +418,7 @@ namespace Gestor
                                 // recuperar controle da página
                                 var ctrlParam = FindCtr(pnlContent.Controls, nomeControl, new object(), false);
 
-                                if (ctrlParam == null) throw new Exception(String.Format("Objeto {0} não encontrado na Tela", nomeControl));
+                                if (ctrlParam.GetType().Name.Equals("Object")) throw new Exception(String.Format("Objeto {0} não encontrado na Tela", nomeControl));
 
                                 var typeCtrlParam = ctrlParam.GetType().Name;
 
@@ -522,7 +516,7 @@ namespace Gestor
                                 // recuperar controle da página
                                 var ctrlParam = FindCtr(pnlContent.Controls, nomeControl, new object(), false);
 
-                                if (ctrlParam == null) throw new Exception(String.Format("Objeto {0} não encontrado na Tela", nomeControl));
+                                if (ctrlParam.GetType().Name.Equals("Object")) throw new Exception(String.Format("Objeto {0} não encontrado na Tela", nomeControl));
 
                                 var typeCtrlParam = ctrlParam.GetType().Name;
 
@@ -538,7 +532,7 @@ namespace Gestor
                                     valorText = ctrlParam.GetType().GetProperty("Text").GetValue(ctrlParam, null).ToString();
                                 }
                                 // atribui valor do controle para substituição ao nome passado como parâmetro
-                                OpcaoTela.URL_REDIRECT = OpcaoTela.URL_REDIRECT.Replace(nomeChave, valorText);
+                                OpcaoTela.URL_REDIRECT = OpcaoTela.URL_REDIRECT.Replace(nomeChave, HttpUtility.UrlEncode(valorText));
                             }
                         }
                     }
@@ -597,6 +591,7 @@ namespace Gestor
                 // se for ter uma função depois do retorno do WS, faz consulta na base
                 if (!String.IsNullOrEmpty(ServicoTela.NOME_FUNCAO))
                 {
+                    var valores = new List<object>();
                     if (!String.IsNullOrEmpty(ServicoTela.PARAM_FUNCAO))
                     {
                         foreach (var param in ServicoTela.PARAM_FUNCAO.Replace("(", "").Replace(")", "").Split(','))
@@ -612,11 +607,12 @@ namespace Gestor
                                 valorCampo = Controls != null ? GetValueCampo(Controls, param) : GetValueCampo(up.Controls, param);
                             }
 
-                            ServicoTela.PARAM_FUNCAO = ServicoTela.PARAM_FUNCAO.Replace(param, valorCampo);
+                            ServicoTela.PARAM_FUNCAO = ServicoTela.PARAM_FUNCAO.Replace(param, "@p" + valores.Count);
+                            valores.Add(new SqlParameter("@p" + valores.Count, valorCampo));
                         }
                     }
 
-                    ServicoTela.ExecutaView(CONNECTIONSTRING);
+                    ServicoTela.ExecutaView(CONNECTIONSTRING, valores.ToArray());
                 }
 
                 if (ServicoTela.VALORESVIEW != null)
@@ -712,6 +708,7 @@ namespace Gestor
 
 
                 var result = ConsumirWsSoap(webService.URL, webService.NAMESPACE, webService.METODOS.FirstOrDefault().NOME, envelop);
+                if (String.IsNullOrEmpty(result)) return; // a falha da chamada já foi mostrada
 
                 string msg = "";
 
@@ -735,6 +732,7 @@ namespace Gestor
                             foreach (DataRow row in dt.Rows)
                             {
                                 ServicoTela.PARAM_FUNC_RET = param;
+                                var valores = new List<object>();
 
                                 foreach (var cp in splitParam)
                                 {
@@ -747,18 +745,20 @@ namespace Gestor
                                     }
                                     else
                                     {
-                                        valorCampo = row[cp].ToString().Trim().Replace("'", "''");
+                                        valorCampo = row[cp].ToString().Trim();
                                     }
                                     
-                                    ServicoTela.PARAM_FUNC_RET = ServicoTela.PARAM_FUNC_RET.Replace(cp, String.Format("'{0}'", valorCampo));
+                                    ServicoTela.PARAM_FUNC_RET = ServicoTela.PARAM_FUNC_RET.Replace(cp, "@p" + valores.Count);
+                                    valores.Add(new SqlParameter("@p" + valores.Count, valorCampo));
                                 }
 
-                                ServicoTela.ExecutaFuncao(CONNECTIONSTRING);
+                                ServicoTela.ExecutaFuncao(CONNECTIONSTRING, valores.ToArray());
                             }
                         }
                         else
                         {
                             ServicoTela.PARAM_FUNC_RET = param;
+                            var valores = new List<object>();
 
                             foreach (var cp in splitParam)
                             {
@@ -771,13 +771,14 @@ namespace Gestor
                                 }
                                 else
                                 {
-                                    valorCampo = doc.GetElementsByTagName(cp)[0].InnerXml.Trim().Replace("'", "''");
+                                    valorCampo = doc.GetElementsByTagName(cp)[0].InnerXml.Trim();
                                 }
 
-                                ServicoTela.PARAM_FUNC_RET = ServicoTela.PARAM_FUNC_RET.Replace(cp, String.Format("'{0}'", valorCampo));
+                                ServicoTela.PARAM_FUNC_RET = ServicoTela.PARAM_FUNC_RET.Replace(cp, "@p" + valores.Count);
+                                valores.Add(new SqlParameter("@p" + valores.Count, valorCampo));
                             }
 
-                            ServicoTela.ExecutaFuncao(CONNECTIONSTRING);
+                            ServicoTela.ExecutaFuncao(CONNECTIONSTRING, valores.ToArray());
                         }
                 }
 
@@ -926,8 +927,9 @@ namespace Gestor
                     }
 
             }
-            catch (Exception)
+            catch (Exception erro)
             {
+                HandlerMessage(erro.Message);
             }
         }
         

@@ -17,7 +17,7 @@ namespace Gestor.Tests
         /// <summary>
         /// Table T with a field of every kind in two groups ("Dados", "Outros"), its relations (a city
         /// list, a district list filtered by the city, 120 clients shown through the lookup), a field
-        /// event (NOME fills APELIDO with UPPER(NOME)), a screen option (procedure T_OPC), and three
+        /// event (NOME fills APELIDO with UPPER(NOME)), a screen option (procedure T_OPC, then a page with the name), and three
         /// users: R granted nothing to do, F granted everything, N not granted the screen.
         /// </summary>
         public class Tela : IDisposable
@@ -77,9 +77,9 @@ namespace Gestor.Tests
                 Sql("INSERT INTO ZEVENTOS_CAMPO_RETORNO (COD_EVENTO, NOME_CAMPO, NOME_TABELA, VARIAVEL_RETORNO) VALUES (@e, 'APELIDO', @t, 'NOMEUP')", "@e", evento, "@t", T);
                 Cod = Insere("INSERT INTO ZTELA (NOME, TIPO_TELA, TABELA_MESTRE, TITULO_MESTRE, EXIBE_PESQUISA, EXIBE_CADASTRO) VALUES (@n, 1, @t, @c, 1, 1)",
                     "@n", T, "@t", Mestre, "@c", "Cadastro " + T);
-                Opcao = Insere("INSERT INTO ZOPCOES_TELA (COD_TELA, NOME, SALVAR_ANTES, SALVAR_DEPOIS, NOME_FUNCAO, PARAM_FUN_BD, CAMPOS_ATU_RETORNO, MSG_SUCESSO) " +
-                    "VALUES (@c, 'Tratamento', 0, 0, @f, @p, @r, 'Tratamento aplicado')", "@c", Cod, "@f", "EXEC [" + T + "_OPC] ", "@p", "@txt" + T + "NOME",
-                    "@r", "txt" + T + "APELIDO=RESULT");
+                Opcao = Insere("INSERT INTO ZOPCOES_TELA (COD_TELA, NOME, SALVAR_ANTES, SALVAR_DEPOIS, NOME_FUNCAO, PARAM_FUN_BD, CAMPOS_ATU_RETORNO, MSG_SUCESSO, URL_REDIRECT, PARAM_URL) " +
+                    "VALUES (@c, 'Tratamento', 0, 0, @f, @p, @r, 'Tratamento aplicado', 'Default.aspx?nome=@N', @u)", "@c", Cod, "@f", "EXEC [" + T + "_OPC] ", "@p", "@txt" + T + "NOME",
+                    "@r", "txt" + T + "APELIDO=RESULT", "@u", "@N=txt" + T + "NOME");
                 foreach (var u in new[] { R, F, N })
                 {
                     int cod = Insere("INSERT INTO ZUSUARIO (USUARIO, SENHA, NOME, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA) VALUES (@u, 'x', @u, 1, 0, 0, 0)", "@u", u);
@@ -379,6 +379,22 @@ namespace Gestor.Tests
             var b = Abre();
             b.Post(new Dictionary<string, string> { { M + "txt" + T + "NOME", "José da Silva" } }, M + "txt" + T + "NOME");
             Assert.Equal("JOSÉ DA SILVA", Valor(b, "txt" + T + "APELIDO"));
+
+            // Later events of NOME: one naming a field of no screen, then one joining NOME, the date and the empty city.
+            object nome = Sql("SELECT COD FROM ZCAMPOS WHERE COD_TABELA = @m AND NOME_CAMPO = 'NOME'", "@m", tela.Mestre);
+            const string evento = "INSERT INTO ZEVENTOS_CAMPO (COD_CAMPO, NOME_TABELA, NOMEVIEW, PARAM_CONSULTA, TIPO_RETORNO, VAR_RETORNO) VALUES (@c, @t, @v, @p, 'VARCHAR', @r)";
+            int outro = Insere(evento, "@c", nome, "@t", T, "@v", "SELECT UPPER", "@p", "(@SEMCAMPO)", "@r", "@X");
+            int junta = Insere(evento, "@c", nome, "@t", T, "@v", "SELECT CONCAT", "@p", "(@NOME, '|', @NASCIMENTO, '|', @CIDADE, '|')", "@r", "@JUNTO");
+            Sql("INSERT INTO ZEVENTOS_CAMPO_RETORNO (COD_EVENTO, NOME_CAMPO, NOME_TABELA, VARIAVEL_RETORNO) VALUES (@e, 'APELIDO', @t, 'JUNTO')", "@e", junta, "@t", T);
+            try
+            {
+                b.Post(new Dictionary<string, string> { { M + "txt" + T + "NOME", "Ana" }, { M + "txt" + T + "NASCIMENTO", "01/02/2020" } }, M + "txt" + T + "NOME");
+                Assert.Equal("Ana|01/02/2020||", Valor(b, "txt" + T + "APELIDO"));
+            }
+            finally
+            {
+                Sql("DELETE FROM ZEVENTOS_CAMPO_RETORNO WHERE COD_EVENTO = @j; DELETE FROM ZEVENTOS_CAMPO WHERE COD IN (@o, @j)", "@o", outro, "@j", junta);
+            }
         }
 
         [Fact]
@@ -386,9 +402,10 @@ namespace Gestor.Tests
         {
             var b = Abre();
             Assert.Contains(">Tratamento</a>", b.Html);
-            b.Post(new Dictionary<string, string> { { M + "txt" + T + "NOME", "Ana" } }, M + "btnOpc" + tela.Opcao);
-            Assert.Equal("Sr. Ana", Valor(b, "txt" + T + "APELIDO"));
+            b.Post(new Dictionary<string, string> { { M + "txt" + T + "NOME", "Ana O'Brien" } }, M + "btnOpc" + tela.Opcao);
+            Assert.Equal("Sr. Ana O'Brien", Valor(b, "txt" + T + "APELIDO"));
             Assert.Contains("alert('Tratamento aplicado')", b.Html);
+            Assert.Contains("window.open('Default.aspx?nome=Ana+O%27Brien',", b.Html);
         }
 
         [Fact]
@@ -449,7 +466,7 @@ namespace Gestor.Tests
         [Fact]
         public void FileUploadFillsItsNameAndTheLocalDownloadReturnsIt()
         {
-            string nome = T.ToLower() + ".txt";
+            string nome = "d'" + T.ToLower() + ".txt";
             var conteudo = System.Text.Encoding.UTF8.GetBytes("contrato " + T);
             Registro("Arquivo Um");
             var b = Abre();
@@ -464,7 +481,7 @@ namespace Gestor.Tests
                 b.Post(new Dictionary<string, string>(), button: M + "btnSalvarMestre");
                 Assert.Equal(nome, Coluna("ARQUIVO", "Arquivo Um"));
                 b.Post(new Dictionary<string, string>(), button: M + "dow" + T + "ARQUIVO");
-                Assert.Equal("Export.aspx?dow=1&tp=LOCAL&fl=" + nome, Aberto(b));
+                Assert.Equal("Export.aspx?dow=1&tp=LOCAL&fl=" + HttpUtility.UrlEncode(nome), Aberto(b));
                 b.Get(Aberto(b));
                 Assert.Equal(conteudo, b.Bytes);
             }

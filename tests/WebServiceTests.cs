@@ -149,6 +149,33 @@ namespace Gestor.Tests
         }
 
         [Fact]
+        public void ProcessPassesTheTypedNameToItsViewAndToItsProcedureAfterTheCall()
+        {
+            using (var t = new Tela("NOME"))
+            {
+                Sql("CREATE PROCEDURE [" + t.T + "_V] @N NVARCHAR(100) AS SELECT UPPER(@N) AS NOMEV");
+                Sql("CREATE PROCEDURE [" + t.T + "_R] @N NVARCHAR(100), @M NVARCHAR(100) AS INSERT INTO [" + t.T + "] (NOME) VALUES (@N + ' / ' + @M)");
+                try
+                {
+                    int ws = t.Ws("PROCESSO", Calcular);
+                    Sql("UPDATE ZWS_TELA SET NOME_FUNCAO = @v, PARAM_FUNCAO = '(NOME)', NOME_FUNCAO_RET = @r, PARAM_FUNC_RET = '([NOME],MAIUSCULO)' WHERE COD = @w",
+                        "@v", "[" + t.T + "_V]", "@r", "[" + t.T + "_R]", "@w", ws);
+                    t.Param(ws, "NOME", "[NOMEV]", false);
+                    t.Ret(ws, "MENSAGEM", true);
+                    t.Abre();
+                    var html = t.B.Post(new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "Ana O'Brien" } }, target: M + "btnOpc" + ws);
+
+                    Assert.Equal(new[] { " Calculado para ANA O\\u0027BRIEN: 0,00 + 0,00 = 0,00" }, Alertas(html));
+                    Assert.Equal("Ana O'Brien / ANA O'BRIEN", Sql("SELECT NOME FROM [" + t.T + "]"));
+                }
+                finally
+                {
+                    Sql("DROP PROCEDURE [" + t.T + "_V]; DROP PROCEDURE [" + t.T + "_R]");
+                }
+            }
+        }
+
+        [Fact]
         public void FaultOrUnreachableServiceLeavesTheScreenUsableAndSaysSo()
         {
             int fora = Insere("INSERT INTO ZWEBSERVICE (NOME, URL, NAMESPACE) VALUES ('WS fora', 'http://127.0.0.1:9/ws/Servico.asmx', 'http://gestor.local/ws/')");
@@ -157,8 +184,10 @@ namespace Gestor.Tests
             {
                 using (var t = new Tela("NOME"))
                 {
-                    int falha = t.Ws("PROCESSO", Falhar), semRede = t.Ws("PROCESSO", metodo, fora), calculo = t.Ws("PROCESSO", Calcular);
+                    int falha = t.Ws("PROCESSO", Falhar), semRede = t.Ws("PROCESSO", metodo, fora), calculo = t.Ws("PROCESSO", Calcular), semValor = t.Ws("PROCESSO", Calcular);
                     t.Param(falha, "MOTIVO", "NOME", true);
+                    t.Param(semValor, "NOME", "[NOME]", false);
+                    t.Ret(semValor, "MENSAGEM", true);
                     t.Param(semRede, "CTESTE", "x", false);
                     t.Param(calculo, "NOME", "NOME", true);
                     t.Ret(calculo, "MENSAGEM", true);
@@ -168,6 +197,8 @@ namespace Gestor.Tests
                     Assert.Contains("(500)", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpc" + falha))));
                     Assert.Contains("Connect", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpc" + semRede))));
                     Assert.Equal(new[] { " Calculado para SEM ESTOQUE: 0,00 + 0,00 = 0,00" }, Alertas(t.B.Post(nome, target: M + "btnOpc" + calculo)));
+                    var vazio = new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "" } };
+                    Assert.Equal(new[] { "Não foi encontrado valor no parâmetro \\u0027NOME\\u0027" }, Alertas(t.B.Post(vazio, target: M + "btnOpc" + semValor)));
                 }
             }
             finally

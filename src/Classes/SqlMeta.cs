@@ -116,12 +116,12 @@ namespace Gestor.Classes
 
         /// <summary>
         /// Runs the named view or procedure: without arguments SELECT * FROM nome; with arguments (an SQL
-        /// list the page built, in parentheses or not) EXEC nome args.
+        /// list the page built, in parentheses or not, its values as @parameters in pars) EXEC nome args.
         /// </summary>
-        public static DataTable Visao(string conn, string nome, string argumentos)
+        public static DataTable Visao(string conn, string nome, string argumentos, params object[] pars)
         {
             string args = Argumentos(argumentos);
-            return Tabela(conn, args.Length == 0 ? "SELECT * FROM " + nome : "EXEC " + nome + " " + args);
+            return Tabela(conn, args.Length == 0 ? "SELECT * FROM " + nome : "EXEC " + nome + " " + args, pars);
         }
 
         /// <summary>An argument list without its outer parentheses: "('a',1)" -> "'a',1".</summary>

@@ -49,10 +49,10 @@ namespace Gestor.Classes
             return lista.Count > 0 ? lista[0] : null;
         }
 
-        /// <summary>Roda NOME_FUNCAO com PARAM_FUNCAO e guarda as colunas da primeira linha.</summary>
-        public void ExecutaView(string connectionString)
+        /// <summary>Roda NOME_FUNCAO com PARAM_FUNCAO (valores em pars) e guarda as colunas da primeira linha.</summary>
+        public void ExecutaView(string connectionString, params object[] pars)
         {
-            DataTable dt = SqlMeta.Visao(connectionString, NOME_FUNCAO, PARAM_FUNCAO);
+            DataTable dt = SqlMeta.Visao(connectionString, NOME_FUNCAO, PARAM_FUNCAO, pars);
             VALORESVIEW = new List<ValoresView>();
             if (dt.Rows.Count > 0)
             {
@@ -63,10 +63,10 @@ namespace Gestor.Classes
             }
         }
 
-        /// <summary>Executa o procedimento NOME_FUNCAO_RET com os argumentos de PARAM_FUNC_RET.</summary>
-        public void ExecutaFuncao(string connectionString)
+        /// <summary>Executa o procedimento NOME_FUNCAO_RET com os argumentos de PARAM_FUNC_RET (valores em pars).</summary>
+        public void ExecutaFuncao(string connectionString, params object[] pars)
         {
-            SqlMeta.Executa(connectionString, ("EXEC " + NOME_FUNCAO_RET + " " + SqlMeta.Argumentos(PARAM_FUNC_RET)).Trim());
+            SqlMeta.Executa(connectionString, ("EXEC " + NOME_FUNCAO_RET + " " + SqlMeta.Argumentos(PARAM_FUNC_RET)).Trim(), pars);
         }
 
         private static List<WsTela> Carrega(string connectionString, string condicao, int cod)
