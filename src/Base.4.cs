@@ -585,7 +585,7 @@ namespace Gestor
             }
         }
 
-        public void FiltraDrop(ControlCollection Controls, string nomeCampo, string tabela, string filtro, bool filtraLockup, string connectionString)
+        public void FiltraDrop(ControlCollection Controls, string nomeCampo, string tabela, string filtro, bool filtraLockup, string connectionString, params object[] parametros)
         {
             try
             {
@@ -596,7 +596,7 @@ namespace Gestor
                 if(USUARIOINFO != null && filtro.Contains("USUARIOINFO")){
                     filtro = filtro.ToUpper().Replace("USUARIOINFO", USUARIOINFO.COD.ToString());
                 }
-                web.FiltraDrop(Controls, nomeCampo, tabela, filtro, filtraLockup, connectionString);
+                web.FiltraDrop(Controls, nomeCampo, tabela, filtro, filtraLockup, connectionString, parametros);
   
             }
             catch (Exception ex)

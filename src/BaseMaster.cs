@@ -24,7 +24,7 @@ namespace Gestor
             Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pt-BR", false);
 
             //somente Páginas do sistema
-            if (this.GetType().Name.ToUpper().IndexOf("LOGIN_ASPX") == -1)
+            if (this.Page.GetType().Name.ToUpper().IndexOf("LOGIN_ASPX") == -1)
             {
 
                 if (this.Page.IsPostBack)

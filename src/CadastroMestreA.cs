@@ -239,7 +239,7 @@ namespace Gestor
                 if (ws.PROCESSO)
                 {
                     LinkButton btnopcaows = new LinkButton();
-                    btnopcaows.ID = string.Format("btnOpc{0}", ws.COD);
+                    btnopcaows.ID = string.Format("btnOpcWs{0}", ws.COD);
                     btnopcaows.Text = ws.NOME;
                     btnopcaows.Click += new EventHandler(btnOpcaoWs_Click);
                     btnopcaows.Attributes.Add("COD", ws.COD.ToString());
@@ -342,6 +342,7 @@ namespace Gestor
                     //carrega a ficha de campos seguinte
                     string parametros = ddlContinuo.Attributes["PARAMETRO_FILTRO"];
                     filtro = ddlContinuo.Attributes["FILTRO"];
+                    List<object> valores = new List<object>();
                     foreach (var par in parametros.Split(',').ToList())
                     {
                         string as1 = par.Split('=')[0].Trim();
@@ -352,9 +353,12 @@ namespace Gestor
                         {
                             throw new Exception(string.Format("O parâmetro {0} está vazio", as1));
                         }
-                        filtro = filtro.Replace(as1, par1);
+                        //o valor vai como parâmetro do filtro, também onde o filtro o punha entre aspas
+                        filtro = filtro.Replace("'" + as1 + "'", as1);
+                        valores.Add(as1);
+                        valores.Add(par1);
                     }
-                    FiltraDrop(UpCadastroMestre.Controls, campoA, tabela, filtro, true, CONNECTIONSTRING);
+                    FiltraDrop(UpCadastroMestre.Controls, campoA, tabela, filtro, true, CONNECTIONSTRING, valores.ToArray());
                 }
                 //caso FILTRO preenchido
                 else if (!string.IsNullOrEmpty(campoF) && !string.IsNullOrEmpty(campoA) && !string.IsNullOrEmpty(tabela))

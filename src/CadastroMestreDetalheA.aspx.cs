@@ -175,7 +175,7 @@ namespace Gestor
                 if (servico.PROCESSO)
                 {
                     LinkButton btnOpc = new LinkButton();
-                    btnOpc.ID = string.Format("btnOpc{0}", servico.COD);
+                    btnOpc.ID = string.Format("btnOpcWs{0}", servico.COD);
                     btnOpc.Text = servico.NOME;
                     btnOpc.Click += new EventHandler(this.btnOpcaoWs_Click);
                     btnOpc.Attributes.Add("COD", servico.COD.ToString());
@@ -343,6 +343,7 @@ namespace Gestor
                 {
                     string parametrosFiltro = ddlDependente.Attributes["PARAMETRO_FILTRO"];
                     filtro = ddlDependente.Attributes["FILTRO"];
+                    List<object> valores = new List<object>();
                     foreach (string param in parametrosFiltro.Split(',').ToList())
                     {
                         string par = param.Split('=')[0].Trim();
@@ -352,9 +353,12 @@ namespace Gestor
                         if (string.IsNullOrEmpty(valor))
                             throw new Exception(string.Format("O parâmetro {0} está vazio", par));
 
-                        filtro = filtro.Replace(par, valor.Replace("'", "''"));
+                        //o valor vai como parâmetro do filtro, também onde o filtro o punha entre aspas
+                        filtro = filtro.Replace("'" + par + "'", par);
+                        valores.Add(par);
+                        valores.Add(valor);
                     }
-                    FiltraDrop(UpCadastroMestre.Controls, campoAlvo, tabela, filtro, true, CONNECTIONSTRING);
+                    FiltraDrop(UpCadastroMestre.Controls, campoAlvo, tabela, filtro, true, CONNECTIONSTRING, valores.ToArray());
                 }
                 else if (!string.IsNullOrEmpty(campoFiltro) && !string.IsNullOrEmpty(campoAlvo) && !string.IsNullOrEmpty(tabela))
                 {
@@ -451,8 +455,8 @@ namespace Gestor
 
         protected void btnFiltro_Click(object sender, EventArgs e)
         {
-            upPesquisa.Visible = true;
-            UpresuldadoDetalhes.Visible = false;
+            UpdatePesquisa.Visible = true;
+            upResultadoMestre.Visible = false;
             UpGeral.Update();
         }
 
@@ -660,7 +664,7 @@ namespace Gestor
                         if (evento.USAREG)
                             evento.PARAMETROS += string.Format(",[{0}]", codmestre.ToString());
 
-                        object[] parametros = evento.PARAMETROS.Replace('[', ' ').Replace(']', ' ').Trim().Split(',');
+                        object[] parametros = evento.PARAMETROS.Replace('[', ' ').Replace(']', ' ').Trim().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         MethodInfo theMethod = this.GetType().GetMethod(metodo);
                         theMethod.Invoke(this, parametros);
                     }

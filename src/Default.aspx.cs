@@ -159,11 +159,16 @@ public partial class Default : Gestor.Base
         Gestor.Compiler compiler = (Gestor.Compiler)domain.CreateInstanceFromAndUnwrap(
             "Compiler.dll","AppDomainCompiler.Compiler");
 
-        compiler.Compile(code: "public class Hello { public static string Say() { return \"hello\"; } }");
-        var jjj = compiler.Run("Hello", "Say", new object[0]);
-        string s = (string)jjj;
-
-        AppDomain.Unload(domain);
+        try
+        {
+            compiler.Compile(code: "public class Hello { public static string Say() { return \"hello\"; } }");
+            var jjj = compiler.Run("Hello", "Say", new object[0]);
+            string s = (string)jjj;
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+        }
     }
 }
 }

@@ -44,7 +44,7 @@ public partial class Home : Gestor.Base
             }
             else
             {
-                Response.Redirect("~/login.aspx");
+                Response.Redirect("~/login.aspx", false);
             }
 
 		}

@@ -17,10 +17,10 @@ public partial class SMS : System.Web.UI.Page
     private void relatorio() {
       var dados=  Resources.Relatorio;
 
-      string attachment = string.Format("attachment; filename={0}.pdf", "relatorio teste");
+      string attachment = string.Format("attachment; filename={0}.html", "relatorio teste");
       Response.ClearContent();
       Response.AddHeader("content-disposition", attachment);
-      Response.ContentType = "application/pdf";
+      Response.ContentType = "text/html";
       lblteste.Text = dados;
 
       this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);

@@ -54,9 +54,6 @@ namespace Gestor
         }
         protected override void OnInit(EventArgs e)
         {
-            // Runs before the client connection string is chosen below, so the default screen is
-            // always looked up in the BDGESTOR database.
-            telaDefault = GetTelaDefault();
             // A CLIENTE value in session names the connection string to use; it must exist in
             // configuration or the lookup below throws.
             string cliente = (string)this.Session["CLIENTE"];
@@ -64,6 +61,9 @@ namespace Gestor
             {
                 connectionString = ConfigurationManager.ConnectionStrings[cliente].ToString();
             }
+            // Runs after the client connection string is chosen, so the default screen is looked
+            // up in the database the session uses.
+            telaDefault = GetTelaDefault();
 
             USUARIOINFO = (Usuario)this.Session["UsuarioInfo"];
             // The field is always null on a new instance, so the configuration is read from the
@@ -264,11 +264,15 @@ namespace Gestor
                                 }
                             }
                         }
-                        // Menus with nothing visible to this user get no tab.
-                        if (telasPai.Count > 0 || relatorios.Count > 0 || itensmenu.Count > 0)
+                        // Menus with nothing visible to this user get no tab, and give their position back.
+                        if (telasPai.Count > 0 || relatorios.Count > 0 || relatoriosHtml.Count > 0 || itensmenu.Count > 0)
                         {
                             t.Controls.Add(menu);
                             TabMenu.Tabs.Add(t);
+                        }
+                        else
+                        {
+                            cont--;
                         }
                     }
                 }
@@ -446,11 +450,15 @@ namespace Gestor
                                 }
                             }
                         }
-                        // Menus with nothing visible to this user get no pane.
+                        // Menus with nothing visible to this user get no pane, and give their position back.
                         if (telasPai.Count > 0 || relatorios.Count > 0 || relatoriosHtml.Count > 0 || itensmenu.Count > 0)
                         {
                             t.ContentContainer.Controls.Add(menu);
                             AccordionMenu.Panes.Add(t);
+                        }
+                        else
+                        {
+                            cont--;
                         }
                     }
                 }

@@ -124,6 +124,10 @@ public partial class Login : System.Web.UI.Page
                 e.Authenticated = false;
             }
         }
+        catch (System.Threading.ThreadAbortException)
+        {
+            throw;
+        }
         catch (Exception ex)
         {
             Session["UsuarioInfo"] = null;

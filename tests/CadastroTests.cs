@@ -371,6 +371,22 @@ namespace Gestor.Tests
             Assert.Equal(new[] { "", "Carmo" }, Opcoes(b, "ddl" + T + "BAIRRO"));
             b.Post(new Dictionary<string, string> { { M + "ddl" + T + "CIDADE", tela.Recife.ToString() } }, M + "ddl" + T + "CIDADE");
             Assert.Equal(new[] { "", "Boa Viagem" }, Opcoes(b, "ddl" + T + "BAIRRO"));
+
+            // A filter that also names a text field, quoted in the filter, takes a name with an apostrophe as typed.
+            int davila = Insere("INSERT INTO [" + T + "B] (NOME) VALUES (@n)", "@n", "D'Avila");
+            string bairro = "UPDATE ZCAMPOS SET FILTRO_RELACAO = @f, PARAMETRO_FILTRO = @p WHERE COD_TABELA = @t AND NOME_CAMPO = 'BAIRRO'";
+            Sql(bairro, "@f", "COD_CIDADE = @CID OR NOME = '@NOME'", "@p", "@CID=CIDADE,@NOME=NOME", "@t", tela.Mestre);
+            try
+            {
+                b = Abre();
+                b.Post(new Dictionary<string, string> { { M + "txt" + T + "NOME", "D'Avila" }, { M + "ddl" + T + "CIDADE", tela.Olinda.ToString() } }, M + "ddl" + T + "CIDADE");
+                Assert.Equal(new[] { "", "Carmo", "D'Avila" }, Opcoes(b, "ddl" + T + "BAIRRO"));
+            }
+            finally
+            {
+                Sql(bairro, "@f", "COD_CIDADE = @CID", "@p", "@CID=CIDADE", "@t", tela.Mestre);
+                Sql("DELETE FROM [" + T + "B] WHERE COD = @c", "@c", davila);
+            }
         }
 
         [Fact]

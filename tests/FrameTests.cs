@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Gestor.Tests.Stack;
 
@@ -91,11 +92,17 @@ namespace Gestor.Tests
         {
             string login = "FRS" + Unico();
             int cod = Usuario(login, "antiga", alterar: true);
+            int avisos = Convert.ToInt32(Sql("SELECT COD FROM ZTELA WHERE NOME = 'Avisos'"));
+            Sql("INSERT INTO ZCONTROLE_ACESSO (COD_TELA, COD_USUARIO) VALUES (@t, @u)", "@t", avisos, "@u", cod);
             try
             {
                 var b = new Browser();
                 b.Login(login, "antiga");
                 Assert.EndsWith("/Account/ChangePassword.aspx", b.Address.AbsolutePath);
+                // Signed in already, the user may open a screen granted to him before changing it.
+                b.Get("CadastroMestreA.aspx?tela=" + avisos);
+                Assert.EndsWith("/CadastroMestreA.aspx", b.Address.AbsolutePath);
+                b.Get("Account/ChangePassword.aspx");
                 b.Post(new Dictionary<string, string> { { "ctl00$MainContent$txtSenha", "nova" }, { "ctl00$MainContent$txtConfirma", "nova" } }, button: "ctl00$MainContent$btnSalvar");
                 Assert.EndsWith("/Default.aspx", b.Address.AbsolutePath);
                 Assert.False(Convert.ToBoolean(Sql("SELECT ALTERAR_SENHA_LOGIN FROM ZUSUARIO WHERE COD = @c", "@c", cod)));
@@ -106,7 +113,11 @@ namespace Gestor.Tests
                 c.Login(login, "nova");
                 Assert.EndsWith("/Default.aspx", c.Address.AbsolutePath);
             }
-            finally { Sql("DELETE FROM ZUSUARIO WHERE COD = @c", "@c", cod); }
+            finally
+            {
+                Sql("DELETE FROM ZCONTROLE_ACESSO WHERE COD_USUARIO = @c", "@c", cod);
+                Sql("DELETE FROM ZUSUARIO WHERE COD = @c", "@c", cod);
+            }
         }
 
         [Fact]
@@ -159,6 +170,13 @@ namespace Gestor.Tests
                     Assert.Contains(s, usr.Html);
                 foreach (string s in new[] { "tela=" + s2 + "&amp;", "rpt=" + h2 + "&amp;", "GeraBoleto.aspx", "tela=" + s3 + "&amp;", "FRC" + n })
                     Assert.DoesNotContain(s, usr.Html);
+                // A link opens the pane it sits in: t is that pane's place among the panes the user gets.
+                foreach (var p in new[] { new[] { "FRA", "tela=" + s1 }, new[] { "FRB", "rpt=" + h3 } })
+                {
+                    var pane = Regex.Match(usr.Html, "id=\"ctl00_tab_" + p[0] + n + "\"[^>]*data-i=\"(\\d+)\"");
+                    Assert.True(pane.Success, "No pane " + p[0]);
+                    Assert.Contains(p[1] + "&amp;t=" + (int.Parse(pane.Groups[1].Value) + 1) + "\"", usr.Html);
+                }
             }
             finally
             {

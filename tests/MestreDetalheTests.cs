@@ -209,6 +209,27 @@ namespace Gestor.Tests
         }
 
         [Fact]
+        public void AnEventWithoutParametersRunsAfterSavingAndTheFormCloses()
+        {
+            string nome = Unico("O'Brien");
+            int tela = Insere("INSERT INTO ZTELA (NOME, TIPO_TELA, TABELA_MESTRE, TITULO_MESTRE, EXIBE_PESQUISA, EXIBE_CADASTRO, FECHAR_CADASTRO) " +
+                "SELECT @n, 2, COD, @n, 1, 1, 1 FROM ZTABELAS WHERE NOME = @p", "@n", Unico("Fecha"), "@p", t.P);
+            Sql("INSERT INTO ZEVENTOS_TELA (COD_TELA, NOME_EVENTO, PARAMETROS, USAREG) VALUES (@t, '[LimpaBusca]', '', 0)", "@t", tela);
+            try
+            {
+                var b = new Browser();
+                b.Login("ADMIN", "admin");
+                b.Get("CadastroMestreDetalheA.aspx?tela=" + tela);
+                b.Post(new Dictionary<string, string>(), button: "ctl00$MainContent$UcBarraFerramenta$btnNovoMestre");
+                b.Post(new Dictionary<string, string> { { "ctl00$MainContent$txt" + t.P + "NOME", nome } }, button: "ctl00$MainContent$btnSalvarMestre");
+                Assert.NotNull(Sql("SELECT COD FROM [" + t.P + "] WHERE NOME = @n", "@n", nome));
+                Assert.DoesNotContain("ctl00$MainContent$txt" + t.P + "NOME", b.Form().Keys);
+                Assert.Contains("id=\"ctl00_MainContent_gvDadosMestre\"", b.Html);
+            }
+            finally { Sql("DELETE FROM ZEVENTOS_TELA WHERE COD_TELA = @t; DELETE FROM ZTELA WHERE COD = @t", "@t", tela); }
+        }
+
+        [Fact]
         public void TheSelectedMasterIsChangedAndDeleted()
         {
             string nome = Unico("Muda");

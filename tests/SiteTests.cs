@@ -14,6 +14,16 @@ namespace Gestor.Tests
         }
 
         [Fact]
+        public void SmsPageDownloadsItsReportAsTheHtmlItIs()
+        {
+            var b = new Browser();
+            b.Login("ADMIN", "admin");
+            b.Get("SMS.aspx");
+            Assert.Equal("text/html", b.Response.Content.Headers.ContentType.MediaType);
+            Assert.Contains("Relatório de teste", b.Html);
+        }
+
+        [Fact]
         public void UnknownPageEndsOnTheErrorPage()
         {
             var b = new Browser();

@@ -149,6 +149,28 @@ namespace Gestor.Tests
         }
 
         [Fact]
+        public void ScreenOptionAndProcessWithTheSameCodeBothShowAndTheProcessRuns()
+        {
+            using (var t = new Tela("NOME"))
+            {
+                int k = new Random().Next(700000, 800000);
+                Sql("SET IDENTITY_INSERT ZWS_TELA ON; INSERT INTO ZWS_TELA (COD, NOME, TELA, TABELA, WS, SERVICO, PROCESSO) VALUES (@k, 'Calcular', @c, @t, 1, @s, 1); " +
+                    "SET IDENTITY_INSERT ZWS_TELA OFF; SET IDENTITY_INSERT ZOPCOES_TELA ON; INSERT INTO ZOPCOES_TELA (COD, COD_TELA, NOME, SALVAR_ANTES, SALVAR_DEPOIS) " +
+                    "VALUES (@k, @c, 'Opcao', 0, 0); SET IDENTITY_INSERT ZOPCOES_TELA OFF", "@k", k, "@c", t.Cod, "@t", t.Tabela, "@s", Calcular);
+                try
+                {
+                    t.Param(k, "NOME", "NOME", true);
+                    t.Ret(k, "MENSAGEM", true);
+                    Assert.Contains(">Opcao</a>", t.Abre());
+                    Assert.Contains(">Calcular</a>", t.B.Html);
+                    var nome = new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "Ana" } };
+                    Assert.Equal(new[] { " Calculado para ANA: 0,00 + 0,00 = 0,00" }, Alertas(t.B.Post(nome, target: M + "btnOpcWs" + k)));
+                }
+                finally { Sql("DELETE FROM ZOPCOES_TELA WHERE COD = @k", "@k", k); }
+            }
+        }
+
+        [Fact]
         public void FaultOrUnreachableServiceLeavesTheScreenUsableAndSaysSo()
         {
             int fora = Insere("INSERT INTO ZWEBSERVICE (NOME, URL, NAMESPACE) VALUES ('WS fora', 'http://127.0.0.1:9/ws/Servico.asmx', 'http://gestor.local/ws/')");
@@ -165,9 +187,9 @@ namespace Gestor.Tests
                     t.Abre();
                     var nome = new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "sem estoque" } };
 
-                    Assert.Contains("(500)", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpc" + falha))));
-                    Assert.Contains("Connect", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpc" + semRede))));
-                    Assert.Equal(new[] { " Calculado para SEM ESTOQUE: 0,00 + 0,00 = 0,00" }, Alertas(t.B.Post(nome, target: M + "btnOpc" + calculo)));
+                    Assert.Contains("(500)", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpcWs" + falha))));
+                    Assert.Contains("Connect", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpcWs" + semRede))));
+                    Assert.Equal(new[] { " Calculado para SEM ESTOQUE: 0,00 + 0,00 = 0,00" }, Alertas(t.B.Post(nome, target: M + "btnOpcWs" + calculo)));
                 }
             }
             finally

@@ -384,7 +384,7 @@ namespace Gestor.Classes
         /// Refills the list ddl{tabela}{nomeCampo} (or chkl...) from the field's relation with the
         /// filter, keeping the blank first item and the selection when still present, and enables it.
         /// </summary>
-        public void FiltraDrop(ControlCollection controls, string nomeCampo, string tabela, string filtro, bool filtraLockup, string connectionString)
+        public void FiltraDrop(ControlCollection controls, string nomeCampo, string tabela, string filtro, bool filtraLockup, string connectionString, params object[] parametros)
         {
             ListControl lista = (FindCtr(controls, "ddl" + tabela + nomeCampo, null, false) ?? FindCtr(controls, "chkl" + tabela + nomeCampo, null, false)) as ListControl;
             if (lista == null)
@@ -393,7 +393,7 @@ namespace Gestor.Classes
             campo_tela campo = new campo_tela().Get_campoByNome(nomeCampo, tabela, connectionString);
             if (campo.TABELA_REL > 0 && campo.CAMPO_REL > 0)
             {
-                List<valores_relacionamento> valores = new valores_relacionamento().Get_Relacionamentos(campo.TABELA_REL, campo.CAMPO_REL, filtro, connectionString);
+                List<valores_relacionamento> valores = new valores_relacionamento().Get_Relacionamentos(campo.TABELA_REL, campo.CAMPO_REL, filtro, connectionString, parametros);
                 string selecionado = lista.SelectedValue;
                 lista.Items.Clear();
                 if (lista is DropDownList)
