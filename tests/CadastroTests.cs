@@ -148,6 +148,11 @@ namespace Gestor.Tests
             return Sql("SELECT " + coluna + " FROM [" + T + "] WHERE NOME = @n", "@n", nome);
         }
 
+        int Campo(string nome)
+        {
+            return Convert.ToInt32(Sql("SELECT COD FROM ZCAMPOS WHERE COD_TABELA = @t AND NOME_CAMPO = @n", "@t", tela.Mestre, "@n", nome));
+        }
+
         static void Busca(Browser b, string texto)
         {
             b.Post(new Dictionary<string, string> { { M + "UcBarraFerramenta$txtPesquisa", texto } }, button: M + "UcBarraFerramenta$btnPesquisar");
@@ -381,11 +386,22 @@ namespace Gestor.Tests
                 b = Abre();
                 b.Post(new Dictionary<string, string> { { M + "txt" + T + "NOME", "D'Avila" }, { M + "ddl" + T + "CIDADE", tela.Olinda.ToString() } }, M + "ddl" + T + "CIDADE");
                 Assert.Equal(new[] { "", "Carmo", "D'Avila" }, Opcoes(b, "ddl" + T + "BAIRRO"));
+
+                // Such a filter on a list shown only through its lookup: the lookup lists that client, and picking it fills the list.
+                Sql("INSERT INTO [" + T + "L] (NOME) VALUES (@n); UPDATE ZCAMPOS SET TIPO_CAMPO = 19, FILTRO_RELACAO = 'NOME = ''@NOME''', PARAMETRO_FILTRO = '@NOME=NOME' " +
+                    "WHERE COD = @c; UPDATE ZCAMPOS SET CAMPO_ATUALIZAR = @c WHERE COD_TABELA = @t AND NOME_CAMPO = 'CIDADE'", "@n", "D'Avila", "@c", Campo("CLIENTE"), "@t", tela.Mestre);
+                b = Abre();
+                b.Post(new Dictionary<string, string> { { M + "txt" + T + "NOME", "D'Avila" }, { M + "ddl" + T + "CIDADE", tela.Olinda.ToString() } }, M + "ddl" + T + "CIDADE");
+                Assert.Equal(new[] { "D'Avila" }, Linhas(b, "lk" + T + "CLIENTE_gvLockup"));
+                Seleciona(b, 0, "lk" + T + "CLIENTE$gvLockup");
+                Assert.Equal("D'Avila", HttpUtility.HtmlDecode(Regex.Match(b.Html, "<option selected=\"selected\" value=\"\\d+\">([^<]*)</option>\\s*</select><input[^>]*btnLockupCLIENTE").Groups[1].Value));
             }
             finally
             {
                 Sql(bairro, "@f", "COD_CIDADE = @CID", "@p", "@CID=CIDADE", "@t", tela.Mestre);
-                Sql("DELETE FROM [" + T + "B] WHERE COD = @c", "@c", davila);
+                Sql("DELETE FROM [" + T + "B] WHERE COD = @c; DELETE FROM [" + T + "L] WHERE NOME = @n; UPDATE ZCAMPOS SET TIPO_CAMPO = 2, FILTRO_RELACAO = NULL, PARAMETRO_FILTRO = NULL " +
+                    "WHERE COD = @l; UPDATE ZCAMPOS SET CAMPO_ATUALIZAR = @b WHERE COD_TABELA = @t AND NOME_CAMPO = 'CIDADE'",
+                    "@c", davila, "@n", "D'Avila", "@l", Campo("CLIENTE"), "@b", Campo("BAIRRO"), "@t", tela.Mestre);
             }
         }
 

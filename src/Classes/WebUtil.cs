@@ -414,6 +414,7 @@ namespace Gestor.Classes
                 if (lk != null)
                 {
                     lk.FILTRODADOS = filtro;
+                    lk.PARAMETROSDADOS = parametros;
                     lk.FiltraDados();
                 }
                 WebControl btn = FindCtr(controls, TrocaCaracter("btnLockup" + nomeCampo), null, false) as WebControl;

@@ -37,6 +37,15 @@ namespace Gestor.User_Controls
             set { filtroDados = value; }
         }
 
+        private object[] parametrosDados = new object[0];
+
+        /// <summary>Name, value pairs of the @parameters FILTRODADOS names.</summary>
+        public object[] PARAMETROSDADOS
+        {
+            get { return parametrosDados; }
+            set { parametrosDados = value; }
+        }
+
         private string campoLockup;
 
         public string CAMPOLOCKUP
@@ -127,7 +136,10 @@ namespace Gestor.User_Controls
 
                 }
                 if (IsPostBack && this.ViewState[string.Format("SelectLockup{0}", NOMETABELA)] != null)
+                {
                     dsLockup.SelectCommand = this.ViewState[string.Format("SelectLockup{0}", NOMETABELA)].ToString() + this.ViewState["WHERE"];
+                    ParametrosDados();
+                }
                 if (!IsPostBack)
                 {
                     txtPesquisa.Text = "";
@@ -171,12 +183,14 @@ namespace Gestor.User_Controls
 
                     dsLockup.ConnectionString = CONNECTIONSTRING;
                     //Filtro de dados da tabela pai
-                    if (!string.IsNullOrEmpty(FILTRODADOS) && !FILTRODADOS.Contains("@") && !FILTRODADOS.Contains("$"))
+                    if (!string.IsNullOrEmpty(FILTRODADOS) && (PARAMETROSDADOS.Length > 0 || !FILTRODADOS.Contains("@")) && !FILTRODADOS.Contains("$"))
                     {
                         pOrderWhere = string.Format("WHERE {0}", FILTRODADOS);
+                        this.ViewState["PARAMETROS"] = PARAMETROSDADOS;
                     }
                     this.ViewState["WHERE"] = pOrderWhere;
                     dsLockup.SelectCommand = strSelect + pOrderWhere;
+                    ParametrosDados();
                     dsLockup.FilterExpression = vrBusca;
                     dsLockup.ConnectionString = CONNECTIONSTRING;
                     gvLockup.DataBind();
@@ -188,6 +202,15 @@ namespace Gestor.User_Controls
             {
                 new BaseMaster { Page = this.Page }.HandlerMessage(ex.Message);
             }
+        }
+
+        /// <summary>The select's parameters: the pairs kept with the filter now in WHERE.</summary>
+        void ParametrosDados()
+        {
+            object[] pars = (object[])this.ViewState["PARAMETROS"] ?? new object[0];
+            dsLockup.SelectParameters.Clear();
+            for (int i = 0; i + 1 < pars.Length; i += 2)
+                dsLockup.SelectParameters.Add(pars[i].ToString().TrimStart('@'), pars[i + 1].ToString());
         }
 
         public void CarregaLista(string Order = "", System.Web.UI.WebControls.SortDirection Direcao = System.Web.UI.WebControls.SortDirection.Ascending,string vrFilter = "")
