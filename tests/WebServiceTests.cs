@@ -163,7 +163,7 @@ namespace Gestor.Tests
                     t.Param(ws, "NOME", "[NOMEV]", false);
                     t.Ret(ws, "MENSAGEM", true);
                     t.Abre();
-                    var html = t.B.Post(new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "Ana O'Brien" } }, target: M + "btnOpc" + ws);
+                    var html = t.B.Post(new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "Ana O'Brien" } }, target: M + "btnOpcWs" + ws);
 
                     Assert.Equal(new[] { " Calculado para ANA O\\u0027BRIEN: 0,00 + 0,00 = 0,00" }, Alertas(html));
                     Assert.Equal("Ana O'Brien / ANA O'BRIEN", Sql("SELECT NOME FROM [" + t.T + "]"));
@@ -172,6 +172,28 @@ namespace Gestor.Tests
                 {
                     Sql("DROP PROCEDURE [" + t.T + "_V]; DROP PROCEDURE [" + t.T + "_R]");
                 }
+            }
+        }
+
+        [Fact]
+        public void ScreenOptionAndProcessWithTheSameCodeBothShowAndTheProcessRuns()
+        {
+            using (var t = new Tela("NOME"))
+            {
+                int k = new Random().Next(700000, 800000);
+                Sql("SET IDENTITY_INSERT ZWS_TELA ON; INSERT INTO ZWS_TELA (COD, NOME, TELA, TABELA, WS, SERVICO, PROCESSO) VALUES (@k, 'Calcular', @c, @t, 1, @s, 1); " +
+                    "SET IDENTITY_INSERT ZWS_TELA OFF; SET IDENTITY_INSERT ZOPCOES_TELA ON; INSERT INTO ZOPCOES_TELA (COD, COD_TELA, NOME, SALVAR_ANTES, SALVAR_DEPOIS) " +
+                    "VALUES (@k, @c, 'Opcao', 0, 0); SET IDENTITY_INSERT ZOPCOES_TELA OFF", "@k", k, "@c", t.Cod, "@t", t.Tabela, "@s", Calcular);
+                try
+                {
+                    t.Param(k, "NOME", "NOME", true);
+                    t.Ret(k, "MENSAGEM", true);
+                    Assert.Contains(">Opcao</a>", t.Abre());
+                    Assert.Contains(">Calcular</a>", t.B.Html);
+                    var nome = new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "Ana" } };
+                    Assert.Equal(new[] { " Calculado para ANA: 0,00 + 0,00 = 0,00" }, Alertas(t.B.Post(nome, target: M + "btnOpcWs" + k)));
+                }
+                finally { Sql("DELETE FROM ZOPCOES_TELA WHERE COD = @k", "@k", k); }
             }
         }
 
@@ -194,11 +216,11 @@ namespace Gestor.Tests
                     t.Abre();
                     var nome = new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "sem estoque" } };
 
-                    Assert.Contains("(500)", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpc" + falha))));
-                    Assert.Contains("Connect", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpc" + semRede))));
-                    Assert.Equal(new[] { " Calculado para SEM ESTOQUE: 0,00 + 0,00 = 0,00" }, Alertas(t.B.Post(nome, target: M + "btnOpc" + calculo)));
+                    Assert.Contains("(500)", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpcWs" + falha))));
+                    Assert.Contains("Connect", Assert.Single(Alertas(t.B.Post(nome, target: M + "btnOpcWs" + semRede))));
+                    Assert.Equal(new[] { " Calculado para SEM ESTOQUE: 0,00 + 0,00 = 0,00" }, Alertas(t.B.Post(nome, target: M + "btnOpcWs" + calculo)));
                     var vazio = new Dictionary<string, string> { { M + "txt" + t.T + "NOME", "" } };
-                    Assert.Equal(new[] { "Não foi encontrado valor no parâmetro \\u0027NOME\\u0027" }, Alertas(t.B.Post(vazio, target: M + "btnOpc" + semValor)));
+                    Assert.Equal(new[] { "Não foi encontrado valor no parâmetro \\u0027NOME\\u0027" }, Alertas(t.B.Post(vazio, target: M + "btnOpcWs" + semValor)));
                 }
             }
             finally
