@@ -672,7 +672,9 @@ namespace Gestor
                             ev.PARAMETROS += string.Format(",[{0}]", cod.ToString().Trim());
                         }
                         var parametros = ev.PARAMETROS.Replace('[', ' ').Replace(']', ' ').Trim().Split(',');
-                        this.GetType().GetMethod("SendMail").Invoke(this, parametros);
+                        System.Reflection.MethodInfo envio = this.GetType().GetMethod("SendMail");
+                        //sem o registro, o parâmetro opcional vai com seu valor padrão
+                        envio.Invoke(this, parametros.Cast<object>().Concat(envio.GetParameters().Skip(parametros.Length).Select(p => p.DefaultValue)).ToArray());
                     }
                 }
             }

@@ -666,7 +666,7 @@ namespace Gestor
 
                         object[] parametros = evento.PARAMETROS.Replace('[', ' ').Replace(']', ' ').Trim().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         MethodInfo theMethod = this.GetType().GetMethod(metodo);
-                        theMethod.Invoke(this, parametros);
+                        theMethod.Invoke(this, parametros.Concat(theMethod.GetParameters().Skip(parametros.Length).Select(p => p.DefaultValue)).ToArray());
                     }
                     //Caso "fechar tela apos inserir"
                     if (TELA.FECHAR_CADASTRO)

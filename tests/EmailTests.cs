@@ -212,16 +212,28 @@ namespace Gestor.Tests
             return b;
         }
 
+        /// <summary>abre after the screen's event is set to go without the record and its mail to every row of its view.</summary>
+        static Func<string, int, Browser> SemRegistro(Func<string, int, Browser> abre)
+        {
+            return (n, tela) =>
+            {
+                Sql("UPDATE ZEVENTOS_TELA SET USAREG = 0 WHERE COD_TELA = @t; UPDATE ZEMAIL_AUTO SET CAMPO_CHAVE = '' WHERE VISAO_DESTINATARIOS = @n", "@t", tela, "@n", n);
+                return abre(n, tela);
+            };
+        }
+
         [Fact]
         public void SavingOnCadastroMestreASendsTheEventsMail()
         {
             NaTela((n, tela) => Admin("CadastroMestreA.aspx?tela=" + tela), "ctl00$MainContent$", "btnSalvarMestre");
+            NaTela(SemRegistro((n, tela) => Admin("CadastroMestreA.aspx?tela=" + tela)), "ctl00$MainContent$", "btnSalvarMestre");
         }
 
         [Fact]
         public void SavingOnCadastroMestreDetalheASendsTheEventsMail()
         {
             NaTela((n, tela) => Admin("CadastroMestreDetalheA.aspx?tela=" + tela), "ctl00$MainContent$", "btnSalvarMestre");
+            NaTela(SemRegistro((n, tela) => Admin("CadastroMestreDetalheA.aspx?tela=" + tela)), "ctl00$MainContent$", "btnSalvarMestre");
         }
 
         [Fact]
