@@ -59,12 +59,6 @@ namespace Gestor
                         switch (campo.TIPO_CAMPO)
                         {
                             case (Int32)Gestor.Classes.tipo_campo.TITULO:
-                                Label lblTitulo = new Label();
-                                lblTitulo.ID = "lbP" + tabela + campo.NOME_CAMPO;
-                                lblTitulo.Text = campo.NOME_CAPTION;
-                                lblTitulo.CssClass = "descricaoPesquisa";
-
-                                pnlCamposPesquisa.Controls.Add(lblTitulo);
                                 break;
 
                             case (Int32)Gestor.Classes.tipo_campo.TEXTO:
@@ -701,27 +695,19 @@ namespace Gestor
 
                             case (Int32)Gestor.Classes.tipo_campo.INTERVALO_INTEIRO:
                                 TextBox txtPesquisaIntvalor1 = new TextBox();
-                                // Uses the same IDs, calendar and date mask as the DATA range, so
-                                // the search code reads both bounds the same way.
+                                // Uses the same IDs as the DATA range, so the search code reads
+                                // both bounds the same way; each bound takes digits only.
                                 txtPesquisaIntvalor1.ID = "txtPI" + tabela + campo.NOME_CAMPO;
                                 txtPesquisaIntvalor1.Attributes.Add("onkeypress", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {$('[id$=MainContent_btnPesquisa]').click();return false;}} else {return true}; ");
                                 txtPesquisaIntvalor1.CssClass = "";
                                 txtPesquisaIntvalor1.Width = campo.TAMANHO_CAMPO;
                                 pnlCamposPesquisa.Controls.Add(txtPesquisaIntvalor1);
 
-                                CalendarExtender ceIntvalor1 = new CalendarExtender();
-                                ceIntvalor1.ID = "ceP" + tabela + campo.NOME_CAMPO;
-                                ceIntvalor1.PopupButtonID = txtPesquisaIntvalor1.ID;
-                                ceIntvalor1.TargetControlID = txtPesquisaIntvalor1.ID;
-                                ceIntvalor1.ClearTime = true;
-                                ceIntvalor1.ViewStateMode = ViewStateMode.Enabled;
-                                pnlCamposPesquisa.Controls.Add(ceIntvalor1);
-
                                 MaskedEditExtender maskPesquisaIntvalor1 = new MaskedEditExtender();
                                 maskPesquisaIntvalor1.ID = "maskP" + tabela + campo.NOME_CAMPO;
                                 maskPesquisaIntvalor1.EnableViewState = true;
-                                maskPesquisaIntvalor1.Mask = "99/99/9999";
-                                maskPesquisaIntvalor1.MaskType = (AjaxControlToolkit.MaskedEditType.Date);
+                                maskPesquisaIntvalor1.Mask = "999999999";
+                                maskPesquisaIntvalor1.MaskType = (AjaxControlToolkit.MaskedEditType.None);
                                 maskPesquisaIntvalor1.TargetControlID = txtPesquisaIntvalor1.ID;
                                 maskPesquisaIntvalor1.ViewStateMode = ViewStateMode.Enabled;
                                 pnlCamposPesquisa.Controls.Add(maskPesquisaIntvalor1);
@@ -739,19 +725,11 @@ namespace Gestor
                                 txtPesquisaIntvalor2.Width = campo.TAMANHO_CAMPO;
                                 pnlCamposPesquisa.Controls.Add(txtPesquisaIntvalor2);
 
-                                CalendarExtender ceIntvalor2 = new CalendarExtender();
-                                ceIntvalor2.ID = "cePF" + tabela + campo.NOME_CAMPO;
-                                ceIntvalor2.PopupButtonID = txtPesquisaIntvalor2.ID;
-                                ceIntvalor2.TargetControlID = txtPesquisaIntvalor2.ID;
-                                ceIntvalor2.ClearTime = true;
-                                ceIntvalor2.ViewStateMode = ViewStateMode.Enabled;
-                                pnlCamposPesquisa.Controls.Add(ceIntvalor2);
-
                                 MaskedEditExtender maskPesquisaIntvalor2 = new MaskedEditExtender();
                                 maskPesquisaIntvalor2.ID = "MaskPF" + tabela + campo.NOME_CAMPO;
                                 maskPesquisaIntvalor2.EnableViewState = true;
-                                maskPesquisaIntvalor2.Mask = "99/99/9999";
-                                maskPesquisaIntvalor2.MaskType = (AjaxControlToolkit.MaskedEditType.Date);
+                                maskPesquisaIntvalor2.Mask = "999999999";
+                                maskPesquisaIntvalor2.MaskType = (AjaxControlToolkit.MaskedEditType.None);
                                 maskPesquisaIntvalor2.TargetControlID = txtPesquisaIntvalor2.ID;
                                 maskPesquisaIntvalor2.ViewStateMode = ViewStateMode.Enabled;
                                 pnlCamposPesquisa.Controls.Add(maskPesquisaIntvalor2);

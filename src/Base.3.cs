@@ -46,11 +46,6 @@ namespace Gestor
                     switch (item.TIPOTELA)
                     {
                         case (int)Classes.Util_Relatorio.Tipo_Campo._Label:
-                            Label labelNomeRel = new Label();
-                            labelNomeRel.ID = string.Format("lbP{0}{1}", relatorio, item.NOMEPARAMETRO);
-                            labelNomeRel.Text = item.NOMEPARAMETRO;
-                            labelNomeRel.CssClass = "descricaoPesquisa";
-                            contentPainel.Controls.Add(labelNomeRel);
                             break;
 
                         case (int)Classes.Util_Relatorio.Tipo_Campo._texto:

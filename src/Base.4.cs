@@ -566,7 +566,7 @@ namespace Gestor
                 Button btnNovo = new Button();
                 btnNovo.ID = string.Format("btnNovo{0}", tbRel);
                 // The insert button starts disabled; SetaPermissoes enables it on a new-item
-                // action.
+                // action when the user may insert.
                 btnNovo.Enabled = false;
                 btnNovo.Text = "Inserir Item";
                 btnNovo.CssClass = "btn btn-primary";
@@ -682,20 +682,20 @@ namespace Gestor
                         {
                             if (acao == tipo_acao.Novo)
                             {
-                                btnNovo.Enabled = true;
+                                btnNovo.Enabled = Tela.PERMITE_INCLUIR;
                             }
                             else
                                 if (acao == tipo_acao.Editar && fm.NOME_TB_RELACAO == ficha) // se for igual é o registro do detalhe selecionado
                                 {
-                                    btnSalvarDetalhe.Visible = true;
+                                    btnSalvarDetalhe.Visible = Tela.PERMITE_INCLUIR;
                                     btnExcluirDetalhe.Enabled = false;
                                 }
                                 else if (acao == tipo_acao.Excluir && fm.NOME_TB_RELACAO == ficha) // se for igual é o registro do detalhe selecionado
                                 {
-                                    btnSalvarDetalhe.Visible = true;
-                                    btnSalvarDetalhe.Enabled = true;
-                                    btnExcluirDetalhe.Visible = true;
-                                    btnExcluirDetalhe.Enabled = true;
+                                    btnSalvarDetalhe.Visible = Tela.PERMITE_ALTERAR;
+                                    btnSalvarDetalhe.Enabled = Tela.PERMITE_ALTERAR;
+                                    btnExcluirDetalhe.Visible = Tela.PERMITE_EXCLUIR;
+                                    btnExcluirDetalhe.Enabled = Tela.PERMITE_EXCLUIR;
                                 }
 
                                 else if (acao == tipo_acao.Visualizar)

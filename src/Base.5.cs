@@ -71,9 +71,10 @@ namespace Gestor
             Microsoft.CSharp.CSharpCodeProvider provider = new Microsoft.CSharp.CSharpCodeProvider(); // definindo o tipo de  codigo 
 
             System.CodeDom.Compiler.CompilerParameters compilerparams = new System.CodeDom.Compiler.CompilerParameters(); //parametros
-            compilerparams.ReferencedAssemblies.Add("C:\\Users\\DRATATIA~1\\AppData\\Local\\Temp\\System.Web.dll");//chama biblioteca system web
-            compilerparams.ReferencedAssemblies.Add("C:\\Users\\DRATATIA~1\\AppData\\Local\\Temp\\Gestor.dll");//chama biblioteca da aplicação -quebra de galho pq nao achei uma biblioteca com o Componente calendario
-            compilerparams.ReferencedAssemblies.Add("C:\\Users\\DRATATIA~1\\AppData\\Local\\Temp\\AjaxControlToolkit.dll");//chama biblioteca ajax  Collapsible..
+            compilerparams.ReferencedAssemblies.Add("System.dll");
+            compilerparams.ReferencedAssemblies.Add(typeof(TextBox).Assembly.Location);//chama biblioteca system web
+            compilerparams.ReferencedAssemblies.Add(typeof(Base).Assembly.Location);//chama biblioteca da aplicação -quebra de galho pq nao achei uma biblioteca com o Componente calendario
+            compilerparams.ReferencedAssemblies.Add(typeof(CalendarExtender).Assembly.Location);//chama biblioteca ajax  Collapsible..
             compilerparams.GenerateExecutable = false; //gera arquivo executável???
             compilerparams.GenerateInMemory = true; //compilar na memoria sem precisar gerar arquivo temporario
 
@@ -85,6 +86,7 @@ namespace Gestor
                                         using System.Collections.Generic;
                                         using Gestor;
                                         using System.Web.UI;
+                                        using System.Web.UI.WebControls;
                                         using AjaxControlToolkit;
                                         namespace ixtezo{                                      
                                       public class class1{
@@ -108,7 +110,7 @@ namespace Gestor
             }
 
             System.Reflection.MethodInfo main = results.CompiledAssembly.GetType("ixtezo.class1").GetMethod("Evaluate");
-            main.Invoke(null, new object[] { dblCustoUnitario, pnlContent });
+            main.Invoke(results.CompiledAssembly.CreateInstance("ixtezo.class1"), new object[] { dblCustoUnitario, tbx });
         }
 
         /// <summary>
@@ -182,13 +184,14 @@ namespace Gestor
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, Unrestricted = true)]
         internal static object CallWebService(string webServiceAsmxUrl, string serviceName, string methodName, object[] args)
         {
-            System.Net.WebClient client = new System.Net.WebClient();
+            System.Web.Services.Description.ServiceDescription description;
 
             //Connect To the web service
-            System.IO.Stream stream = client.OpenRead(webServiceAsmxUrl + "?wsdl");
+            using (System.Net.WebClient client = new System.Net.WebClient())
+            using (System.IO.Stream stream = client.OpenRead(webServiceAsmxUrl + "?wsdl"))
 
-            //Now read the WSDL file describing a service.
-            System.Web.Services.Description.ServiceDescription description = System.Web.Services.Description.ServiceDescription.Read(stream);
+                //Now read the WSDL file describing a service.
+                description = System.Web.Services.Description.ServiceDescription.Read(stream);
 
             ///// LOAD THE DOM /////////
 

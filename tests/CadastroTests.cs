@@ -54,7 +54,7 @@ namespace Gestor.Tests
                 int nome = Campo(Mestre, dados, "NOME", 1, 1, pesquisavel: true, obrigatorio: true, evento: true);
                 Campo(Mestre, dados, "APELIDO", 1, 2);
                 Campo(Mestre, dados, "CPF", 1, 3, mascara: 1);
-                Campo(Mestre, dados, "ROTULO", 0, 4);
+                Campo(Mestre, dados, "ROTULO", 0, 4, pesquisavel: true);
                 int bairro = Campo(Mestre, dados, "BAIRRO", 2, 6, tabRel: bairros, campoRel: nomeBairro, filtro: "COD_CIDADE = @CID", parametro: "@CID=CIDADE");
                 Campo(Mestre, dados, "CIDADE", 2, 5, pesquisavel: true, tabRel: cidades, campoRel: nomeCidade, atualizar: bairro);
                 Campo(Mestre, dados, "CLIENTE", 2, 7, pesquisavel: true, tabRel: lista, campoRel: nomeCliente);
@@ -237,6 +237,12 @@ namespace Gestor.Tests
             Registro("Avancada Bia", cidade: tela.Olinda, ativo: false, nascimento: new DateTime(2001, 1, 1), qtd: 50);
             Registro("Avancada Caio", cidade: tela.Recife, nascimento: new DateTime(1985, 6, 1), qtd: 500);
             var b = Abre();
+            // The title shows its caption once; the number bounds take digits, the date bounds a date.
+            var p = Abre();
+            p.Post(new Dictionary<string, string>(), button: M + "UcBarraFerramenta$btnFiltro");
+            Assert.Single(Regex.Matches(p.Html, "id=\"ctl00_MainContent_lbP" + T + "ROTULO\"").Cast<Match>());
+            Assert.Contains("Act.mask('ctl00_MainContent_txtPF" + T + "QTD','999999999'", p.Html);
+            Assert.Contains("Act.mask('ctl00_MainContent_txtPF" + T + "NASCIMENTO','99/99/9999'", p.Html);
             Func<string, string, string, string, string, string, List<string>> pesquisa = (cidade, ativo, de, ate, min, max) =>
             {
                 b.Post(new Dictionary<string, string>(), button: M + "UcBarraFerramenta$btnFiltro");

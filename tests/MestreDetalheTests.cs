@@ -75,18 +75,18 @@ namespace Gestor.Tests
             return cod;
         }
 
-        Browser Abre()
+        Browser Abre(string usuario = "ADMIN", string senha = "admin")
         {
             var b = new Browser();
-            b.Login("ADMIN", "admin");
+            b.Login(usuario, senha);
             b.Get("CadastroMestreDetalheA.aspx?tela=" + t.Cod);
             return b;
         }
 
         /// <summary>Opens the screen, finds the master by the advanced search and selects it.</summary>
-        Browser Seleciona(string nome)
+        Browser Seleciona(string nome, string usuario = "ADMIN", string senha = "admin")
         {
-            var b = Abre();
+            var b = Abre(usuario, senha);
             b.Post(new Dictionary<string, string> { { "ctl00$MainContent$txtP" + t.P + "NOME", nome } }, button: "ctl00$MainContent$btnPesquisa");
             b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Select$0" } }, "ctl00$MainContent$gvDadosMestre");
             return b;
@@ -191,6 +191,31 @@ namespace Gestor.Tests
             b.Post(new Dictionary<string, string>(), button: uc + "btnSimDetalhe");
             Assert.Equal("", Item(t.I, item, "COD"));
             Assert.DoesNotContain("Prego", Grade(b, t.I));
+        }
+
+        [Fact]
+        public void AUserGrantedOnlyInsertingSavesANewItemButIsOfferedNeitherSaveNorDeleteOnAnExistingOne()
+        {
+            string nome = Unico("Perm"), usuario = "MDU" + Unico();
+            int cod = Pedido(nome, "Arame");
+            int u = Insere("INSERT INTO ZUSUARIO (USUARIO, SENHA, NOME, ATIVO, LOG, ALTERAR_SENHA_LOGIN, FILTRAR_TELA) VALUES (@u, 'x', @u, 1, 0, 0, 0)", "@u", usuario);
+            Sql("INSERT INTO ZCONTROLE_ACESSO (COD_TELA, COD_USUARIO, PERMITE_INCLUIR, PERMITE_ALTERAR, PERMITE_EXCLUIR) VALUES (@t, @u, 1, 0, 0)", "@t", t.Cod, "@u", u);
+            try
+            {
+                var b = Seleciona(nome, usuario, "x");
+                b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Select$0" } }, grid + "gvDetalhe");
+                Assert.Equal("Arame", b.Form()[uc + "txt" + t.I + "DESCRICAO"]);
+                Assert.DoesNotContain("ucDetalhe" + t.I + "_btnSalvarDetalhe\"", b.Html);
+                Assert.DoesNotContain("ucDetalhe" + t.I + "_btnExcluirDetalhe\"", b.Html);
+
+                b.Post(new Dictionary<string, string>(), button: "ctl00$MainContent$btnNovo" + t.I);
+                b.Post(new Dictionary<string, string> { { uc + "txt" + t.I + "DESCRICAO", "Arame 2" } }, button: uc + "btnSalvarDetalhe");
+                Assert.Equal(cod.ToString(), Convert.ToString(Sql("SELECT PEDIDO FROM [" + t.I + "] WHERE DESCRICAO = 'Arame 2'")));
+            }
+            finally
+            {
+                Sql("DELETE FROM ZCONTROLE_ACESSO WHERE COD_USUARIO = @u; DELETE FROM ZUSUARIO WHERE COD = @u", "@u", u);
+            }
         }
 
         [Fact]

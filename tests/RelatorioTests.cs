@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 using static Gestor.Tests.Stack;
@@ -200,6 +201,16 @@ namespace Gestor.Tests
                 Sql("DELETE FROM CONTAS_RECEBER WHERE COD_CEDENTE = @c", "@c", ced);
                 Sql("DELETE FROM CEDENTES WHERE COD = @c", "@c", ced);
             }
+        }
+
+        [Fact]
+        public void RdlcReportShowsATitleParameterOnceBesideTheOthers()
+        {
+            int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE DESCRICAO = '[N]'", new object[] { "Aviso", "[A]", 1 }, new object[] { "Nome", "[N]", 2 });
+            var b = Admin("relatorio.aspx?rpt=" + cod);
+            Assert.Contains(Popup, b.Html);
+            Assert.Single(Regex.Matches(b.Html, ">Aviso</span>").Cast<Match>());
+            Assert.Contains("name=\"" + F + m + "Nome\"", b.Html);
         }
 
         [Fact]
