@@ -204,13 +204,15 @@ namespace Gestor.Tests
         }
 
         [Fact]
-        public void RdlcReportShowsATitleParameterOnceBesideTheOthers()
+        public void RdlcReportShowsATitleParameterOnceBesideTwoYesNoParametersOfOneWidth()
         {
-            int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE DESCRICAO = '[N]'", new object[] { "Aviso", "[A]", 1 }, new object[] { "Nome", "[N]", 2 });
+            int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE DESCRICAO = '[N]'", new object[] { "Aviso", "[A]", 1 },
+                new object[] { "Nome", "[N]", 2 }, new object[] { "Pago", "[P]", 6 }, new object[] { "Vencido", "[V]", 6 });
             var b = Admin("relatorio.aspx?rpt=" + cod);
             Assert.Contains(Popup, b.Html);
             Assert.Single(Regex.Matches(b.Html, ">Aviso</span>").Cast<Match>());
-            Assert.Contains("name=\"" + F + m + "Nome\"", b.Html);
+            foreach (var campo in new[] { "Nome", "Pago", "Vencido" })
+                Assert.Contains("name=\"" + F + m + campo + "\"", b.Html);
         }
 
         [Fact]
