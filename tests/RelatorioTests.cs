@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 using static Gestor.Tests.Stack;
@@ -238,6 +239,18 @@ namespace Gestor.Tests
                 Sql("DELETE FROM CONTAS_RECEBER WHERE COD_CEDENTE = @c", "@c", ced);
                 Sql("DELETE FROM CEDENTES WHERE COD = @c", "@c", ced);
             }
+        }
+
+        [Fact]
+        public void RdlcReportShowsATitleParameterOnceBesideTwoYesNoParametersOfOneWidth()
+        {
+            int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE DESCRICAO = '[N]'", new object[] { "Aviso", "[A]", 1 },
+                new object[] { "Nome", "[N]", 2 }, new object[] { "Pago", "[P]", 6 }, new object[] { "Vencido", "[V]", 6 });
+            var b = Admin("relatorio.aspx?rpt=" + cod);
+            Assert.Contains(Popup, b.Html);
+            Assert.Single(Regex.Matches(b.Html, ">Aviso</span>").Cast<Match>());
+            foreach (var campo in new[] { "Nome", "Pago", "Vencido" })
+                Assert.Contains("name=\"" + F + m + campo + "\"", b.Html);
         }
 
         [Fact]
