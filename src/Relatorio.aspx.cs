@@ -98,6 +98,8 @@ namespace Gestor
                     //Pesquisa os campos do parametro na página e retorna o valor dos mesmos. 
                     foreach (Classes.ParametroRPT item in rel.PARAMETROS)
                     {
+                        //um rótulo não tem campo nem valor
+                        if (item.TIPOTELA == (int)Classes.Util_Relatorio.Tipo_Campo._Label) continue;
                         string valor;
                         string c = web.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
 

@@ -246,11 +246,17 @@ namespace Gestor.Tests
         {
             int cod = Rdlc("SELECT COD, DESCRICAO AS NOME FROM APARTAMENTOS WHERE DESCRICAO = '[N]'", new object[] { "Aviso", "[A]", 1 },
                 new object[] { "Nome", "[N]", 2 }, new object[] { "Pago", "[P]", 6 }, new object[] { "Vencido", "[V]", 6 });
-            var b = Admin("relatorio.aspx?rpt=" + cod);
-            Assert.Contains(Popup, b.Html);
-            Assert.Single(Regex.Matches(b.Html, ">Aviso</span>").Cast<Match>());
-            foreach (var campo in new[] { "Nome", "Pago", "Vencido" })
-                Assert.Contains("name=\"" + F + m + campo + "\"", b.Html);
+            int ap = Insere("INSERT INTO APARTAMENTOS (DESCRICAO) VALUES (@d)", "@d", m + " Aviso");
+            foreach (var pagina in new[] { "relatorio.aspx?rpt=", "Relatorios/Relatorio.aspx?RPT=" })
+            {
+                var b = Admin(pagina + cod);
+                Assert.Contains(Popup, b.Html);
+                Assert.Single(Regex.Matches(b.Html, ">Aviso</span>").Cast<Match>());
+                foreach (var campo in new[] { "Nome", "Pago", "Vencido" })
+                    Assert.Contains("name=\"" + F + m + campo + "\"", b.Html);
+                b.Post(new Dictionary<string, string> { { F + m + "Nome", m + " Aviso" } }, button: F + "btnConfirmar");
+                Assert.Contains("<td>" + ap + "</td><td>" + m + " Aviso</td>", Relatorio(b.Html));
+            }
         }
 
         [Fact]

@@ -96,6 +96,8 @@ namespace Gestor.Relatorios
                     List<object> valores = new List<object>();
                     foreach (var item in rel.PARAMETROS)
                     {
+                        //um rótulo não tem campo nem valor
+                        if (item.TIPOTELA == (int)Classes.Util_Relatorio.Tipo_Campo._Label) continue;
                         string strValor;
                         string nome = u.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
                         object ctrValor = new Base().FindCtr(pnlContent.Controls, nome, new object(), false);
