@@ -506,6 +506,11 @@ namespace Gestor.Tests
             Assert.Equal("Cliente 003", Regex.Match(b.Html, "<option selected=\"selected\" value=\"\\d+\">([^<]*)</option>\\s*</select><input[^>]*btnLockupPCLIENTE").Groups[1].Value);
             Assert.Equal("Cliente 058", Opcoes(b, "ddl" + T + "CLIENTE")[1]);
             Assert.Matches(";Act.hide\\('ctl00_MainContent_modalLockupPCLIENTE'\\);", b.Html);
+
+            // A search keeps to its rows, in their order, from page to page.
+            b.Post(new Dictionary<string, string> { { M + "lk" + T + "CLIENTE$txtPesquisa", "Cliente 0" } }, button: M + "lk" + T + "CLIENTE$btnPesquisar");
+            b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Page$2" } }, M + lk);
+            Assert.Equal("Cliente 089", Linhas(b, grade)[0]);
         }
 
         [Fact]

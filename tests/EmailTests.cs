@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Gestor.Tests.Stack;
 
@@ -236,6 +237,47 @@ namespace Gestor.Tests
                 b.Post(new Dictionary<string, string>(), button: "ctl00$MainContent$LoginUser$btnCadastro");
                 return b;
             }, "ctl00$MainContent$CadastroUser$", "btnSalvar");
+        }
+
+        [Fact]
+        public void SigningUpOnLoginFiltersADependentListByATypedNameWithAQuote()
+        {
+            string n = "ML" + Unico().ToLower(), p = "ctl00$MainContent$CadastroUser$";
+            Sql("CREATE TABLE " + n + " (COD INT IDENTITY(1,1) PRIMARY KEY, NOME NVARCHAR(100) NULL, AMIGO INT NULL, GRUPO INT NULL, CHEFE INT NULL)");
+            Sql("INSERT INTO " + n + " (NOME) VALUES ('O''Brien'), ('Silva')");
+            int tabela = Insere("INSERT INTO ZTABELAS (NOME) VALUES (@n)", "@n", n);
+            string campo = "INSERT INTO ZCAMPOS (COD_TABELA, NOME_CAMPO, NOME_CAPTION, TIPO_CAMPO, VISIVEL, EDITAVEL, TABELA_REL, CAMPO_REL, " +
+                "FILTRO_RELACAO, PARAMETRO_FILTRO, CAMPO_ATUALIZAR, ORDEM) VALUES (@t, @c, @c, @k, 1, 1, @t, @r, @f, @p, @a, 0)";
+            int nome = Insere(campo, "@t", tabela, "@c", "NOME", "@k", 1, "@r", 0, "@f", null, "@p", null, "@a", 0);
+            int amigo = Insere(campo, "@t", tabela, "@c", "AMIGO", "@k", 2, "@r", nome, "@f", "NOME <> '@NM'", "@p", "@NM=NOME", "@a", 0);
+            Sql(campo, "@t", tabela, "@c", "GRUPO", "@k", 2, "@r", nome, "@f", null, "@p", null, "@a", amigo);
+            Sql(campo, "@t", tabela, "@c", "CHEFE", "@k", 19, "@r", nome, "@f", null, "@p", null, "@a", amigo);
+            int tela = Insere("INSERT INTO ZTELA (NOME, TIPO_TELA, TABELA_MESTRE, TITULO_MESTRE) VALUES (@n, 1, @t, @n)", "@n", n, "@t", tabela);
+            object novoUsuario = Sql("SELECT TELA_NOVO_USUARIO FROM ZSISTEMA");
+            Func<Browser, string> amigos = b => Regex.Match(b.Html, "<select[^>]*name=\"" + Regex.Escape(p + "ddl" + n + "AMIGO") + "\".*?</select>", RegexOptions.Singleline).Value;
+            try
+            {
+                Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @t", "@t", tela);
+                var b = new Browser();
+                b.Get("login.aspx");
+                b.Get("login.aspx");
+                b.Post(new Dictionary<string, string>(), button: "ctl00$MainContent$LoginUser$btnCadastro");
+                // Choosing a group, then picking a chief in its lookup, lists the friends other than the name typed.
+                string silva = Regex.Match(b.Html, "<option value=\"(\\d+)\">Silva</option>").Groups[1].Value;
+                b.Post(new Dictionary<string, string> { { p + "txt" + n + "NOME", "O'Brien" }, { p + "ddl" + n + "GRUPO", silva } }, target: p + "ddl" + n + "GRUPO");
+                Assert.Contains(">Silva</option>", amigos(b));
+                Assert.DoesNotContain("Brien", amigos(b));
+                b.Post(new Dictionary<string, string> { { p + "ddl" + n + "AMIGO", "" }, { "__EVENTARGUMENT", "Select$0" } }, target: p + "lk" + n + "CHEFE$gvLockup");
+                Assert.Contains(">Silva</option>", amigos(b));
+                Assert.DoesNotContain("Brien", amigos(b));
+            }
+            finally
+            {
+                Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @a WHERE TELA_NOVO_USUARIO = @t", "@a", novoUsuario, "@t", tela);
+                Sql("DELETE FROM ZTELA WHERE COD = @t", "@t", tela);
+                Sql("DELETE FROM ZCAMPOS WHERE COD_TABELA = @t; DELETE FROM ZTABELAS WHERE COD = @t", "@t", tabela);
+                Sql("DROP TABLE " + n);
+            }
         }
     }
 }

@@ -209,6 +209,27 @@ namespace Gestor.Tests
         }
 
         [Fact]
+        public void TickedItemsThatCannotBeDeletedAreReported()
+        {
+            string nome = Unico("Preso"), r = "MDR_" + Unico();
+            int cod = Pedido(nome, "Um");
+            Sql("CREATE TABLE [" + r + "] (COD INT IDENTITY(1,1) PRIMARY KEY, ITEM INT NOT NULL, FOREIGN KEY (ITEM) REFERENCES [" + t.I + "] (COD))");
+            try
+            {
+                Sql("INSERT INTO [" + r + "] (ITEM) SELECT COD FROM [" + t.I + "] WHERE PEDIDO = @p", "@p", cod);
+                var b = Seleciona(nome);
+                string caixa = Regex.Match(Grade(b, t.I), "name=\"([^\"]*chkExcluir)\"").Groups[1].Value;
+                b.Post(new Dictionary<string, string> { { caixa, "on" }, { grid + "imbDelete.x", "1" }, { grid + "imbDelete.y", "1" } });
+                Assert.Contains("Não foi possível excluir os seguintes registros", b.Html);
+                Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM [" + t.I + "] WHERE PEDIDO = @p", "@p", cod)));
+            }
+            finally
+            {
+                Sql("DROP TABLE [" + r + "]");
+            }
+        }
+
+        [Fact]
         public void TheSelectedMasterIsChangedAndDeleted()
         {
             string nome = Unico("Muda");

@@ -63,10 +63,13 @@ namespace Gestor.Tests
                 Assert.Contains("#F5E482", dias[5].Item1);
                 Assert.DoesNotContain("background", dias[2].Item1);
 
-                // an end before the start draws no roster (and no error)
-                b.Post(new Dictionary<string, string> { { Uc + "txt_data_ini", "07/03/2091" }, { Uc + "txt_data_fim", "01/03/2091" } }, button: Uc + "btnAtualizar");
-                Assert.EndsWith("/Default.aspx", b.Address.AbsolutePath);
-                Assert.DoesNotContain("<td>" + marca + "</td>", b.Html);
+                // an end before the start, or a day that does not exist, draws no roster (and no error)
+                foreach (var datas in new[] { new[] { "07/03/2091", "01/03/2091" }, new[] { "31/02/2091", "07/03/2091" } })
+                {
+                    b.Post(new Dictionary<string, string> { { Uc + "txt_data_ini", datas[0] }, { Uc + "txt_data_fim", datas[1] } }, button: Uc + "btnAtualizar");
+                    Assert.EndsWith("/Default.aspx", b.Address.AbsolutePath);
+                    Assert.DoesNotContain("<td>" + marca + "</td>", b.Html);
+                }
             }
             finally
             {
@@ -108,6 +111,39 @@ namespace Gestor.Tests
 
             Assert.Equal(marca, Valor(b.Html, "ctl00_MainContent_ucItem_txtDESCRICAO"));
             Assert.Equal("7", Valor(b.Html, "ctl00_MainContent_ucItem_txtQUANTIDADE"));
+        }
+
+        [Fact]
+        public void ItemsAndMasterFormsShowLabelAndRadioFields()
+        {
+            const string tipo = "UPDATE ZCAMPOS SET TIPO_CAMPO = @k WHERE NOME_CAMPO = @n AND COD_TABELA = (SELECT COD FROM ZTABELAS WHERE NOME = 'ITENS_ORCAMENTO')";
+            Insere("INSERT INTO ITENS_ORCAMENTO (DESCRICAO, QUANTIDADE, VALOR) VALUES (@d, 2, 7)", "@d", marca + "b");
+            Insere("INSERT INTO ITENS_ORCAMENTO (DESCRICAO, QUANTIDADE, VALOR) VALUES (@d, NULL, 5)", "@d", marca + "a");
+            try
+            {
+                // VALOR shown as a label; QUANTIDADE as the radio list of person kinds, then of sexes (horizontal)
+                Sql(tipo, "@k", 0, "@n", "VALOR");
+                foreach (int radio in new[] { 8, 9 })
+                {
+                    Sql(tipo, "@k", radio, "@n", "QUANTIDADE");
+                    var b = Admin("Default.aspx?item=CadastroItens");
+                    foreach (string linha in new[] { "b", "a" })
+                    {
+                        var linhas = Regex.Matches(b.Html, "<tr[^>]*>\\s*<td><a[^>]*>Selecionar</a></td>(.*?)</tr>", RegexOptions.Singleline).Cast<Match>().ToList();
+                        b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Select$" + linhas.FindIndex(l => l.Value.Contains(marca + linha)) } }, target: Uc + "gvDados");
+                        Assert.Equal(marca + linha, Valor(b.Html, "ctl00_MainContent_ucItem_txtDESCRICAO"));
+                        Assert.Matches("id=\"ctl00_MainContent_ucItem_etqVALOR\"[^>]*>" + (linha == "b" ? "7" : "5"), b.Html);
+                        b.Form().TryGetValue(Uc + "rblQUANTIDADE", out string marcado);
+                        Assert.Equal(linha == "b" ? "2" : null, marcado);
+                    }
+                }
+                Assert.Contains("id=\"ctl00_MainContent_ucItem_etqVALOR\"", Admin("Default.aspx?item=MestreDetalhe&TabelaMestre=ITENS_ORCAMENTO").Html);
+            }
+            finally
+            {
+                Sql(tipo, "@k", 1, "@n", "VALOR");
+                Sql(tipo, "@k", 1, "@n", "QUANTIDADE");
+            }
         }
 
         [Fact]

@@ -86,8 +86,8 @@ namespace Gestor.User_Controls
                          pnl.ViewStateMode = System.Web.UI.ViewStateMode.Enabled;
 
                          // Every field gets a caption label with ID "lb" plus the field name.
-                         // SetaValores later writes a label field's value into the control found
-                         // by this same ID.
+                         // SetaValores writes a label field's value into its second label, "etq"
+                         // plus the field name.
                          Label l = new Label();
                          l.ID = string.Format("lb{0}", campo.NOME_CAMPO);
                          l.Text = campo.NOME_CAPTION;
@@ -100,10 +100,7 @@ namespace Gestor.User_Controls
                              case (int)tipo_campo.Etiqueta:
 
                                  Label lb = new Label();
-                                 // This ID is the same one the caption above already uses. Two
-                                 // controls with one ID in the same naming container make ASP.NET
-                                 // throw a duplicate ID error.
-                                 lb.ID = string.Format("lb{0}", campo.NOME_CAMPO);
+                                 lb.ID = string.Format("etq{0}", campo.NOME_CAMPO);
                                  lb.Text = campo.NOME_CAPTION;
                                  lb.CssClass = "descricao";
                                  pnl.Controls.Add(lb);
@@ -261,7 +258,7 @@ namespace Gestor.User_Controls
                         case (int)tipo_campo.Etiqueta:
 
                             #region Etiqueta
-                            Label Label = (Label)pnlContent.FindControl(string.Format("lb{0}", campo.NOME_CAMPO));
+                            Label Label = (Label)pnlContent.FindControl(string.Format("etq{0}", campo.NOME_CAMPO));
 
                             if (Label != null)
                             {
@@ -314,13 +311,14 @@ namespace Gestor.User_Controls
                             #endregion
 
                         case (int)tipo_campo.RadioButton:
+                        case (int)tipo_campo.RadioButtonH:
 
                             #region RadioButton
                             RadioButtonList rbl = (RadioButtonList)pnlContent.FindControl(string.Format("rbl{0}", campo.NOME_CAMPO));
 
                             if (rbl != null)
                             {
-                                rbl.SelectedValue = (rbl.Items.FindByValue(campo.VALOR)) != null ? campo.VALOR : "";
+                                rbl.SelectedIndex = rbl.Items.IndexOf(rbl.Items.FindByValue(campo.VALOR));
                             }
                             break;
                             #endregion

@@ -24,8 +24,10 @@ namespace Gestor.User_Controls
         {
             DateTimeFormatInfo cultura = new CultureInfo("pt-BR").DateTimeFormat;
 
-            DateTime dt_ini = (txt_data_ini.Text == "") ? DateTime.Now : DateTime.Parse(txt_data_ini.Text);          
-            DateTime dt_fim = (txt_data_fim.Text == "") ? DateTime.Now.AddDays(30) : DateTime.Parse(txt_data_fim.Text);
+            // A date that does not parse draws no roster, as an end before the start does.
+            DateTime dt_ini, dt_fim;
+            if (!DateTime.TryParse(txt_data_ini.Text, cultura, DateTimeStyles.None, out dt_ini)) dt_ini = (txt_data_ini.Text == "") ? DateTime.Now : DateTime.MaxValue;
+            if (!DateTime.TryParse(txt_data_fim.Text, cultura, DateTimeStyles.None, out dt_fim)) dt_fim = (txt_data_fim.Text == "") ? DateTime.Now.AddDays(30) : DateTime.MinValue;
 
             List<Classes.Feriados> lstFeriados;
             string case_SQL = "";

@@ -243,6 +243,10 @@ namespace Gestor.User_Controls
                             }
                         }
                     }
+                    else if (!regAux.Equals(string.Empty))
+                    {
+                        objBase.HandlerMessage(String.Format("Atenção! Não foi possível excluir os seguintes registros. Existem informações relacionadas.<br />{0}", regAux));
+                    }
                 }
             }
             catch (Exception ex)

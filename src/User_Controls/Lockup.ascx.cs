@@ -178,6 +178,7 @@ namespace Gestor.User_Controls
                     this.ViewState["WHERE"] = pOrderWhere;
                     dsLockup.SelectCommand = strSelect + pOrderWhere;
                     dsLockup.FilterExpression = vrBusca;
+                    this.ViewState["FilterExpression"] = vrBusca;
                     dsLockup.ConnectionString = CONNECTIONSTRING;
                     gvLockup.DataBind();
                     upResultadoLockup.Update();
@@ -205,12 +206,13 @@ namespace Gestor.User_Controls
                 }
 
                 dtTabelaCarregada.DefaultView.RowFilter = vrFilter;
+                this.ViewState["RowFilter"] = vrFilter;
                 this.ViewState.Add("CAMPOS_LISTA", CAMPOS_LISTA);
                 this.ViewState.Add("XMLDADOS", dtTabelaCarregada);
                 
                 if(!string.IsNullOrEmpty(Order))
                 {
-                    string strOrdenar = Direcao.ToString().Substring(0, 3).ToUpper();
+                    string strOrdenar = Direcao == System.Web.UI.WebControls.SortDirection.Ascending ? "ASC" : "DESC";
                     string dribleCampo = this.ViewState["SortExpression"] as string;
                     if (!string.IsNullOrEmpty(dribleCampo) && dribleCampo == Order)
                     {
@@ -222,6 +224,8 @@ namespace Gestor.User_Controls
                     this.ViewState["SortDirection"] = strOrdenar;
                     this.ViewState["SortExpression"] = Order;
                 }
+                else if (this.ViewState["SortExpression"] != null)
+                    dtTabelaCarregada.DefaultView.Sort = string.Format("{0} {1}", this.ViewState["SortExpression"], this.ViewState["SortDirection"]);
 
 
 
@@ -334,7 +338,7 @@ namespace Gestor.User_Controls
                                 {
                                     throw new Exception(string.Format("O parâmetro {0} está vazio", textParametro));
                                 }
-                                where = where.Replace(textParametro, valorCampo);
+                                where = where.Replace(textParametro, valorCampo.Replace("'", "''"));
 
                             }
                             b.FiltraDrop(upContent.Controls, m_campoa, m_tabela, where, true, CONNECTIONSTRING);
@@ -369,22 +373,22 @@ namespace Gestor.User_Controls
             gvLockup.PageIndex = e.NewPageIndex;
             if (!string.IsNullOrEmpty(NOMETABELA))
             {
-                FiltraDados();
+                FiltraDados(Convert.ToString(this.ViewState["FilterExpression"]));
             }
             if (CAMPOS_LISTA != null)
             {
-                CarregaLista();
+                CarregaLista("", System.Web.UI.WebControls.SortDirection.Ascending, Convert.ToString(this.ViewState["RowFilter"]));
             }
         }
         protected void gvLockup_Sorting(object sender, GridViewSortEventArgs e)
         {
             if (!string.IsNullOrEmpty(NOMETABELA))
             {
-                FiltraDados();
+                FiltraDados(Convert.ToString(this.ViewState["FilterExpression"]));
             }
             if (CAMPOS_LISTA != null)
             {
-                CarregaLista(e.SortExpression, e.SortDirection); ;
+                CarregaLista(e.SortExpression, e.SortDirection, Convert.ToString(this.ViewState["RowFilter"])); ;
             }
         }
 

@@ -185,7 +185,7 @@ namespace Gestor.User_Controls
                         {
                             throw new Exception(string.Format("O parâmetro {0} está vazio", textParametro));
                         }
-                        where = where.Replace(textParametro, valorCampo);
+                        where = where.Replace(textParametro, valorCampo.Replace("'", "''"));
                     }
                     b.FiltraDrop(UpCadastroMestre.Controls, m_campoa, m_tabela, where, true, connectionString);
                 }

@@ -127,10 +127,9 @@ namespace Gestor.User_Controls
                     {
                         case (int)tipo_campo.Etiqueta:
 
-                            // This reuses the caption's "lb" ID in the same panel, which ASP.NET
-                            // reports as a duplicate ID.
+                            // The value's label: "etq" plus the field name, beside the caption's "lb".
                             Label lb = new Label();
-                            lb.ID = string.Format("lb{0}", campo.NOME_CAMPO);
+                            lb.ID = string.Format("etq{0}", campo.NOME_CAMPO);
                             lb.Text = campo.NOME_CAPTION;
                             lb.CssClass = "descricao";
                             pnl.Controls.Add(lb);
@@ -369,7 +368,7 @@ namespace Gestor.User_Controls
                             case (int)tipo_campo.Etiqueta:
 
                                 #region Etiqueta
-                                Label Label = (Label)pnlContent.FindControl(string.Format("lb{0}", campo.NOME_CAMPO));
+                                Label Label = (Label)pnlContent.FindControl(string.Format("etq{0}", campo.NOME_CAMPO));
 
                                 if (Label != null)
                                 {
@@ -420,15 +419,15 @@ namespace Gestor.User_Controls
                                 #endregion
 
                             case (int)tipo_campo.RadioButton:
+                            case (int)tipo_campo.RadioButtonH:
 
                                 #region RadioButton
                                 RadioButtonList rbl = (RadioButtonList)pnlContent.FindControl(string.Format("rbl{0}", campo.NOME_CAMPO));
 
                                 if (rbl != null)
                                 {
-                                    // A value missing from the list falls back to "", which
-                                    // selects nothing because no item has an empty value.
-                                    rbl.SelectedValue = (rbl.Items.FindByValue(campo.VALOR)) != null ? campo.VALOR : "";
+                                    // A value missing from the list selects nothing (index -1).
+                                    rbl.SelectedIndex = rbl.Items.IndexOf(rbl.Items.FindByValue(campo.VALOR));
                                 }
                                 break;
                                 #endregion

@@ -170,7 +170,7 @@ namespace Gestor.User_Controls {
                 string _URl = "";
                 if (_Btn.Attributes["TP"].Equals("LOCAL")) {
                     TextBox _TxtBox = (TextBox)_Principal.FindCtr(this.Controls, _Btn.ID.Replace("dow", "txt"), new TextBox(), false);
-                    _URl = string.Format("/Export.aspx?dow=1&tp={0}&fl={1}", _Btn.Attributes["TP"], _TxtBox.Text);
+                    _URl = string.Format("/Export.aspx?dow=1&tp={0}&fl={1}", _Btn.Attributes["TP"], HttpUtility.UrlEncode(_TxtBox.Text));
                 } else {
                     Image _Img = (Image)_Principal.FindCtr(this.Controls, _Btn.ID.Replace("dow", "imgup"), new Image(), false);
                     //Var
@@ -187,7 +187,7 @@ namespace Gestor.User_Controls {
                         Session["imageBytes"] = _imageBytes;
                     }
                 }
-                string script2 = String.Format("window.open('{0}','', 'resizable=no, menubar=no,scrollbars=no,width=10,heigth=10' );", _URl);
+                string script2 = String.Format("window.open('{0}','', 'resizable=no, menubar=no,scrollbars=no,width=10,heigth=10' );", HttpUtility.JavaScriptStringEncode(_URl));
                 ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "", script2, true);
 
             } catch (Exception ex) {
