@@ -251,25 +251,33 @@ namespace Gestor.Tests
             int nome = Insere(campo, "@t", tabela, "@c", "NOME", "@k", 1, "@r", 0, "@f", null, "@p", null, "@a", 0);
             int amigo = Insere(campo, "@t", tabela, "@c", "AMIGO", "@k", 2, "@r", nome, "@f", "NOME <> '@NM'", "@p", "@NM=NOME", "@a", 0);
             Sql(campo, "@t", tabela, "@c", "GRUPO", "@k", 2, "@r", nome, "@f", null, "@p", null, "@a", amigo);
-            Sql(campo, "@t", tabela, "@c", "CHEFE", "@k", 19, "@r", nome, "@f", null, "@p", null, "@a", amigo);
-            int tela = Insere("INSERT INTO ZTELA (NOME, TIPO_TELA, TABELA_MESTRE, TITULO_MESTRE) VALUES (@n, 1, @t, @n)", "@n", n, "@t", tabela);
+            int tela = Insere("INSERT INTO ZTELA (NOME, TIPO_TELA, TABELA_MESTRE, TITULO_MESTRE, EXIBE_PESQUISA, EXIBE_CADASTRO) VALUES (@n, 1, @t, @n, 1, 1)", "@n", n, "@t", tabela);
             object novoUsuario = Sql("SELECT TELA_NOVO_USUARIO FROM ZSISTEMA");
-            Func<Browser, string> amigos = b => Regex.Match(b.Html, "<select[^>]*name=\"" + Regex.Escape(p + "ddl" + n + "AMIGO") + "\".*?</select>", RegexOptions.Singleline).Value;
-            try
+            Func<Browser, string> amigos = b => Regex.Match(b.Html, "<select[^>]*name=\"[^\"]*ddl" + n + "AMIGO\".*?</select>", RegexOptions.Singleline).Value;
+            Func<Browser> cadastro = () =>
             {
-                Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @t", "@t", tela);
                 var b = new Browser();
                 b.Get("login.aspx");
                 b.Get("login.aspx");
                 b.Post(new Dictionary<string, string>(), button: "ctl00$MainContent$LoginUser$btnCadastro");
-                // Choosing a group, then picking a chief in its lookup, lists the friends other than the name typed.
-                string silva = Regex.Match(b.Html, "<option value=\"(\\d+)\">Silva</option>").Groups[1].Value;
-                b.Post(new Dictionary<string, string> { { p + "txt" + n + "NOME", "O'Brien" }, { p + "ddl" + n + "GRUPO", silva } }, target: p + "ddl" + n + "GRUPO");
-                Assert.Contains(">Silva</option>", amigos(b));
-                Assert.DoesNotContain("Brien", amigos(b));
-                b.Post(new Dictionary<string, string> { { p + "ddl" + n + "AMIGO", "" }, { "__EVENTARGUMENT", "Select$0" } }, target: p + "lk" + n + "CHEFE$gvLockup");
-                Assert.Contains(">Silva</option>", amigos(b));
-                Assert.DoesNotContain("Brien", amigos(b));
+                return b;
+            };
+            try
+            {
+                Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @t", "@t", tela);
+                // Choosing a group, or picking a chief in its lookup on the screen itself, lists the friends other than the name typed.
+                var grupo = cadastro();
+                string silva = Regex.Match(grupo.Html, "<option value=\"(\\d+)\">Silva</option>").Groups[1].Value;
+                grupo.Post(new Dictionary<string, string> { { p + "txt" + n + "NOME", "O'Brien" }, { p + "ddl" + n + "GRUPO", silva } }, target: p + "ddl" + n + "GRUPO");
+                Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @a WHERE TELA_NOVO_USUARIO = @t", "@a", novoUsuario, "@t", tela);
+                Sql(campo, "@t", tabela, "@c", "CHEFE", "@k", 19, "@r", nome, "@f", null, "@p", null, "@a", amigo);
+                var chefe = Admin("CadastroMestreA.aspx?tela=" + tela);
+                chefe.Post(new Dictionary<string, string> { { "ctl00$MainContent$txt" + n + "NOME", "O'Brien" }, { "__EVENTARGUMENT", "Select$0" } }, target: "ctl00$MainContent$lk" + n + "CHEFE$gvLockup");
+                foreach (var b in new[] { grupo, chefe })
+                {
+                    Assert.Contains(">Silva</option>", amigos(b));
+                    Assert.DoesNotContain("Brien", amigos(b));
+                }
             }
             finally
             {
