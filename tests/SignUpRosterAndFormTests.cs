@@ -114,26 +114,26 @@ namespace Gestor.Tests
         }
 
         [Fact]
-        public void ItemsAndMasterFormsShowLabelAndRadioFields()
+        public void ItemsAndMasterFormsShowLabelRadioAndCheckBoxFields()
         {
             const string tipo = "UPDATE ZCAMPOS SET TIPO_CAMPO = @k WHERE NOME_CAMPO = @n AND COD_TABELA = (SELECT COD FROM ZTABELAS WHERE NOME = 'ITENS_ORCAMENTO')";
             Insere("INSERT INTO ITENS_ORCAMENTO (DESCRICAO, QUANTIDADE, VALOR) VALUES (@d, 2, 7)", "@d", marca + "b");
             Insere("INSERT INTO ITENS_ORCAMENTO (DESCRICAO, QUANTIDADE, VALOR) VALUES (@d, NULL, 5)", "@d", marca + "a");
             try
             {
-                // VALOR shown as a label; QUANTIDADE as the radio list of person kinds, then of sexes (horizontal)
+                // VALOR shown as a label; QUANTIDADE as the radio list of person kinds, of sexes (horizontal), then as a check box
                 Sql(tipo, "@k", 0, "@n", "VALOR");
-                foreach (int radio in new[] { 8, 9 })
+                foreach (int quantidade in new[] { 8, 9, 3 })
                 {
-                    Sql(tipo, "@k", radio, "@n", "QUANTIDADE");
+                    Sql(tipo, "@k", quantidade, "@n", "QUANTIDADE");
                     var b = Admin("Default.aspx?item=CadastroItens");
-                    foreach (string linha in new[] { "b", "a" })
+                    foreach (string linha in quantidade == 3 ? new[] { "a" } : new[] { "b", "a" })
                     {
                         var linhas = Regex.Matches(b.Html, "<tr[^>]*>\\s*<td><a[^>]*>Selecionar</a></td>(.*?)</tr>", RegexOptions.Singleline).Cast<Match>().ToList();
                         b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Select$" + linhas.FindIndex(l => l.Value.Contains(marca + linha)) } }, target: Uc + "gvDados");
                         Assert.Equal(marca + linha, Valor(b.Html, "ctl00_MainContent_ucItem_txtDESCRICAO"));
                         Assert.Matches("id=\"ctl00_MainContent_ucItem_etqVALOR\"[^>]*>" + (linha == "b" ? "7" : "5"), b.Html);
-                        b.Form().TryGetValue(Uc + "rblQUANTIDADE", out string marcado);
+                        b.Form().TryGetValue(Uc + (quantidade == 3 ? "chk" : "rbl") + "QUANTIDADE", out string marcado);
                         Assert.Equal(linha == "b" ? "2" : null, marcado);
                     }
                 }

@@ -303,9 +303,9 @@ namespace Gestor.User_Controls
 
                             if (chk != null)
                             {
-                                // Boolean.Parse accepts only "True" or "False", ignoring case and
-                                // surrounding spaces. A null, empty or numeric value throws.
-                                chk.Checked = Boolean.Parse(campo.VALOR);
+                                // Only "True" checks it (ignoring case and surrounding spaces); an empty
+                                // (NULL) or numeric value leaves it unchecked.
+                                chk.Checked = Boolean.TryParse(campo.VALOR, out bool marcado) && marcado;
                             }
                             break;
                             #endregion

@@ -411,9 +411,9 @@ namespace Gestor.User_Controls
 
                                 if (chk != null)
                                 {
-                                    // Throws unless the stored text is "True" or "False", ignoring
-                                    // case and surrounding spaces.
-                                    chk.Checked = Boolean.Parse(campo.VALOR);
+                                    // Only "True" checks it (ignoring case and surrounding spaces); an
+                                    // empty (NULL) or numeric value leaves it unchecked.
+                                    chk.Checked = Boolean.TryParse(campo.VALOR, out bool marcado) && marcado;
                                 }
                                 break;
                                 #endregion
