@@ -507,6 +507,11 @@ namespace Gestor.Tests
             Assert.Equal("Cliente 058", Opcoes(b, "ddl" + T + "CLIENTE")[1]);
             Assert.Matches(";Act.hide\\('ctl00_MainContent_modalLockupPCLIENTE'\\);", b.Html);
 
+            // A name with a quote is searched for like any other.
+            b.Post(new Dictionary<string, string> { { M + "lk" + T + "CLIENTE$txtPesquisa", "O'Brien" } }, button: M + "lk" + T + "CLIENTE$btnPesquisar");
+            Assert.Contains("Nenhum registro encontrado.", Regex.Match(b.Html, "id=\"ctl00_MainContent_" + grade + "\".*?</table>", RegexOptions.Singleline).Value);
+            Assert.DoesNotContain("alert(", b.Html);
+
             // A search keeps to its rows, in their order, from page to page.
             b.Post(new Dictionary<string, string> { { M + "lk" + T + "CLIENTE$txtPesquisa", "Cliente 0" } }, button: M + "lk" + T + "CLIENTE$btnPesquisar");
             b.Post(new Dictionary<string, string> { { "__EVENTARGUMENT", "Page$2" } }, M + lk);

@@ -16,7 +16,7 @@
         <asp:UpdatePanel ID="upResultadoLockup" runat="server" UpdateMode="Conditional">
             <ContentTemplate>
                 <asp:Panel ID="pnlresuldadoLockup" runat="server" ScrollBars="Auto" Style="max-height: 400px">
-                    <asp:SqlDataSource ID="dsLockup" runat="server" ConnectionString="<%$ ConnectionStrings:BDGESTOR %>" DataSourceMode="DataSet">
+                    <asp:SqlDataSource ID="dsLockup" runat="server" ConnectionString="<%$ ConnectionStrings:BDGESTOR %>" DataSourceMode="DataSet" OnFiltering="dsLockup_Filtering">
                         <FilterParameters>
                             <asp:ControlParameter Name="busca" ControlID="txtPesquisa" PropertyName="Text" Type="String" ConvertEmptyStringToNull="false" />
                         </FilterParameters>

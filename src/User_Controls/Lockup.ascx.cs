@@ -392,6 +392,17 @@ namespace Gestor.User_Controls
             }
         }
 
+        // The search text goes into the filter's quoted literal: its quotes are doubled.
+        protected void dsLockup_Filtering(object sender, SqlDataSourceFilteringEventArgs e)
+        {
+            foreach (object chave in new System.Collections.ArrayList(e.ParameterValues.Keys))
+            {
+                string valor = e.ParameterValues[chave] as string;
+                if (valor != null)
+                    e.ParameterValues[chave] = valor.Replace("'", "''");
+            }
+        }
+
         protected void txtPesquisa_TextChanged(object sender, EventArgs e)
         {
             Pesquisar();
