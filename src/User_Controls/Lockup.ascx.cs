@@ -350,6 +350,7 @@ namespace Gestor.User_Controls
                         {
                             string parametros = ddlAfter.Attributes["PARAMETRO_FILTRO"];
                             where = ddlAfter.Attributes["FILTRO"];
+                            List<object> valores = new List<object>();
                             foreach (string p in parametros.Split(new char[] { ',' }).ToList())
                             {
 
@@ -361,10 +362,13 @@ namespace Gestor.User_Controls
                                 {
                                     throw new Exception(string.Format("O parâmetro {0} está vazio", textParametro));
                                 }
-                                where = where.Replace(textParametro, valorCampo.Replace("'", "''"));
+                                //o valor vai como parâmetro do filtro, também onde o filtro o punha entre aspas
+                                where = where.Replace("'" + textParametro + "'", textParametro);
+                                valores.Add(textParametro);
+                                valores.Add(valorCampo);
 
                             }
-                            b.FiltraDrop(upContent.Controls, m_campoa, m_tabela, where, true, CONNECTIONSTRING);
+                            b.FiltraDrop(upContent.Controls, m_campoa, m_tabela, where, true, CONNECTIONSTRING, valores.ToArray());
 
                         }
                         else

@@ -175,6 +175,7 @@ namespace Gestor.User_Controls
                 {
                     string parametros = ddlAfter.Attributes["PARAMETRO_FILTRO"];
                     where = ddlAfter.Attributes["FILTRO"];
+                    List<object> valores = new List<object>();
                     foreach (string p in parametros.Split(new char[] { ',' }).ToList())
                     {
                         string textParametro = p.Split(new char[] { '=' })[0].Trim();
@@ -185,9 +186,12 @@ namespace Gestor.User_Controls
                         {
                             throw new Exception(string.Format("O parâmetro {0} está vazio", textParametro));
                         }
-                        where = where.Replace(textParametro, valorCampo.Replace("'", "''"));
+                        //o valor vai como parâmetro do filtro, também onde o filtro o punha entre aspas
+                        where = where.Replace("'" + textParametro + "'", textParametro);
+                        valores.Add(textParametro);
+                        valores.Add(valorCampo);
                     }
-                    b.FiltraDrop(UpCadastroMestre.Controls, m_campoa, m_tabela, where, true, connectionString);
+                    b.FiltraDrop(UpCadastroMestre.Controls, m_campoa, m_tabela, where, true, connectionString, valores.ToArray());
                 }
                 else
                     if (!string.IsNullOrEmpty(m_campof) && !string.IsNullOrEmpty(m_campoa) && !string.IsNullOrEmpty(m_tabela))
