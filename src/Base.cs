@@ -377,7 +377,8 @@ namespace Gestor
                                             pnlLockup.ID = TrocaCaracter(string.Format("pnlLockup{0}", campo.NOME_CAMPO));
                                             pnlLockup.CssClass = "content_detalhe";
 
-                                            var ucLockup = (User_Controls.Lockup)LoadControl("~/User_Controls/Lockup.ascx");
+                                            // Loaded by the page that runs the request, whose ScriptManager its update panels need.
+                                            var ucLockup = (User_Controls.Lockup)((Page)Context.Handler).LoadControl("~/User_Controls/Lockup.ascx");
                                             ucLockup.ID =TrocaCaracter( string.Format("lk{0}{1}", tabela, campo.NOME_CAMPO));
                                             ucLockup.CONNECTIONSTRING = connectionString;
                                             ucLockup.CAMPOLOCKUP = string.Format("ddl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -1325,7 +1326,8 @@ namespace Gestor
                                 pnlLockup.ID = TrocaCaracter(string.Format("pnlLockup{0}", campo.NOME_CAMPO));
                                 pnlLockup.CssClass = "content_detalhe";
 
-                                var ucLockup = (User_Controls.Lockup)LoadControl("~/User_Controls/Lockup.ascx");
+                                // Loaded by the page that runs the request, whose ScriptManager its update panels need.
+                                var ucLockup = (User_Controls.Lockup)((Page)Context.Handler).LoadControl("~/User_Controls/Lockup.ascx");
                                 ucLockup.ID = TrocaCaracter(string.Format("lk{0}{1}", tabela, campo.NOME_CAMPO));
                                 ucLockup.CONNECTIONSTRING = connectionString;
                                 ucLockup.CAMPOLOCKUP = string.Format("ddl{0}{1}", tabela, campo.NOME_CAMPO);

@@ -276,13 +276,14 @@ namespace Gestor.Tests
             };
             try
             {
+                Sql(campo, "@t", tabela, "@c", "CHEFE", "@k", 19, "@r", nome, "@f", null, "@p", null, "@a", amigo);
                 Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @t", "@t", tela);
                 // Choosing a group, or picking a chief in its lookup on the screen itself, lists the friends other than the name typed.
                 var grupo = cadastro();
+                Assert.Contains("id=\"ctl00_MainContent_CadastroUser_lk" + n + "CHEFE_gvLockup\"", grupo.Html);
                 string silva = Regex.Match(grupo.Html, "<option value=\"(\\d+)\">Silva</option>").Groups[1].Value;
                 grupo.Post(new Dictionary<string, string> { { p + "txt" + n + "NOME", "O'Brien" }, { p + "ddl" + n + "GRUPO", silva } }, target: p + "ddl" + n + "GRUPO");
                 Sql("UPDATE ZSISTEMA SET TELA_NOVO_USUARIO = @a WHERE TELA_NOVO_USUARIO = @t", "@a", novoUsuario, "@t", tela);
-                Sql(campo, "@t", tabela, "@c", "CHEFE", "@k", 19, "@r", nome, "@f", null, "@p", null, "@a", amigo);
                 var chefe = Admin("CadastroMestreA.aspx?tela=" + tela);
                 chefe.Post(new Dictionary<string, string> { { "ctl00$MainContent$txt" + n + "NOME", "O'Brien" }, { "__EVENTARGUMENT", "Select$0" } }, target: "ctl00$MainContent$lk" + n + "CHEFE$gvLockup");
                 foreach (var b in new[] { grupo, chefe })
