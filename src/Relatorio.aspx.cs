@@ -108,11 +108,7 @@ namespace Gestor
 
                         valor = ctr.GetType().GetProperty("Text").GetValue(ctr, null).ToString();
 
-                        // Fora de aspas a marca vira parâmetro do SQL; dentro de um texto entre aspas recebe o valor com as aspas dobradas.
-                        string[] trechos = rel.VISAOBD.Split('\'');
-                        for (int i = 0; i < trechos.Length; i += 2) trechos[i] = trechos[i].Replace(item.PARAMETRO, "@P" + rel.PARAMETROS.IndexOf(item));
-                        valores.AddRange(new object[] { "@P" + rel.PARAMETROS.IndexOf(item), valor });
-                        rel.VISAOBD = string.Join("'", trechos).Replace(item.PARAMETRO, valor.Replace("'", "''"));
+                        rel.TrocaParametro(item, valor, valores);
                     }
 
                     DataSet ds = rel.GetDados(connectionString, rel.VISAOBD, valores.ToArray());

@@ -53,6 +53,20 @@ namespace Gestor.Classes
             return lista;
         }
 
+        /// <summary>
+        /// Troca em VISAOBD a marca do parâmetro item pelo valor: fora de aspas pelo parâmetro do SQL @P e a
+        /// posição do item, cujo par nome, valor vai para valores; dentro de um texto entre aspas pelo valor com
+        /// as aspas dobradas.
+        /// </summary>
+        public void TrocaParametro(ParametroRPT item, string valor, List<object> valores)
+        {
+            string nome = "@P" + PARAMETROS.IndexOf(item);
+            string[] trechos = VISAOBD.Split('\'');
+            for (int i = 0; i < trechos.Length; i += 2) trechos[i] = trechos[i].Replace(item.PARAMETRO, nome);
+            valores.AddRange(new object[] { nome, valor });
+            VISAOBD = string.Join("'", trechos).Replace(item.PARAMETRO, valor.Replace("'", "''"));
+        }
+
         /// <summary>Roda o SQL do relatório (marcas já trocadas pela página) com os parâmetros dados em pares nome, valor.</summary>
         public DataSet GetDados(string connectionString, string sql, params object[] parametros)
         {

@@ -102,12 +102,7 @@ namespace Gestor.Relatorios
                         string nome = u.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
                         object ctrValor = new Base().FindCtr(pnlContent.Controls, nome, new object(), false);
                         strValor = ctrValor.GetType().GetProperty("Text").GetValue(ctrValor, null).ToString();
-                        // Fora de aspas a marca vira parâmetro do SQL; dentro de um texto entre aspas recebe o valor com as aspas dobradas.
-                        string[] trechos = rel.VISAOBD.Split('\'');
-                        for (int i = 0; i < trechos.Length; i += 2) trechos[i] = trechos[i].Replace(item.PARAMETRO, "@P" + rel.PARAMETROS.IndexOf(item));
-                        valores.AddRange(new object[] { "@P" + rel.PARAMETROS.IndexOf(item), strValor });
-                        strValor = strValor.Replace("'", "''");
-                        rel.VISAOBD = string.Join("'", trechos).Replace(item.PARAMETRO, strValor);
+                        rel.TrocaParametro(item, strValor, valores);
                     }
 
                     DataSet ds = rel.GetDados(connectionString, rel.VISAOBD, valores.ToArray());
