@@ -220,17 +220,17 @@ namespace Gestor.User_Controls
                         }
                     }
 
+                    if (!regAux.ToString().Equals(string.Empty))
+                    {
+                        objBase.HandlerMessage(String.Format("Atenção! Não foi possível excluir os seguintes registros. Existem informações relacionadas.<br />{0}", regAux.ToString()));
+                    }
+                    else if (cont > 0)
+                    {
+                        objBase.HandlerMessage("Registros excluídos com sucesso!");
+                        telaPai.SelectRegistro(0, false);
+                    }
                     if (cont > 0)
                     {
-                        if (!regAux.ToString().Equals(string.Empty))
-                        {
-                            objBase.HandlerMessage(String.Format("Atenção! Não foi possível excluir os seguintes registros. Existem informações relacionadas.<br />{0}", regAux.ToString()));
-                        }
-                        else
-                        {
-                            objBase.HandlerMessage("Registros excluídos com sucesso!");
-                            telaPai.SelectRegistro(0, false);
-                        }
                         //EXEC POS EXCLUIR REGISTRO WS
                         Classes.tabela tabela = new Classes.tabela().Get_tabelaByName(NOMETABELA, CONNECTIONSTRING);
                         List<Classes.WsTela> lstWsTela = new Classes.WsTela().GetServicosTabela(connectionString, tabela.COD.ToString());
@@ -242,10 +242,6 @@ namespace Gestor.User_Controls
                                 objBase2.ExecutaProcessoWs("", objWsTela, Page.Controls, "pnlContentDetalhe");
                             }
                         }
-                    }
-                    else if (!regAux.Equals(string.Empty))
-                    {
-                        objBase.HandlerMessage(String.Format("Atenção! Não foi possível excluir os seguintes registros. Existem informações relacionadas.<br />{0}", regAux));
                     }
                 }
             }
