@@ -417,7 +417,7 @@ namespace Gestor
             {
                 foreach (var campo in fichamestre.CAMPOS)
                 {
-                    if (campo.TIPO_CAMPO == 17)
+                    if (campo.TIPO_CAMPO == (int)tipo_campo.FOTO)
                     {
                         Image img = (Image)FindCtr(upcontet.Controls, string.Format("imgup{0}{1}", TELA.NOME_TB_MESTRE, campo.NOME_CAMPO), new Image(), false);
                         if (img.Attributes.Count > 0)
@@ -605,7 +605,7 @@ namespace Gestor
                 {
                     foreach (var campo in fichamestre.CAMPOS)
                     {
-                        if (campo.TIPO_CAMPO == 17)
+                        if (campo.TIPO_CAMPO == (int)tipo_campo.FOTO)
                         {
                             Image img = (Image)FindCtr(upcontet.Controls, string.Format("imgup{0}{1}", TELA.NOME_TB_MESTRE, campo.NOME_CAMPO), new Image(), false);
                             if (img.Attributes.Count > 0)
@@ -625,7 +625,7 @@ namespace Gestor
                         {
                             foreach (var campo in fichamestre.CAMPOS)
                             {
-                                if (campo.TIPO_CAMPO == 17)
+                                if (campo.TIPO_CAMPO == (int)tipo_campo.FOTO)
                                 {
                                     Image img = (Image)FindCtr(upcontet.Controls, string.Format("imgup{0}{1}", TELA.NOME_TB_MESTRE, campo.NOME_CAMPO), new Image(), false);
                                     if (img.Attributes.Count > 0)

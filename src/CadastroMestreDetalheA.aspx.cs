@@ -505,7 +505,7 @@ namespace Gestor
                     {
                         foreach (campo_tela campo in ficha.CAMPOS)
                         {
-                            if (campo.TIPO_CAMPO == 2)
+                            if (campo.TIPO_CAMPO == (int)tipo_campo.LISTA)
                             {
                                 DropDownList ddl = (DropDownList)FindCtr(uc.Controls, string.Format("ddl{0}{1}", uc.NOMETABELA, campo.NOME_CAMPO), new DropDownList());
                                 if (ddl.ID != null)
