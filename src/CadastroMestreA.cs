@@ -345,18 +345,17 @@ namespace Gestor
                     List<object> valores = new List<object>();
                     foreach (var par in parametros.Split(',').ToList())
                     {
-                        string as1 = par.Split('=')[0].Trim();
-                        string as2 = par.Split('=')[1].Trim();
-                        string par1 = "";
-                        par1 = GetValueCampo(UpCadastroMestre.Controls, as2);
-                        if (string.IsNullOrEmpty(par1))
+                        string nomeParametro = par.Split('=')[0].Trim();
+                        string idCampo = par.Split('=')[1].Trim();
+                        string valor = GetValueCampo(UpCadastroMestre.Controls, idCampo);
+                        if (string.IsNullOrEmpty(valor))
                         {
-                            throw new Exception(string.Format("O parâmetro {0} está vazio", as1));
+                            throw new Exception(string.Format("O parâmetro {0} está vazio", nomeParametro));
                         }
                         //o valor vai como parâmetro do filtro, também onde o filtro o punha entre aspas
-                        filtro = filtro.Replace("'" + as1 + "'", as1);
-                        valores.Add(as1);
-                        valores.Add(par1);
+                        filtro = filtro.Replace("'" + nomeParametro + "'", nomeParametro);
+                        valores.Add(nomeParametro);
+                        valores.Add(valor);
                     }
                     FiltraDrop(UpCadastroMestre.Controls, campoA, tabela, filtro, true, CONNECTIONSTRING, valores.ToArray());
                 }
