@@ -348,8 +348,7 @@ namespace Gestor
                     {
                         string par = param.Split('=')[0].Trim();
                         string idcampo = param.Split('=')[1].Trim();
-                        string valor = "";
-                        valor = GetValueCampo(UpCadastroMestre.Controls, idcampo);
+                        string valor = GetValueCampo(UpCadastroMestre.Controls, idcampo);
                         if (string.IsNullOrEmpty(valor))
                             throw new Exception(string.Format("O parâmetro {0} está vazio", par));
 
@@ -523,7 +522,7 @@ namespace Gestor
 
                                         if (Filtro.Contains("@"))
                                         {
-                                            List<string> FiltrosParametros = ddl.Attributes["PARAMETRO_FILTRO"].Split(',').ToList(); ;
+                                            List<string> FiltrosParametros = ddl.Attributes["PARAMETRO_FILTRO"].Split(',').ToList();
                                             foreach (string param in FiltrosParametros)
                                             {
                                                 string par = param.Split('=')[0].Trim();
@@ -614,7 +613,7 @@ namespace Gestor
                     {
                         foreach (var cell in this.gvDadosMestre.HeaderRow.Cells)
                         {
-                            string campo = ((DataControlFieldCell)((TableCell)cell)).ContainingField.SortExpression;
+                            string campo = ((DataControlFieldCell)cell).ContainingField.SortExpression;
                             if (!string.IsNullOrEmpty(campo) && !campo.Equals("COD"))
                             {
                                 FiltroTextoGeral += " OR CONVERT([" + campo + "],'System.String') LIKE '%{0}%'";
