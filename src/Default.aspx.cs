@@ -146,7 +146,7 @@ public partial class Default : Gestor.Base
         }
         catch (Exception ex)
         {
-            PRINCIPAL.HandlerMessage(ex.Message.ToString());
+            PRINCIPAL.HandlerMessage(ex.Message);
            
         }
 	}
@@ -162,8 +162,7 @@ public partial class Default : Gestor.Base
         try
         {
             compiler.Compile(code: "public class Hello { public static string Say() { return \"hello\"; } }");
-            var jjj = compiler.Run("Hello", "Say", new object[0]);
-            string s = (string)jjj;
+            string s = (string)compiler.Run("Hello", "Say", new object[0]);
         }
         finally
         {
