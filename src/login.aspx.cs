@@ -139,8 +139,7 @@ public partial class Login : System.Web.UI.Page
     public DateTime HrBrasilia (){
         DateTime utcDateTime = DateTime.UtcNow;
         TimeZoneInfo eastZone = TimeZoneInfo.FindSystemTimeZoneById("E. South America Standard Time");
-        DateTime easternTime = TimeZoneInfo.ConvertTimeFromUtc(utcDateTime, eastZone);
-        return easternTime;
+        return TimeZoneInfo.ConvertTimeFromUtc(utcDateTime, eastZone);
     }
 
     public void HandlerMessage(string message)
