@@ -123,7 +123,7 @@ namespace Gestor
                         Response.AddHeader("Content-Disposition",  "attachment; filename=" + Filename);
                         Response.AddHeader("Content-Length", array.Length.ToString());
                         Response.ContentType = string.Format("image/{0}" ,Filename.ToString().Substring(len - 3, 3));
-                        Response.BinaryWrite(array.ToArray());
+                        Response.BinaryWrite(array);
                         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", "window.close();", true);
                         Response.End();
                     }
