@@ -278,7 +278,7 @@ namespace Gestor
                 }
                 // t is one-based so that 0 or a missing value leaves the default tab; t=3 opens
                 // the third tab.
-                short tabIndex = string.IsNullOrEmpty(this.Request["t"]) ? short.Parse("0") : short.Parse(this.Request["t"]);
+                short tabIndex = string.IsNullOrEmpty(this.Request["t"]) ? (short)0 : short.Parse(this.Request["t"]);
                 if (tabIndex > 0)
                 {
                     TabMenu.ActiveTabIndex = Convert.ToInt16(tabIndex - 1);
@@ -464,7 +464,7 @@ namespace Gestor
                 }
                 // Same one-based rule as the tab strip: t=2 opens the second pane, and 0 or none
                 // keeps the default.
-                short selectedIndex = string.IsNullOrEmpty(this.Request["t"]) ? short.Parse("0") : short.Parse(this.Request["t"]);
+                short selectedIndex = string.IsNullOrEmpty(this.Request["t"]) ? (short)0 : short.Parse(this.Request["t"]);
                 if (selectedIndex > 0)
                 {
                     AccordionMenu.SelectedIndex = (selectedIndex - 1);
