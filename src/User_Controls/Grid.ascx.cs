@@ -110,7 +110,7 @@ namespace Gestor.User_Controls
                             {
                                 foreach (Classes.campo_tela campo_tela in ficha_tab_campo.CAMPOS)
                                 {
-                                    if (campo_tela.TIPO_CAMPO == 2)
+                                    if (campo_tela.TIPO_CAMPO == (int)Classes.tipo_campo.ListaCombo)
                                     {
                                         DropDownList ddlDetalhe = (DropDownList)telaPai.FindCtr(detalhes.Controls,
                                                                          string.Format("ddl{0}{1}", detalhes.NOMETABELA, campo_tela.NOME_CAMPO), new DropDownList());

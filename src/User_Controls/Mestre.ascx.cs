@@ -123,8 +123,7 @@ namespace Gestor.User_Controls
                     if (item.EXEC_CAMPO > 0)
                     {
                         campo_tela CampoTabela = campos.Where(c => c.COD.Equals(item.EXEC_CAMPO)).FirstOrDefault();
-                        int tipoCampo = CampoTabela.TIPO_CAMPO;
-                        if (tipoCampo == 1)
+                        if (CampoTabela.TIPO_CAMPO == (int)tipo_campo.CaixaTexto)
                         {
                             string formatid = string.Format("txt{0}{0}", TELA.NOME_TB_MESTRE, CampoTabela.NOME_CAMPO);
                             TextBox txtF = (TextBox)b1.FindCtr(UpCadastroMestre.Controls, CampoTabela.NOME_CAMPO, new TextBox(), false);
