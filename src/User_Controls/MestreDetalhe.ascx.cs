@@ -213,38 +213,38 @@ namespace Gestor.User_Controls
                             break; //Fim Caixa Verificação
 
                         case (int)tipo_campo.RadioButton:
-                            RadioButtonList rblSexo = new RadioButtonList();
-                            rblSexo.ID = string.Format("rbl{0}", campo.NOME_CAMPO);
-                            rblSexo.Text = campo.NOME_CAPTION;
-                            rblSexo.CssClass = "valor";
-                            rblSexo.Width = campo.TAMANHO_CAMPO;
-                            rblSexo.Enabled = campo.EDITAVEL;
-                            rblSexo.RepeatDirection = RepeatDirection.Horizontal;
+                            RadioButtonList rbl = new RadioButtonList();
+                            rbl.ID = string.Format("rbl{0}", campo.NOME_CAMPO);
+                            rbl.Text = campo.NOME_CAPTION;
+                            rbl.CssClass = "valor";
+                            rbl.Width = campo.TAMANHO_CAMPO;
+                            rbl.Enabled = campo.EDITAVEL;
+                            rbl.RepeatDirection = RepeatDirection.Horizontal;
 
-                            // The list is named rblSexo but filled from tipo_pessoa. Item values
-                            // are the numeric codes as text.
+                            // Choices come from tipo_pessoa. Item values are the numeric codes as
+                            // text.
                             foreach (string item in Enum.GetNames(typeof(tipo_pessoa)))
                             {
                                 short cod = Convert.ToInt16(Enum.Parse(typeof(tipo_pessoa), item));
                                 string desc = Classes.Enum<tipo_pessoa>.Description((tipo_pessoa)Enum.Parse(typeof(tipo_pessoa), item));
-                                rblSexo.Items.Add(new ListItem(desc, cod.ToString()));
+                                rbl.Items.Add(new ListItem(desc, cod.ToString()));
                             }
-                            rblSexo.AutoPostBack = true;
-                            rblSexo.EnableViewState = true;
-                            pnl.Controls.Add(rblSexo);
+                            rbl.AutoPostBack = true;
+                            rbl.EnableViewState = true;
+                            pnl.Controls.Add(rbl);
                             // Adiciona Item  Selecionado
-                            rblSexo.SelectedIndex = 0;
+                            rbl.SelectedIndex = 0;
 
                             if (campo.EDITAVEL && campo.OBRIGATORIO)
                             {
 
-                                RequiredFieldValidator rfvrblSexo = new RequiredFieldValidator();
-                                rfvrblSexo.ID = string.Format("rf{0}", campo.NOME_CAMPO);
-                                rfvrblSexo.ControlToValidate = rblSexo.ID;
-                                rfvrblSexo.ErrorMessage = "*OBRIGATÓRIO";
-                                rfvrblSexo.ValidationGroup = "salvar";
-                                rfvrblSexo.CssClass = "obrigatorio";
-                                pnl.Controls.Add(rfvrblSexo);
+                                RequiredFieldValidator rfvrbl = new RequiredFieldValidator();
+                                rfvrbl.ID = string.Format("rf{0}", campo.NOME_CAMPO);
+                                rfvrbl.ControlToValidate = rbl.ID;
+                                rfvrbl.ErrorMessage = "*OBRIGATÓRIO";
+                                rfvrbl.ValidationGroup = "salvar";
+                                rfvrbl.CssClass = "obrigatorio";
+                                pnl.Controls.Add(rfvrbl);
 
                             }
 
