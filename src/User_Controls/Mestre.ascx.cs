@@ -254,12 +254,12 @@ namespace Gestor.User_Controls
                         HandlerMessage("Informação salva com sucesso!");
                     }
                     List<WsTela> servicos = new Classes.WsTela().GetServicosTela(connectionString, TELA.COD.ToString());
-                    Base baseRequiredFiels = new Base();
+                    Base objBase = new Base();
                     foreach (var item in servicos)
                     {
                         if (item.EXEC_SALVAR_REGISTRO)
                         {
-                            baseRequiredFiels.ExecutaProcessoWs("", item, this.Page.Controls, "UpCadastroMestre");
+                            objBase.ExecutaProcessoWs("", item, this.Page.Controls, "UpCadastroMestre");
                         }
                     }
                     mpeCadastro.Hide();
@@ -278,12 +278,12 @@ namespace Gestor.User_Controls
         public void Show()
         {
             List<WsTela> servicos = new Classes.WsTela().GetServicosTela(connectionString, TELA.COD.ToString());
-            Base baseRequiredFiels = new Base();
+            Base objBase = new Base();
             foreach (var item in servicos)
             {
                 if (item.EXEC_INSERIR_REGISTRO)
                 {
-                    baseRequiredFiels.ExecutaProcessoWs("", item, this.Page.Controls, "UpCadastroMestre");
+                    objBase.ExecutaProcessoWs("", item, this.Page.Controls, "UpCadastroMestre");
                 }
             }
 
