@@ -122,7 +122,7 @@ namespace Gestor.User_Controls
                                             {
                                                 if (filtro.Contains("$"))
                                                 {
-                                                    string cmp = filtro.Split(' ')[0].ToString();
+                                                    string cmp = filtro.Split(' ')[0];
                                                     DropDownList ddlPaiFiltro = (DropDownList)telaPai.FindCtr(detalhes.Controls,
                                                                                      string.Format("ddl{0}{1}", detalhes.NOMETABELA, cmp), new DropDownList());
                                                     ////SE FILTRO TIVER DROP PAI PREENCHE DROPI COM VALOR SELECIONADO, SENAO LIMPA DROP DEPENDENTE
@@ -220,9 +220,9 @@ namespace Gestor.User_Controls
                         }
                     }
 
-                    if (!regAux.ToString().Equals(string.Empty))
+                    if (!regAux.Equals(string.Empty))
                     {
-                        objBase.HandlerMessage(String.Format("Atenção! Não foi possível excluir os seguintes registros. Existem informações relacionadas.<br />{0}", regAux.ToString()));
+                        objBase.HandlerMessage(String.Format("Atenção! Não foi possível excluir os seguintes registros. Existem informações relacionadas.<br />{0}", regAux));
                     }
                     else if (cont > 0)
                     {

@@ -340,7 +340,7 @@ namespace Gestor.User_Controls
                     if (ddlP != null)
                     {
                         string where = string.Empty;
-                        ddlP.GetType().GetProperty("Text").SetValue(ddlP, valueKey.ToString(), null);
+                        ddlP.GetType().GetProperty("Text").SetValue(ddlP, valueKey, null);
                         string m_campof = ddlP.Attributes["CAMPOF"];
                         string m_campoa = ddlP.Attributes["CAMPOA"];
                         string m_tabela = ddlP.Attributes["TABELA"];
