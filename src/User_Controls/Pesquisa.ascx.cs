@@ -131,7 +131,7 @@ namespace Gestor.User_Controls {
                     WHERE = WHERE + (!string.IsNullOrEmpty(WHERE.Trim()) ? "AND " : "") + FILTRO;
                 }
                 if (!string.IsNullOrEmpty(WHERE)) {
-                    WHERE = " ".Trim() + " WHERE " + WHERE;
+                    WHERE = " WHERE " + WHERE;
                 }
 
                 ViewState["WHERE"] = WHERE;
