@@ -56,9 +56,7 @@ namespace Gestor.User_Controls
             {
                 //PREENCHE CAMPOS COM WS ABRIRTELA
                 List<Classes.WsTela> lstWsTela = new Classes.WsTela().GetServicosTabela(connectionString, idTabela.ToString());
-                Base objBase = new Base()
-                {
-                };
+                Base objBase = new Base();
 
                 foreach (Classes.WsTela objWsTela in lstWsTela)
                 {

@@ -415,7 +415,7 @@ namespace Gestor.User_Controls
             }
             if (CAMPOS_LISTA != null)
             {
-                CarregaLista(e.SortExpression, e.SortDirection, Convert.ToString(this.ViewState["RowFilter"])); ;
+                CarregaLista(e.SortExpression, e.SortDirection, Convert.ToString(this.ViewState["RowFilter"]));
             }
         }
 

@@ -44,7 +44,7 @@ namespace Gestor.User_Controls {
                 if (TipoUpload.Equals(tipo_upload.WEB.ToString())) {
                     byte[] _ImgStream = _Up.FileBytes;
                     Image _Img = (Image)_Principal.FindCtr(_Btn.Page.Controls, "imgup" + this.ID.Replace("fup", ""), new Image(), false);
-                    _Img.ImageUrl = "data:image/jpeg;base64," + Convert.ToBase64String(_ImgStream); ;
+                    _Img.ImageUrl = "data:image/jpeg;base64," + Convert.ToBase64String(_ImgStream);
                     _Img.Attributes["ValorSalvo"] = "";
                 } else {
                     TextBox txt = (TextBox)_Principal.FindCtr(_Btn.Page.Controls, string.Format("txt{0}{1}", Tabela, Campo), new TextBox(), false);
