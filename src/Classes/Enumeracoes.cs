@@ -80,7 +80,7 @@ namespace Gestor.Classes
         [Description("Tipo de evento")] TIPO_EVENTO = 10
     }
 
-    /// <summary>Record values of the engine's V1 fill/save/clear (Base.4.cs), in the code space of tipo_campo.</summary>
+    /// <summary>Record values of the engine's V1 fill/save/clear (Base.Registro.cs), in the code space of tipo_campo.</summary>
     public enum TpCampos
     {
         [Description("Rótulo")] lb = 0,

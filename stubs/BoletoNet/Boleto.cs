@@ -1,6 +1,6 @@
 // Stands in for the BoletoNet library (not its source): the slip's data (Boleto, Cedente, Sacado,
 // Endereco, instructions, document species, Banco) and the Caixa (104) SIGCB barcode arithmetic,
-// written from Gestor's callers (Base.4.cs GeraBoleto, BolCaixa.aspx.cs) and the Febraban rules.
+// written from Gestor's callers (Base.Registro.cs GeraBoleto, BolCaixa.aspx.cs) and the Febraban rules.
 //
 // Barcode (44 digits, Febraban): 1-3 bank, 4 currency (9 = real), 5 general DV (modulo 11, weights
 // 2..9 from the right over the other 43 digits; a result of 0, 10 or 11 becomes 1), 6-9 due-date
