@@ -88,8 +88,8 @@ namespace Gestor
                                         using System.Web.UI;
                                         using System.Web.UI.WebControls;
                                         using AjaxControlToolkit;
-                                        namespace ixtezo{                                      
-                                      public class class1{
+                                        namespace Comando{                                      
+                                      public class Avaliador{
                                       public void Evaluate(double valor,ref TextBox txt2)
                                       { 
                                         
@@ -109,8 +109,8 @@ namespace Gestor
                 throw new ArgumentException(erro + "\r\n\r\n");
             }
 
-            System.Reflection.MethodInfo main = results.CompiledAssembly.GetType("ixtezo.class1").GetMethod("Evaluate");
-            main.Invoke(results.CompiledAssembly.CreateInstance("ixtezo.class1"), new object[] { dblCustoUnitario, tbx });
+            System.Reflection.MethodInfo main = results.CompiledAssembly.GetType("Comando.Avaliador").GetMethod("Evaluate");
+            main.Invoke(results.CompiledAssembly.CreateInstance("Comando.Avaliador"), new object[] { dblCustoUnitario, tbx });
         }
 
         /// <summary>
