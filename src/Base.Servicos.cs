@@ -62,10 +62,10 @@ namespace Gestor
         {
 
             //inicializando valores validade -> update
-            double dblCustoUnitario = 0;
+            double dblValor = 0;
 
             //convertendo validade no tipo double
-            double.TryParse(command, out dblCustoUnitario);
+            double.TryParse(command, out dblValor);
 
             //declarando variaveis principais dinamicas
             Microsoft.CSharp.CSharpCodeProvider provider = new Microsoft.CSharp.CSharpCodeProvider(); // definindo o tipo de  codigo 
@@ -110,7 +110,7 @@ namespace Gestor
             }
 
             System.Reflection.MethodInfo main = results.CompiledAssembly.GetType("Comando.Avaliador").GetMethod("Evaluate");
-            main.Invoke(results.CompiledAssembly.CreateInstance("Comando.Avaliador"), new object[] { dblCustoUnitario, tbx });
+            main.Invoke(results.CompiledAssembly.CreateInstance("Comando.Avaliador"), new object[] { dblValor, tbx });
         }
 
         /// <summary>
