@@ -255,7 +255,7 @@ namespace Gestor
             results[0] = "teste";// passa argumento
 
             //trecho de codigo que invoca o webservice
-            object retorno = CallWebService(link, "MeuServiço", metodo, (object[])results);
+            object retorno = CallWebService(link, "MeuServiço", metodo, results);
 
             //se o retorno foi diferente de nulo, converte o resultado para string e retorna essa string
             if (retorno != null)
@@ -287,7 +287,6 @@ namespace Gestor
 
                 XmlDocument xDocAux = new XmlDocument();
                 xDocAux.LoadXml(xml);
-                string xDocAuxRetorno = xDocAux.OuterXml;
 
                 mywsRum.Invoke(xml);
                 retorno = mywsRum.ResultString;
