@@ -60,13 +60,11 @@ namespace Gestor
         public object Run(string typeName, string methodName, object[] args)
         {
 
-            object retorno = assembly.GetType(typeName).InvokeMember(methodName,
-                                                  BindingFlags.InvokeMethod,
-                                                  null,
-                                                  assembly,
-                                                  args);
-
-            return retorno;
+            return assembly.GetType(typeName).InvokeMember(methodName,
+                                        BindingFlags.InvokeMethod,
+                                        null,
+                                        assembly,
+                                        args);
         }
 
 
