@@ -54,12 +54,12 @@ namespace Gestor
 
                         switch (campo.TIPO_CAMPO)
                         {
-                            case 0:
+                            case (int)tipo_campo.TITULO:
                                 {
 
                                 }
                                 break;
-                            case 1: // TEXTO
+                            case (int)tipo_campo.TEXTO:
                                 {
                                     var txt = new TextBox();
 
@@ -231,7 +231,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 16: // TEXTO MULTI LINHAS
+                            case (int)tipo_campo.MULTILINHAS:
                                 {
                                     var txt = new TextBox();
 
@@ -270,7 +270,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 2: // TIPO DROPDOWN
+                            case (int)tipo_campo.LISTA: // TIPO DROPDOWN
                                 {
                                     var ddl = new DropDownList();
                                     ddl.ID = string.Format("ddl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -593,7 +593,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 4: // CHECKBOXLIST
+                            case (int)tipo_campo.MULTIPLA: // CHECKBOXLIST
                                 {
                                     var chkl = new CheckBoxList();
                                     chkl.ID = string.Format("chkl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -788,7 +788,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 3: // CHECKBOX
+                            case (int)tipo_campo.BIT: // CHECKBOX
                                 {
                                     var chk = new CheckBox();
                                     chk.ID = string.Format("chk{0}{1}", tabela, campo.NOME_CAMPO);
@@ -803,7 +803,7 @@ namespace Gestor
                                     pl.Controls.Add(chk);
                                 }
                                 break;
-                            case 8: // RADIOBUTTONLIST TIPO PESSOA
+                            case (int)tipo_campo.ENUM_E_REL: // RADIOBUTTONLIST TIPO PESSOA
                                 {
                                     var rbl = new RadioButtonList();
                                     rbl.ID = string.Format("rbl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -851,7 +851,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 9: // RADIOBUTTONLIST SEXO
+                            case (int)tipo_campo.ENUM_E_REL_MULTIPLA: // RADIOBUTTONLIST SEXO
                                 {
                                     var rbl = new RadioButtonList();
                                     rbl.ID = string.Format("rbl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -891,7 +891,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 10: // DATA
+                            case (int)tipo_campo.DATA:
                                 {
                                     var txt = new TextBox();
                                     txt.ID = string.Format("txt{0}{1}", tabela, campo.NOME_CAMPO);
@@ -956,7 +956,7 @@ namespace Gestor
                                 }
 
                                 break;
-                            case 11: // HORA
+                            case (int)tipo_campo.HORA:
                                 {
                                     var txt = new TextBox();
                                     txt.ID = string.Format("txt{0}{1}", tabela, campo.NOME_CAMPO);
@@ -994,7 +994,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 12: // TEXTO SENHA
+                            case (int)tipo_campo.SENHA:
                                 {
                                     var txt = new TextBox();
 
@@ -1061,7 +1061,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 13: // DECIMAL
+                            case (int)tipo_campo.DECIMAL:
 
                                 {
                                     var txt = new TextBox();
@@ -1119,7 +1119,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 14: // HTML
+                            case (int)tipo_campo.HTML:
 
                                 {
                                     var htm = new Editor();
@@ -1153,7 +1153,7 @@ namespace Gestor
                                 }
 
                                 break;
-                            case 17: // FOTO
+                            case (int)tipo_campo.FOTO:
 
                                 {
                                     var uc = (User_Controls.UcUpload) LoadControl("~/User_Controls/UcUpload.ascx");
@@ -1205,7 +1205,7 @@ namespace Gestor
                                     pl.Controls.Add(btnDownload);
                                 }
                                 break;
-                            case 18:// ARQUIVOS
+                            case (int)tipo_campo.ARQUIVO:
 
                             {
                                 var txt = new TextBox();
@@ -1266,7 +1266,7 @@ namespace Gestor
 
                             }
                             break;
-                            case 19: // TIPO DROPDOWN PARA FUNÇÃO SEM VALORES
+                            case (int)tipo_campo.LISTA_PESQUISA: // TIPO DROPDOWN PARA FUNÇÃO SEM VALORES
 
                             {
                                 var ddl = new DropDownList();
