@@ -152,7 +152,7 @@ namespace Gestor
                                         // lost focus, so an untouched box is already empty.
                                         switch (campo.MASCARA)
                                         {
-                                            case 3:
+                                            case (int)Mascara.CEP:
                                                 msk.Mask = @"99999\-999";
                                                 // The prompt string must match the mask character
                                                 // for character, with underscores in place of 9s,
@@ -160,15 +160,15 @@ namespace Gestor
                                                 // it.
                                                 mascara = "_____-___";
                                                 break;
-                                            case 2:
+                                            case (int)Mascara.CNPJ:
                                                 msk.Mask = @"99\.999\.999\/9999\-99";
                                                 mascara = "__.___.___/____-__";
                                                 break;
-                                            case 1:
+                                            case (int)Mascara.CPF:
                                                 msk.Mask = @"999\.999\.999\-99";
                                                 mascara = "___.___.___-__";
                                                 break;
-                                            case 5:
+                                            case (int)Mascara.DECIMAL:
                                                 msk.Mask = "9\\.999\\.999.99";
                                                 msk.MaskType = MaskedEditType.Number;
                                                 msk.AutoComplete = false;
@@ -177,7 +177,7 @@ namespace Gestor
                                                 msk.AcceptNegative = MaskedEditShowSymbol.Left;
                                                 msk.ClearMaskOnLostFocus = true;
                                                 break;
-                                            case 10:
+                                            case (int)Mascara.PRODUTO:
                                                 msk.Mask = "999999.99";
                                                 msk.MaskType = MaskedEditType.Number;
                                                 msk.InputDirection = MaskedEditInputDirection.LeftToRight;
@@ -185,14 +185,14 @@ namespace Gestor
                                                 msk.ClipboardEnabled = true;
                                                 msk.ClearMaskOnLostFocus = true;
                                                 break;
-                                            case 4:
+                                            case (int)Mascara.TELEFONE:
                                                 msk.Mask = @"(99)NNNNNNNNNN";
                                                 // Filtered lets "-" be typed in the N positions of
                                                 // the phone mask.
                                                 msk.Filtered = "-";
                                                 mascara = "(__)__________";
                                                 break;
-                                            case 6:
+                                            case (int)Mascara.INTEIRO:
                                                 msk.Mask = @"999999999";
                                                 msk.MaskType = MaskedEditType.None;
                                                 msk.InputDirection = MaskedEditInputDirection.RightToLeft;
@@ -202,7 +202,7 @@ namespace Gestor
                                                 msk.PromptCharacter = "";
                                                 msk.ClearMaskOnLostFocus = true;
                                                 break;
-                                            case 8:
+                                            case (int)Mascara.HORA:
                                                 msk.Mask = @"99:99:99";
                                                 msk.MaskType = MaskedEditType.Time;
                                                 msk.AcceptAMPM = false;
