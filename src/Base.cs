@@ -435,7 +435,7 @@ namespace Gestor
                                         {
                                             switch (campo.ID_ENUM)
                                             {
-                                                case 1:
+                                                case (int)ID_ENUM.LISTA_ENUM:
                                                     string[] names = Enum.GetNames(typeof(lista_enum));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -454,7 +454,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 2:
+                                                case (int)ID_ENUM.TIPO_CAMPO:
                                                     names = Enum.GetNames(typeof(tipo_campo));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -467,7 +467,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 3:
+                                                case (int)ID_ENUM.TIPO_PESSOA:
                                                     names = Enum.GetNames(typeof(tipo_pessoa));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -480,7 +480,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 4:
+                                                case (int)ID_ENUM.SEXO:
                                                     names = Enum.GetNames(typeof(sexo));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -493,7 +493,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 5:
+                                                case (int)ID_ENUM.UF:
                                                     names = Enum.GetNames(typeof(UF));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -506,7 +506,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 6:
+                                                case (int)ID_ENUM.TIPO_CADASTRO:
                                                     names = Enum.GetNames(typeof(tipo_cadastro));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -519,7 +519,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 7:
+                                                case (int)ID_ENUM.MASCARA:
                                                     names = Enum.GetNames(typeof(Mascara));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -532,7 +532,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 8:
+                                                case (int)ID_ENUM.TIPO_ACESSO:
                                                     names = Enum.GetNames(typeof(tipo_funcao));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -545,7 +545,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 9:
+                                                case (int)ID_ENUM.TIPO_RELATORIO:
                                                     names = Enum.GetNames(typeof(tipo_relatorio));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -558,7 +558,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 10:
+                                                case (int)ID_ENUM.TIPO_EVENTO:
                                                     names = Enum.GetNames(typeof(acao_evento));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -652,7 +652,7 @@ namespace Gestor
                                         {
                                             switch (campo.ID_ENUM)
                                             {
-                                                case 1:
+                                                case (int)ID_ENUM.LISTA_ENUM:
                                                     string[] names = Enum.GetNames(typeof(lista_enum));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -666,7 +666,7 @@ namespace Gestor
                                                     }
 
                                                     break;
-                                                case 2:
+                                                case (int)ID_ENUM.TIPO_CAMPO:
                                                     names = Enum.GetNames(typeof(tipo_campo));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -679,7 +679,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 3:
+                                                case (int)ID_ENUM.TIPO_PESSOA:
                                                     names = Enum.GetNames(typeof(tipo_pessoa));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -692,7 +692,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 4:
+                                                case (int)ID_ENUM.SEXO:
                                                     names = Enum.GetNames(typeof(sexo));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -705,7 +705,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 5:
+                                                case (int)ID_ENUM.UF:
                                                     names = Enum.GetNames(typeof(UF));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -718,7 +718,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 6:
+                                                case (int)ID_ENUM.TIPO_CADASTRO:
                                                     names = Enum.GetNames(typeof(tipo_cadastro));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -731,7 +731,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 7:
+                                                case (int)ID_ENUM.MASCARA:
                                                     names = Enum.GetNames(typeof(Mascara));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -744,7 +744,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 8:
+                                                case (int)ID_ENUM.TIPO_ACESSO:
                                                     names = Enum.GetNames(typeof(tipo_funcao));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -757,7 +757,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 9:
+                                                case (int)ID_ENUM.TIPO_RELATORIO:
                                                     names = Enum.GetNames(typeof(tipo_relatorio));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -770,7 +770,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 10:
+                                                case (int)ID_ENUM.TIPO_EVENTO:
                                                     names = Enum.GetNames(typeof(acao_evento));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
