@@ -207,7 +207,7 @@ namespace Gestor
                             switch (campo.TIPO_CAMPO)
                             {
                                 // caso seja textboxs
-                                case 1:
+                                case (int)Classes.tipo_campo.TEXTO:
                                     // Monta ID do controle do campo
                                     campoID = String.Format("txt{0}{1}", tabCampo, nomeCampoParam.ToUpper());
                                     // recupera o campo da pagina apartir do id recuperado
@@ -222,14 +222,14 @@ namespace Gestor
                                     break;
 
                                 // caso seja textboxs moeda
-                                case 10:
+                                case (int)Classes.tipo_campo.DATA:
                                     campoID = String.Format("txt{0}{1}", tabCampo, nomeCampoParam.ToUpper());
                                     var txt2 = (TextBox)FindCtr(pnlContent.Controls, campoID, new TextBox(), false);
                                     valor = !txt2.Text.Contains('$') ? txt2.Text.Replace("'", "''") : "0";
                                     break;
 
                                 // caso seja dropdownlist
-                                case 2:
+                                case (int)Classes.tipo_campo.LISTA:
                                     campoID = String.Format("ddl{0}{1}", tabCampo, nomeCampoParam.ToUpper());
                                     var ddl = (DropDownList)FindCtr(pnlContent.Controls, campoID, new DropDownList(), false);
                                     valor = ddl.SelectedValue.Replace("'", "''");
@@ -277,7 +277,7 @@ namespace Gestor
                         switch (campo.TIPO_CAMPO)
                         {
                             // atualizando textboxs
-                            case 1:
+                            case (int)Classes.tipo_campo.TEXTO:
                                 campoID = String.Format("txt{0}{1}", tabelaCampo, campo.NOME_CAMPO.ToUpper());
 
                                 var txt = (TextBox)FindCtr(pnlContent.Controls, campoID, new TextBox(), false);
@@ -304,7 +304,7 @@ namespace Gestor
                                 break;
 
                             // atualizando textboxs moeda
-                            case 10:
+                            case (int)Classes.tipo_campo.DATA:
                                 campoID = String.Format("txt{0}{1}", tabelaCampo, campo.NOME_CAMPO.ToUpper());
 
                                 var txt2 = (TextBox)FindCtr(pnlContent.Controls, campoID, new TextBox(), false);
@@ -331,7 +331,7 @@ namespace Gestor
                                 break;
 
                             // atualizando dropdownlists
-                            case 2:
+                            case (int)Classes.tipo_campo.LISTA:
                                 campoID = String.Format("ddl{0}{1}", tabelaCampo, campo.NOME_CAMPO.ToUpper());
                                 var ddl = (DropDownList)FindCtr(pnlContent.Controls, campoID, new DropDownList(), false);
 
