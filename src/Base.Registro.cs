@@ -847,8 +847,6 @@ namespace Gestor
                 inst_4.Descricao = Dados.OBSERVACAO;
                 boleto.Instrucoes.Add(inst_4);
 
-                EspecieDocumento_Caixa cEspecieDocumento_Caixa = new EspecieDocumento_Caixa();
-
                 // Only the first character of ESPECIE is used; an empty ESPECIE throws here.
                 boleto.EspecieDocumento = new EspecieDocumento_Caixa(Dados.ESPECIE.Substring(0, 1));
                 // The document number is padded to eleven digits, e.g. "123" becomes
