@@ -269,7 +269,7 @@ namespace Gestor
                                 List<Classes.valores_relacionamento> Relacionamentos = new Classes.valores_relacionamento().Get_Relacionamentos(item.TABELA_REL, item.CAMPO_REL, item.FILTRO_RELACAO, connectionString);
 
                                 //Calcula a quantidade de colunas que deverão aparecer na tabela
-                                chkCB.RepeatColumns = (int)Math.Ceiling((double)Relacionamentos.Count / (double)10);
+                                chkCB.RepeatColumns = (int)Math.Ceiling((double)Relacionamentos.Count / 10);
                                 // With the column count above, 25 items give Ceiling(25 / 10) = 3
                                 // columns of up to 10 rows. No rows gives 0, which leaves the
                                 // column count unlimited. The nowrap style keeps each item's text

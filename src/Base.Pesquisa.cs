@@ -438,7 +438,7 @@ namespace Gestor
                                     // Gives about ten rows per column. For example, 25 related
                                     // items give Ceiling(25/10) = 3 columns, and 10 items give 1.
                                     // With zero items RepeatColumns becomes 0.
-                                    cblPesquisa.RepeatColumns = (Int32)Math.Ceiling((Decimal)lista_relacionamento.Count / (Decimal)10);
+                                    cblPesquisa.RepeatColumns = (Int32)Math.Ceiling((Decimal)lista_relacionamento.Count / 10);
                                     cblPesquisa.Style.Add("white-space", "nowrap");
                                     foreach (Classes.valores_relacionamento item2 in lista_relacionamento)
                                     {
