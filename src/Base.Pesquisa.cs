@@ -242,18 +242,18 @@ namespace Gestor
                                         lkPesquisa.TITULO = campo.NOME_CAPTION;
                                         pnlLockup.Controls.Add(lkPesquisa);
 
-                                        Panel btnFecha = new Panel();
-                                        btnFecha.ID = TrocaCaracter("pnlFecharP" + campo.NOME_CAMPO);
-                                        btnFecha.Style.Add(HtmlTextWriterStyle.TextAlign, "Center");
+                                        Panel pnlFechar = new Panel();
+                                        pnlFechar.ID = TrocaCaracter("pnlFecharP" + campo.NOME_CAMPO);
+                                        pnlFechar.Style.Add(HtmlTextWriterStyle.TextAlign, "Center");
 
                                         System.Web.UI.WebControls.Button btnCancelar = new System.Web.UI.WebControls.Button();
                                         btnCancelar.ID = TrocaCaracter("btnFecharP" + campo.NOME_CAMPO);
                                         btnCancelar.Text = "Cancelar";
                                         btnCancelar.CssClass = "btn btn-primary";
 
-                                        btnFecha.Controls.Add(btnCancelar);
+                                        pnlFechar.Controls.Add(btnCancelar);
 
-                                        pnlLockup.Controls.Add(btnFecha);
+                                        pnlLockup.Controls.Add(pnlFechar);
 
                                         pnlCamposPesquisa.Controls.Add(pnlLockup);
 
