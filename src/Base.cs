@@ -54,12 +54,12 @@ namespace Gestor
 
                         switch (campo.TIPO_CAMPO)
                         {
-                            case 0:
+                            case (int)tipo_campo.TITULO:
                                 {
 
                                 }
                                 break;
-                            case 1: // TEXTO
+                            case (int)tipo_campo.TEXTO:
                                 {
                                     var txt = new TextBox();
 
@@ -152,7 +152,7 @@ namespace Gestor
                                         // lost focus, so an untouched box is already empty.
                                         switch (campo.MASCARA)
                                         {
-                                            case 3:
+                                            case (int)Mascara.CEP:
                                                 msk.Mask = @"99999\-999";
                                                 // The prompt string must match the mask character
                                                 // for character, with underscores in place of 9s,
@@ -160,15 +160,15 @@ namespace Gestor
                                                 // it.
                                                 mascara = "_____-___";
                                                 break;
-                                            case 2:
+                                            case (int)Mascara.CNPJ:
                                                 msk.Mask = @"99\.999\.999\/9999\-99";
                                                 mascara = "__.___.___/____-__";
                                                 break;
-                                            case 1:
+                                            case (int)Mascara.CPF:
                                                 msk.Mask = @"999\.999\.999\-99";
                                                 mascara = "___.___.___-__";
                                                 break;
-                                            case 5:
+                                            case (int)Mascara.DECIMAL:
                                                 msk.Mask = "9\\.999\\.999.99";
                                                 msk.MaskType = MaskedEditType.Number;
                                                 msk.AutoComplete = false;
@@ -177,7 +177,7 @@ namespace Gestor
                                                 msk.AcceptNegative = MaskedEditShowSymbol.Left;
                                                 msk.ClearMaskOnLostFocus = true;
                                                 break;
-                                            case 10:
+                                            case (int)Mascara.PRODUTO:
                                                 msk.Mask = "999999.99";
                                                 msk.MaskType = MaskedEditType.Number;
                                                 msk.InputDirection = MaskedEditInputDirection.LeftToRight;
@@ -185,14 +185,14 @@ namespace Gestor
                                                 msk.ClipboardEnabled = true;
                                                 msk.ClearMaskOnLostFocus = true;
                                                 break;
-                                            case 4:
+                                            case (int)Mascara.TELEFONE:
                                                 msk.Mask = @"(99)NNNNNNNNNN";
                                                 // Filtered lets "-" be typed in the N positions of
                                                 // the phone mask.
                                                 msk.Filtered = "-";
                                                 mascara = "(__)__________";
                                                 break;
-                                            case 6:
+                                            case (int)Mascara.INTEIRO:
                                                 msk.Mask = @"999999999";
                                                 msk.MaskType = MaskedEditType.None;
                                                 msk.InputDirection = MaskedEditInputDirection.RightToLeft;
@@ -202,7 +202,7 @@ namespace Gestor
                                                 msk.PromptCharacter = "";
                                                 msk.ClearMaskOnLostFocus = true;
                                                 break;
-                                            case 8:
+                                            case (int)Mascara.HORA:
                                                 msk.Mask = @"99:99:99";
                                                 msk.MaskType = MaskedEditType.Time;
                                                 msk.AcceptAMPM = false;
@@ -231,7 +231,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 16: // TEXTO MULTI LINHAS
+                            case (int)tipo_campo.MULTILINHAS:
                                 {
                                     var txt = new TextBox();
 
@@ -270,7 +270,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 2: // TIPO DROPDOWN
+                            case (int)tipo_campo.LISTA: // TIPO DROPDOWN
                                 {
                                     var ddl = new DropDownList();
                                     ddl.ID = string.Format("ddl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -435,7 +435,7 @@ namespace Gestor
                                         {
                                             switch (campo.ID_ENUM)
                                             {
-                                                case 1:
+                                                case (int)ID_ENUM.LISTA_ENUM:
                                                     string[] names = Enum.GetNames(typeof(lista_enum));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -454,7 +454,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 2:
+                                                case (int)ID_ENUM.TIPO_CAMPO:
                                                     names = Enum.GetNames(typeof(tipo_campo));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -467,7 +467,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 3:
+                                                case (int)ID_ENUM.TIPO_PESSOA:
                                                     names = Enum.GetNames(typeof(tipo_pessoa));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -480,7 +480,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 4:
+                                                case (int)ID_ENUM.SEXO:
                                                     names = Enum.GetNames(typeof(sexo));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -493,7 +493,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 5:
+                                                case (int)ID_ENUM.UF:
                                                     names = Enum.GetNames(typeof(UF));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -506,7 +506,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 6:
+                                                case (int)ID_ENUM.TIPO_CADASTRO:
                                                     names = Enum.GetNames(typeof(tipo_cadastro));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -519,7 +519,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 7:
+                                                case (int)ID_ENUM.MASCARA:
                                                     names = Enum.GetNames(typeof(Mascara));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -532,7 +532,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 8:
+                                                case (int)ID_ENUM.TIPO_ACESSO:
                                                     names = Enum.GetNames(typeof(tipo_funcao));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -545,7 +545,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 9:
+                                                case (int)ID_ENUM.TIPO_RELATORIO:
                                                     names = Enum.GetNames(typeof(tipo_relatorio));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -558,7 +558,7 @@ namespace Gestor
                                                         ddl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 10:
+                                                case (int)ID_ENUM.TIPO_EVENTO:
                                                     names = Enum.GetNames(typeof(acao_evento));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -593,7 +593,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 4: // CHECKBOXLIST
+                            case (int)tipo_campo.MULTIPLA: // CHECKBOXLIST
                                 {
                                     var chkl = new CheckBoxList();
                                     chkl.ID = string.Format("chkl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -652,7 +652,7 @@ namespace Gestor
                                         {
                                             switch (campo.ID_ENUM)
                                             {
-                                                case 1:
+                                                case (int)ID_ENUM.LISTA_ENUM:
                                                     string[] names = Enum.GetNames(typeof(lista_enum));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -666,7 +666,7 @@ namespace Gestor
                                                     }
 
                                                     break;
-                                                case 2:
+                                                case (int)ID_ENUM.TIPO_CAMPO:
                                                     names = Enum.GetNames(typeof(tipo_campo));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -679,7 +679,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 3:
+                                                case (int)ID_ENUM.TIPO_PESSOA:
                                                     names = Enum.GetNames(typeof(tipo_pessoa));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -692,7 +692,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 4:
+                                                case (int)ID_ENUM.SEXO:
                                                     names = Enum.GetNames(typeof(sexo));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -705,7 +705,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 5:
+                                                case (int)ID_ENUM.UF:
                                                     names = Enum.GetNames(typeof(UF));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -718,7 +718,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 6:
+                                                case (int)ID_ENUM.TIPO_CADASTRO:
                                                     names = Enum.GetNames(typeof(tipo_cadastro));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -731,7 +731,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 7:
+                                                case (int)ID_ENUM.MASCARA:
                                                     names = Enum.GetNames(typeof(Mascara));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -744,7 +744,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 8:
+                                                case (int)ID_ENUM.TIPO_ACESSO:
                                                     names = Enum.GetNames(typeof(tipo_funcao));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -757,7 +757,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 9:
+                                                case (int)ID_ENUM.TIPO_RELATORIO:
                                                     names = Enum.GetNames(typeof(tipo_relatorio));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -770,7 +770,7 @@ namespace Gestor
                                                         chkl.Items.Add(new ListItem(description, value.ToString()));
                                                     }
                                                     break;
-                                                case 10:
+                                                case (int)ID_ENUM.TIPO_EVENTO:
                                                     names = Enum.GetNames(typeof(acao_evento));
                                                     for (int j = 0; j < names.Length; j++)
                                                     {
@@ -788,7 +788,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 3: // CHECKBOX
+                            case (int)tipo_campo.BIT: // CHECKBOX
                                 {
                                     var chk = new CheckBox();
                                     chk.ID = string.Format("chk{0}{1}", tabela, campo.NOME_CAMPO);
@@ -803,7 +803,7 @@ namespace Gestor
                                     pl.Controls.Add(chk);
                                 }
                                 break;
-                            case 8: // RADIOBUTTONLIST TIPO PESSOA
+                            case (int)tipo_campo.ENUM_E_REL: // RADIOBUTTONLIST TIPO PESSOA
                                 {
                                     var rbl = new RadioButtonList();
                                     rbl.ID = string.Format("rbl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -851,7 +851,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 9: // RADIOBUTTONLIST SEXO
+                            case (int)tipo_campo.ENUM_E_REL_MULTIPLA: // RADIOBUTTONLIST SEXO
                                 {
                                     var rbl = new RadioButtonList();
                                     rbl.ID = string.Format("rbl{0}{1}", tabela, campo.NOME_CAMPO);
@@ -891,7 +891,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 10: // DATA
+                            case (int)tipo_campo.DATA:
                                 {
                                     var txt = new TextBox();
                                     txt.ID = string.Format("txt{0}{1}", tabela, campo.NOME_CAMPO);
@@ -956,7 +956,7 @@ namespace Gestor
                                 }
 
                                 break;
-                            case 11: // HORA
+                            case (int)tipo_campo.HORA:
                                 {
                                     var txt = new TextBox();
                                     txt.ID = string.Format("txt{0}{1}", tabela, campo.NOME_CAMPO);
@@ -994,7 +994,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 12: // TEXTO SENHA
+                            case (int)tipo_campo.SENHA:
                                 {
                                     var txt = new TextBox();
 
@@ -1061,7 +1061,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 13: // DECIMAL
+                            case (int)tipo_campo.DECIMAL:
 
                                 {
                                     var txt = new TextBox();
@@ -1119,7 +1119,7 @@ namespace Gestor
                                     }
                                 }
                                 break;
-                            case 14: // HTML
+                            case (int)tipo_campo.HTML:
 
                                 {
                                     var htm = new Editor();
@@ -1153,7 +1153,7 @@ namespace Gestor
                                 }
 
                                 break;
-                            case 17: // FOTO
+                            case (int)tipo_campo.FOTO:
 
                                 {
                                     var uc = (User_Controls.UcUpload) LoadControl("~/User_Controls/UcUpload.ascx");
@@ -1205,7 +1205,7 @@ namespace Gestor
                                     pl.Controls.Add(btnDownload);
                                 }
                                 break;
-                            case 18:// ARQUIVOS
+                            case (int)tipo_campo.ARQUIVO:
 
                             {
                                 var txt = new TextBox();
@@ -1266,7 +1266,7 @@ namespace Gestor
 
                             }
                             break;
-                            case 19: // TIPO DROPDOWN PARA FUNÇÃO SEM VALORES
+                            case (int)tipo_campo.LISTA_PESQUISA: // TIPO DROPDOWN PARA FUNÇÃO SEM VALORES
 
                             {
                                 var ddl = new DropDownList();

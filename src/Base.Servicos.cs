@@ -62,10 +62,10 @@ namespace Gestor
         {
 
             //inicializando valores validade -> update
-            double dblCustoUnitario = 0;
+            double dblValor = 0;
 
             //convertendo validade no tipo double
-            double.TryParse(command, out dblCustoUnitario);
+            double.TryParse(command, out dblValor);
 
             //declarando variaveis principais dinamicas
             Microsoft.CSharp.CSharpCodeProvider provider = new Microsoft.CSharp.CSharpCodeProvider(); // definindo o tipo de  codigo 
@@ -88,8 +88,8 @@ namespace Gestor
                                         using System.Web.UI;
                                         using System.Web.UI.WebControls;
                                         using AjaxControlToolkit;
-                                        namespace ixtezo{                                      
-                                      public class class1{
+                                        namespace Comando{                                      
+                                      public class Avaliador{
                                       public void Evaluate(double valor,ref TextBox txt2)
                                       { 
                                         
@@ -109,8 +109,8 @@ namespace Gestor
                 throw new ArgumentException(erro + "\r\n\r\n");
             }
 
-            System.Reflection.MethodInfo main = results.CompiledAssembly.GetType("ixtezo.class1").GetMethod("Evaluate");
-            main.Invoke(results.CompiledAssembly.CreateInstance("ixtezo.class1"), new object[] { dblCustoUnitario, tbx });
+            System.Reflection.MethodInfo main = results.CompiledAssembly.GetType("Comando.Avaliador").GetMethod("Evaluate");
+            main.Invoke(results.CompiledAssembly.CreateInstance("Comando.Avaliador"), new object[] { dblValor, tbx });
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace Gestor
             results[0] = "teste";// passa argumento
 
             //trecho de codigo que invoca o webservice
-            object retorno = CallWebService(link, "MeuServiço", metodo, (object[])results);
+            object retorno = CallWebService(link, "MeuServiço", metodo, results);
 
             //se o retorno foi diferente de nulo, converte o resultado para string e retorna essa string
             if (retorno != null)
@@ -287,7 +287,6 @@ namespace Gestor
 
                 XmlDocument xDocAux = new XmlDocument();
                 xDocAux.LoadXml(xml);
-                string xDocAuxRetorno = xDocAux.OuterXml;
 
                 mywsRum.Invoke(xml);
                 retorno = mywsRum.ResultString;

@@ -242,18 +242,18 @@ namespace Gestor
                                         lkPesquisa.TITULO = campo.NOME_CAPTION;
                                         pnlLockup.Controls.Add(lkPesquisa);
 
-                                        Panel btnFecha = new Panel();
-                                        btnFecha.ID = TrocaCaracter("pnlFecharP" + campo.NOME_CAMPO);
-                                        btnFecha.Style.Add(HtmlTextWriterStyle.TextAlign, "Center");
+                                        Panel pnlFechar = new Panel();
+                                        pnlFechar.ID = TrocaCaracter("pnlFecharP" + campo.NOME_CAMPO);
+                                        pnlFechar.Style.Add(HtmlTextWriterStyle.TextAlign, "Center");
 
                                         System.Web.UI.WebControls.Button btnCancelar = new System.Web.UI.WebControls.Button();
                                         btnCancelar.ID = TrocaCaracter("btnFecharP" + campo.NOME_CAMPO);
                                         btnCancelar.Text = "Cancelar";
                                         btnCancelar.CssClass = "btn btn-primary";
 
-                                        btnFecha.Controls.Add(btnCancelar);
+                                        pnlFechar.Controls.Add(btnCancelar);
 
-                                        pnlLockup.Controls.Add(btnFecha);
+                                        pnlLockup.Controls.Add(pnlFechar);
 
                                         pnlCamposPesquisa.Controls.Add(pnlLockup);
 
@@ -438,7 +438,7 @@ namespace Gestor
                                     // Gives about ten rows per column. For example, 25 related
                                     // items give Ceiling(25/10) = 3 columns, and 10 items give 1.
                                     // With zero items RepeatColumns becomes 0.
-                                    cblPesquisa.RepeatColumns = (Int32)Math.Ceiling((Decimal)lista_relacionamento.Count / (Decimal)10);
+                                    cblPesquisa.RepeatColumns = (Int32)Math.Ceiling((Decimal)lista_relacionamento.Count / 10);
                                     cblPesquisa.Style.Add("white-space", "nowrap");
                                     foreach (Classes.valores_relacionamento item2 in lista_relacionamento)
                                     {
