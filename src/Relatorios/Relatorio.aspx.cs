@@ -29,8 +29,8 @@ namespace Gestor.Relatorios
 
             if (codigoRep > 0 )
             {
-                RelatorioRPT rel = ((IEnumerable<RelatorioRPT>)new RelatorioRPT()
-                .Get_RelatorioRPT(connectionString, string.Format("COD ={0}", codigoRep))).FirstOrDefault<RelatorioRPT>();
+                RelatorioRPT rel = new RelatorioRPT()
+                .Get_RelatorioRPT(connectionString, string.Format("COD ={0}", codigoRep)).FirstOrDefault();
 
                 Session["Relatorio"] = rel;
                 if (rel == null)
