@@ -75,7 +75,7 @@ namespace Gestor
                             }
                         }
                         this.lblRel.Text = Rpt.HTML;
-                        ((AjaxControlToolkit.TabPanel)this.TabRelatorio.Tabs[0]).Visible = false;
+                        this.TabRelatorio.Tabs[0].Visible = false;
                     }
                 }
                 else
