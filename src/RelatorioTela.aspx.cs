@@ -503,9 +503,9 @@ namespace Gestor
 
                 if (Rpt.TIPO_REL.Equals(tipo_relatorio.BOLETO))
                 {
-                    List<DadosBoleto> u = new DadosBoleto().Get_BoletosV2(Rpt.NOME_VIEW, str_campos, CONNECTIONSTRING);
+                    List<DadosBoleto> boletos = new DadosBoleto().Get_BoletosV2(Rpt.NOME_VIEW, str_campos, CONNECTIONSTRING);
 
-                    foreach (DadosBoleto item in u)
+                    foreach (DadosBoleto item in boletos)
                     {
                         BoletoNet.BoletoBancario boletoBancario = this.GeraBoleto(item, false);
 
