@@ -101,9 +101,9 @@ namespace Gestor
                         //um rótulo não tem campo nem valor
                         if (item.TIPOTELA == (int)Classes.Util_Relatorio.Tipo_Campo._Label) continue;
                         string valor;
-                        string c = web.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
+                        string nome = web.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
 
-                        object ctr = new Base().FindCtr(this.pnlContent.Controls, c, new object(), false);
+                        object ctr = new Base().FindCtr(this.pnlContent.Controls, nome, new object(), false);
 
 
                         valor = ctr.GetType().GetProperty("Text").GetValue(ctr, null).ToString();

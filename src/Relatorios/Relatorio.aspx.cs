@@ -89,7 +89,7 @@ namespace Gestor.Relatorios
             RelatorioRPT rel = (RelatorioRPT)Session["Relatorio"];
             try
             {
-                WebUtil u = new WebUtil();
+                WebUtil web = new WebUtil();
 
                 if (rel != null)
                 {
@@ -99,7 +99,7 @@ namespace Gestor.Relatorios
                         //um rótulo não tem campo nem valor
                         if (item.TIPOTELA == (int)Classes.Util_Relatorio.Tipo_Campo._Label) continue;
                         string strValor;
-                        string nome = u.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
+                        string nome = web.TrocaCaracter(rel.DESCRICAO + item.NOMEPARAMETRO);
                         object ctrValor = new Base().FindCtr(pnlContent.Controls, nome, new object(), false);
                         strValor = ctrValor.GetType().GetProperty("Text").GetValue(ctrValor, null).ToString();
                         rel.TrocaParametro(item, strValor, valores);
