@@ -299,8 +299,6 @@ namespace Gestor
 
                     //
                     //Outras informações do boleto, como você tratar isso depende de você =]
-                    EspecieDocumento_Caixa especieDocumento = new EspecieDocumento_Caixa();
-
                     boleto.EspecieDocumento = new EspecieDocumento_Caixa(bol.ESPECIE.Substring(0, 1));
                     boleto.NumeroDocumento = bol.NUM_TITULO.PadLeft(11, '0');
                     boleto.DataProcessamento = DateTime.Now;
