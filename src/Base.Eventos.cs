@@ -221,7 +221,7 @@ namespace Gestor
                                         valor = valor.Replace(".", "").Replace(",", ".");
                                     break;
 
-                                // caso seja textboxs moeda
+                                // caso seja textbox de data
                                 case (int)Classes.tipo_campo.DATA:
                                     campoID = String.Format("txt{0}{1}", tabCampo, nomeCampoParam.ToUpper());
                                     var txt2 = (TextBox)FindCtr(pnlContent.Controls, campoID, new TextBox(), false);
@@ -303,7 +303,7 @@ namespace Gestor
 
                                 break;
 
-                            // atualizando textboxs moeda
+                            // atualizando textbox de data
                             case (int)Classes.tipo_campo.DATA:
                                 campoID = String.Format("txt{0}{1}", tabelaCampo, campo.NOME_CAMPO.ToUpper());
 
