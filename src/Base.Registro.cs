@@ -590,6 +590,10 @@ namespace Gestor
             try
             {
                 WebUtil web = new WebUtil();
+                // Each value in parametros (name, value pairs) goes as a parameter of the filter,
+                // also where the filter put its name between quotes.
+                for (int i = 0; i < parametros.Length; i += 2)
+                    filtro = filtro.Replace("'" + parametros[i] + "'", (string)parametros[i]);
                 // The USUARIOINFO token in the filter is replaced with the current user's code.
                 // The whole filter is upper-cased first, so any literal text in it is upper-cased
                 // too; the match is case-sensitive, so a lower-case token is left as it is.

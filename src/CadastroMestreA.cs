@@ -352,8 +352,6 @@ namespace Gestor
                         {
                             throw new Exception(string.Format("O parâmetro {0} está vazio", nomeParametro));
                         }
-                        //o valor vai como parâmetro do filtro, também onde o filtro o punha entre aspas
-                        filtro = filtro.Replace("'" + nomeParametro + "'", nomeParametro);
                         valores.Add(nomeParametro);
                         valores.Add(valor);
                     }

@@ -352,8 +352,6 @@ namespace Gestor
                         if (string.IsNullOrEmpty(valor))
                             throw new Exception(string.Format("O parâmetro {0} está vazio", par));
 
-                        //o valor vai como parâmetro do filtro, também onde o filtro o punha entre aspas
-                        filtro = filtro.Replace("'" + par + "'", par);
                         valores.Add(par);
                         valores.Add(valor);
                     }

@@ -362,8 +362,6 @@ namespace Gestor.User_Controls
                                 {
                                     throw new Exception(string.Format("O parâmetro {0} está vazio", textParametro));
                                 }
-                                //o valor vai como parâmetro do filtro, também onde o filtro o punha entre aspas
-                                where = where.Replace("'" + textParametro + "'", textParametro);
                                 valores.Add(textParametro);
                                 valores.Add(valorCampo);
 
