@@ -41,9 +41,15 @@ namespace Gestor.Tests
             return d.Manage().Logs.GetLog(LogType.Browser).Where(e => e.Level == LogLevel.Severe).Select(e => e.Message).ToArray();
         }
 
+        // The first shown element whose ID ends so; a partial postback's startup scripts may show it a moment after Pronto.
         IWebElement Id(string fim)
         {
-            return d.FindElements(By.CssSelector("[id$='" + fim + "']")).First(e => e.Displayed);
+            for (int i = 0; ; i++)
+            {
+                var e = d.FindElements(By.CssSelector("[id$='" + fim + "']")).FirstOrDefault(x => x.Displayed);
+                if (e != null || i == 25) return e ?? throw new InvalidOperationException("no shown element ends in " + fim);
+                Thread.Sleep(200);
+            }
         }
 
         void Admin()
