@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Chrome;
+using OpenQA.Selenium.Support.UI;
 using Xunit;
 using static Gestor.Tests.Stack;
 
@@ -44,12 +45,7 @@ namespace Gestor.Tests
         // The first shown element whose ID ends so; a partial postback's startup scripts may show it a moment after Pronto.
         IWebElement Id(string fim)
         {
-            for (int i = 0; ; i++)
-            {
-                var e = d.FindElements(By.CssSelector("[id$='" + fim + "']")).FirstOrDefault(x => x.Displayed);
-                if (e != null || i == 25) return e ?? throw new InvalidOperationException("no shown element ends in " + fim);
-                Thread.Sleep(200);
-            }
+            return new WebDriverWait(d, TimeSpan.FromSeconds(5)).Until(_ => d.FindElements(By.CssSelector("[id$='" + fim + "']")).FirstOrDefault(e => e.Displayed));
         }
 
         void Admin()
